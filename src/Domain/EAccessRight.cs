@@ -2,6 +2,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain
 {
     using _3S.ElreVia.Core;
     using _3S.ElreVia.Core.Components;
+    using _3S.ElreVia.Core.Objects;
 
     /// <summary>
     /// Enumeration containing all available access rights.

@@ -13,16 +13,12 @@ namespace ELREVIA.IecSymbolPublishing.Infrastructure
     using _3S.ElreVia.DeviceObject;
     using _3S.ElreVia.ApplicationObject;
     using ELREVIA.IecSymbolPublishing.Domain.AlarmGroupEditing;
-    using ELREVIA.IecSymbolPublishing.Domain.BuildTimeFailuresOnDerivedFBTypes;
     using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
     using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
     using ELREVIA.IecSymbolPublishing.Domain.LanguageModelProvision;
     using ELREVIA.IecSymbolPublishing.Domain.SymbolCounting;
     using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
     using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure;
-    using ELREVIA.IecSymbolPublishing.UI.Model.Utilities;
-    using ELREVIA.IecSymbolPublishing.UI.View.Helper;
-    using ELREVIA.IecSymbolPublishing.UI.View.Resources;
     using ELREVIA.CommunicationManager;
 
     /// <summary>

@@ -1,7 +1,6 @@
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.TargetSettings;
 using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.IecSymbolPublishing;
 using _3S.ElreVia.ObjectManagerUtilities;
 using System;
 

@@ -45,6 +45,14 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData
         }
 
         /// <summary>
+        /// Convenience method. Finds the variable in its declaring signature or one of its bases; null when it is not found.
+        /// </summary>
+        public IVariable VariableForId(IecPrecompileVariableId iecPrecompileVariableId)
+        {
+            return FindVariable(SignatureForId(iecPrecompileVariableId.DeclarationLocation), iecPrecompileVariableId.Name);
+        }
+
+        /// <summary>
         /// Convenience method to get a signature for a type, i.e. FB.
         /// </summary>
         /// <param name="declarationLocation"></param>

@@ -79,7 +79,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing
                 if (sign != null)
                 {
                     var lstSyncIssues = DataTypeSetSynchronizingService.Instance.Synchronize(
-                        iecDataTypeSet, topLevelDataTypeEntry, sign);
+                        iecDataTypeSet, topLevelDataTypeEntry, sign, null, null);
                     var pos = PositionCalculator.Instance.CalculatePosition(EConfigurationAspect.DataTypeSet, topLevelDataTypeEntry.Id, 
                         EEditorPosition.DataTypeSet, EEditorSubPosition.VariableMapping);
                     foreach (ISynchronization sync in lstSyncIssues)

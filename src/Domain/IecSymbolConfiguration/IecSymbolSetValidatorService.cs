@@ -11,7 +11,6 @@ using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.SymbolSet;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
-using ELREVIA.IecSymbolPublishing.Infrastructure.Reporting;
 
 namespace ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration
 {

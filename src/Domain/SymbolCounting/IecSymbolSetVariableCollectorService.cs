@@ -1,4 +1,6 @@
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
+using ELREVIA.IecSymbolPublishing.Infrastructure;
+using _3S.ElreVia.AlarmConfigurationObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,9 +41,36 @@ namespace ELREVIA.IecSymbolPublishing.Domain.SymbolCounting
             if (branchTreeNode == null) return null;
 
             // get published symbols for interface items
-            return new PublishInformation(APEnvironment.IecVarAccessTagTraverser.TraverseTags(
+            return new PublishInformation(APEnvironment.IecVarAccessTagTraverser.TraverseTags<PublishedSymbol>(
                 branchTreeNode, CreateTag)
                 .ToArray());
+        }
+
+        /// <summary>
+        /// Counts the published alarms of a symbol set: those of each mapped alarm group.
+        /// </summary>
+        internal static ulong CountPublishedAlarms(IMetaObject metaObject)
+        {
+            ulong count = 0;
+            foreach (var alarmGroupEntry in ((IecSymbolPublishingObject)metaObject.Object).MappedAlarmGroups.AlarmGroupEntries)
+            {
+                count += CountPublishedAlarms(metaObject.ProjectHandle, alarmGroupEntry.ObjectGuid);
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// Counts the alarms of a mapped alarm group and of the alarm instances mapped to it; 0 when the object is
+        /// no alarm group.
+        /// </summary>
+        internal static ulong CountPublishedAlarms(int nProjectHandle, Guid alarmGroupGuid)
+        {
+            if (!ELREVIA.CommunicationShared.UtilsService.IsAlarmGroup(nProjectHandle, alarmGroupGuid, APEnvironment.ObjectMgr))
+            {
+                return 0;
+            }
+            var alarmGroup = (IAlarmGroupObject4)APEnvironment.ObjectMgr.GetObjectToRead(nProjectHandle, alarmGroupGuid).Object;
+            return (ulong)alarmGroup.AlarmsFast.Count() + ConditionIdExportService.CountAlarmInstances(alarmGroup, APEnvironment.Engine, APEnvironment.ObjectMgr);
         }
 
         private static PublishedSymbol CreateTag(EKindOfTag kindOfTag, string name, string baseSymbolType, int cardinality, PublishedSymbol[] children)

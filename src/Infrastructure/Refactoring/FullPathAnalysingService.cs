@@ -6,7 +6,6 @@ namespace ELREVIA.IecSymbolPublishing.Infrastructure.Refactoring
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
-    using ELREVIA.IecSymbolPublishing.UI.Model.Utilities;
     using _3S.ElreVia.Core.LanguageModel;
 
     /// <summary>

@@ -4,7 +4,6 @@ using ELREVIA.IecSymbolPublishing.Domain;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
 using System.Linq;
-using ELREVIA.IecSymbolPublishing.UI.Util;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Actions
 {

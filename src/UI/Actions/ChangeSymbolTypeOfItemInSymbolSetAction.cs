@@ -1,7 +1,6 @@
 using _3S.ElreVia.Core.Objects;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
-using ELREVIA.IecSymbolPublishing.UI.Util;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Actions
 {

@@ -4,7 +4,6 @@ using _3S.ElreVia.Core.Objects;
 using ELREVIA.IecSymbolPublishing.Domain.AlarmGroupEditing;
 using ELREVIA.IecSymbolPublishing.UI.Model.AlarmGroup;
 using ELREVIA.IecSymbolPublishing.UI.Presenter.AlarmGroup;
-using ELREVIA.IecSymbolPublishing.UI.Util.AlarmGroup;
 using System.Linq;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Actions

@@ -31,13 +31,13 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
         {
             // Removes exactly the results recorded by the last Redo, so Redo must have run before
             // Undo.
-            _dataTypeUndoRedoPerformer.RemoveDataTypeResultFromDataTypeSet(_resultingEntriesFromNode);
+            _dataTypeUndoRedoPerformer.RemoveDataTypeResultFromDataTypeSet(true, _resultingEntriesFromNode);
             return this;
         }
 
         public object Redo()
         {
-            _resultingEntriesFromNode = _dataTypeUndoRedoPerformer.AddBrowserNodeIncludingSubTypesToDataTypeSet(_nodeToAdd);
+            _resultingEntriesFromNode = _dataTypeUndoRedoPerformer.AddBrowserNodeIncludingSubTypesToDataTypeSet(true, _nodeToAdd);
             // The smallest id among the added entries is taken as the root entry. Only that
             // entry's row is reported as affected. If the add returns no results, Min throws here.
             _resultingRootEntryId = _resultingEntriesFromNode.Select(x => x.Entry.Id).Min();

@@ -3,7 +3,6 @@ using _3S.ElreVia.Core.Objects;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
-using ELREVIA.IecSymbolPublishing.UI.Util;
 using System.Linq;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Actions

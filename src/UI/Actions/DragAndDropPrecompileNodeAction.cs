@@ -36,8 +36,8 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
         public object Undo()
         {
             // The symbol set item is removed before its data types, the reverse of the add order.
-            _symbolPublishingUndoRedoPerformer.RemoveDraggedNodeFromSymbolSet(_itemFromNode.Id);
-            _dataTypeUndoRedoPerformer.RemoveDataTypeResultFromDataTypeSet(_allDataTypeResults);
+            _symbolPublishingUndoRedoPerformer.RemoveDraggedNodeFromSymbolSet(true, _itemFromNode.Id);
+            _dataTypeUndoRedoPerformer.RemoveDataTypeResultFromDataTypeSet(true, _allDataTypeResults);
             
             return this;
         }
@@ -52,13 +52,13 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
                 //add all created members to data type set
                 foreach (var resultData in _allDataTypeResults.Where(x => x.CreatedNewEntries))
                 {
-                    _dataTypeUndoRedoPerformer.AddEntryAndMembersToDataTypeSet(resultData.Entry, 0, resultData.MembersOfEntry);
+                    _dataTypeUndoRedoPerformer.AddEntryAndMembersToDataTypeSet(false, resultData.Entry, 0, resultData.MembersOfEntry);
                 }
             }
 
             // _itemId starts at 0 and then keeps the id from the first add. Passing it back on a
             // later Redo lets the item come back with the same id.
-            _itemFromNode = _symbolPublishingUndoRedoPerformer.AddPrecompileItemToSymbolSet(_nodeToAdd, _itemId, out _allDataTypeResults);
+            _itemFromNode = _symbolPublishingUndoRedoPerformer.AddPrecompileItemToSymbolSet(true, _nodeToAdd, _itemId, out _allDataTypeResults);
             _itemId = _itemFromNode.Id;
                 
             return this;

@@ -4,7 +4,6 @@ using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
-using ELREVIA.IecSymbolPublishing.UI.Util;
 using System.Linq;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Actions

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using _3S.ElreVia.Core.Objects;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
-using ELREVIA.IecSymbolPublishing.UI.Util;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Actions
 {

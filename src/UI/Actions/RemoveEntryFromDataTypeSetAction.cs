@@ -37,7 +37,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
                 _dataTypeEntry.Id = _entryId;
             }
 
-            _dataTypeUndoRedoPerformer.AddEntryAndMembersToDataTypeSet(_dataTypeEntry, _iIndex, _memberDataTypeEntries);
+            _dataTypeUndoRedoPerformer.AddEntryAndMembersToDataTypeSet(true, _dataTypeEntry, _iIndex, _memberDataTypeEntries);
 
             return this;
         }
@@ -46,7 +46,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
         {
             // The members removed with the entry are kept so that Undo can re-add them along with
             // it.
-            _dataTypeEntry = _dataTypeUndoRedoPerformer.RemoveEntryAndMembersFromDataTypeSet(_dataTypeEntry.Id, out _memberDataTypeEntries);
+            _dataTypeEntry = _dataTypeUndoRedoPerformer.RemoveEntryAndMembersFromDataTypeSet(true, _dataTypeEntry.Id, out _memberDataTypeEntries);
             _entryId = _dataTypeEntry.Id;
 
             return this;

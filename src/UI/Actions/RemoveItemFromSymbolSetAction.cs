@@ -32,7 +32,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
 
         public object Undo()
         {
-            _symbolPublishingUndoRedoPerformer.AddItemToSymbolSet(_iIndex, _symbolSetItem);
+            _symbolPublishingUndoRedoPerformer.AddItemToSymbolSet(true, _iIndex, _symbolSetItem);
             return this;
         }
 
@@ -40,7 +40,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
         {
             // The item returned by the removal replaces the stored one, so Undo re-inserts that
             // instance.
-            _symbolSetItem = _symbolPublishingUndoRedoPerformer.RemoveItemFromSymbolSet(_symbolSetItem.Id);
+            _symbolSetItem = _symbolPublishingUndoRedoPerformer.RemoveItemFromSymbolSet(true, _symbolSetItem.Id);
             return this;
         }
 

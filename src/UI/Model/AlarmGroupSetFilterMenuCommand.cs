@@ -53,8 +53,8 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
 		{
 			switch (_eFilter)
 			{
-				case EAlarmGroupSetFilter.AlarmGroup:
-				case EAlarmGroupSetFilter.Comment:
+				case EAlarmGroupSetFilter.Name:
+				case EAlarmGroupSetFilter.FullPath:
 					return true;
 				default:
 					return false;

@@ -54,7 +54,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
 		{
 			switch (_eFilter)
 			{
-				case EDataTypeSetFilter.DataType:
+				case EDataTypeSetFilter.IecType:
 				case EDataTypeSetFilter.SymbolType:
 					return true;
 				default:

@@ -11,6 +11,7 @@ using _3S.ElreVia.Controls.Controls;
 
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.DataType;
+using OnlyHintProvidingSynchronization = ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.OnlyHintProvidingSynchronization;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
 using ELREVIA.IecSymbolPublishing.UI.Actions;

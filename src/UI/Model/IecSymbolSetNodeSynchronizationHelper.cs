@@ -5,6 +5,7 @@ using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.SymbolSet;
+using OnlyHintProvidingSynchronization = ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.SymbolSet.OnlyHintProvidingSynchronization;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Model

@@ -41,15 +41,15 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
             {
                 switch (iColumnIndex)
                 {
-                    case (int)IecSymbolSetEditor.ESymbolSetItemColumn.IecType:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_IECTYPE:
                         _tokens = CreateTokensOfSymbolSetColumnIecType(navigationTarget, bValid);
                         break;
 
-                    case (int)IecSymbolSetEditor.ESymbolSetItemColumn.SymbolType:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_SYMBOLTYPE:
                         _tokens = CreateTokensOfSymbolSetColumnSymbolType(navigationTarget, bValid);
                         break;
 
-                    case (int)IecSymbolSetEditor.ESymbolSetItemColumn.FullPath:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_FULLPATH:
                         _tokens = CreateTokensOfSymbolSetColumnFullPath(navigationTarget, bValid);
                         break;
                 }

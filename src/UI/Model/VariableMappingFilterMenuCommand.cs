@@ -53,8 +53,8 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
 		{
 			switch (_eFilter)
 			{
-				case EVariableMappingFilter.SymbolName:
-				case EVariableMappingFilter.Declaration:
+				case EVariableMappingFilter.ExportedName:
+				case EVariableMappingFilter.IecName:
 				case EVariableMappingFilter.DataType:
 				case EVariableMappingFilter.ExportedType:
 					return true;

@@ -28,24 +28,24 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
                 {
                     // false sorts before true in ascending order, because Boolean.CompareTo puts
                     // false first.
-                    case (int)VariableMappingModel.EColumns.CheckBoxExport:
+                    case VariableMappingTreeTableModel.COLUMNIDX_CHECKED:
                         result = node1.MemberDataTypeEntry.Checked.CompareTo(node2.MemberDataTypeEntry.Checked);
                         break;
 
-                    case (int)VariableMappingModel.EColumns.NameExported:
+                    case VariableMappingTreeTableModel.COLUMNIDX_EXPORTEDNAME:
                         result = node1.MemberDataTypeEntry.NameExported.CompareTo(node2.MemberDataTypeEntry.NameExported);
                         break;
 
-                    case (int)VariableMappingModel.EColumns.SymbolType:
+                    case VariableMappingTreeTableModel.COLUMNIDX_EXPORTEDTYPE:
                         result = node1.MemberDataTypeEntry.SymbolType.CompareTo(node2.MemberDataTypeEntry.SymbolType);
 
                         break;
 
-                    case (int)VariableMappingModel.EColumns.VariableName:
+                    case VariableMappingTreeTableModel.COLUMNIDX_IECNAME:
                         result = node1.MemberDataTypeEntry.Name.CompareTo(node2.MemberDataTypeEntry.Name);
 
                         break;
-                    case (int)VariableMappingModel.EColumns.IecType:
+                    case VariableMappingTreeTableModel.COLUMNIDX_IECTYPE:
                         result = node1.MemberDataTypeEntry.IecType.UserReadableName.CompareTo(node2.MemberDataTypeEntry.IecType.UserReadableName);
                         break;
                 }

@@ -6,7 +6,6 @@ using _3S.ElreVia.Controls.Controls;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.UI.AccessRights;
 using ELREVIA.IecSymbolPublishing.UI.Renderer;
-using ELREVIA.IecSymbolPublishing.UI.Resources;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Model
 {

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Controls.Controls;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Controls.Controls;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
 using ELREVIA.IecSymbolPublishing.UI.Actions;
 using ELREVIA.IecSymbolPublishing.UI.Model;
@@ -12,7 +12,6 @@ using ELREVIA.IecSymbolPublishing.UI.View;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
-using ELREVIA.IecSymbolPublishing.Domain.OpcUaCommon;
 
 // ReSharper disable once CheckNamespace
 namespace ELREVIA.IecSymbolPublishing.UI.Presenter

@@ -3,6 +3,7 @@ using ELREVIA.IecSymbolPublishing.UI.Model;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Commands;
+using ELREVIA.IecSymbolPublishing.Domain.AlarmGroupEditing;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.UI.Presenter.Navigation;
 using ELREVIA.IecSymbolPublishing.Domain.SymbolCounting;
@@ -25,6 +26,41 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
     {
       _resultModelListener = view;
       _iecSymbolPublishingEditor = iecSymbolPublishingEditor;
+    }
+
+    /// <summary>
+    /// Shows the tags the symbol set publishes: its symbols, as a tree or as a flat list, and its mapped alarm groups
+    /// with their alarms, and their total count.
+    /// </summary>
+    public void DetermineAllPublishedVariables()
+    {
+      IMetaObject metaObject = _iecSymbolPublishingEditor.GetObjectToRead();
+      IecSymbolPublishingObject.GetParents(metaObject, out IMetaObjectStub mosDevice, out IMetaObjectStub mosApp);
+      IecDataTypeSet iecDataTypeSet = _iecSymbolPublishingEditor.IecDataTypeSetToRead;
+      IecSymbolSetVariableCollectorService.PublishInformation? publishInformation = IecSymbolSetVariableCollectorService.DetermineAllPublishedVariables(
+        _iecSymbolPublishingEditor.IecSymbolSetToRead, iecDataTypeSet, IecSymbolPublishingObject.IsPlcOpenCompatSet(metaObject), mosApp, metaObject);
+
+      ResultTreeTableModel tableModel = new ResultTreeTableModel();
+      int iCountExportedSymbols = 0;
+      if (publishInformation.HasValue)
+      {
+        tableModel.AddNodes(WrapIntoResultNodes(_bFlatList ? publishInformation.Value.FlattenSymbols() : publishInformation.Value.Roots, iecDataTypeSet));
+        iCountExportedSymbols = publishInformation.Value.NumberOfSymbols;
+      }
+
+      foreach (AlarmGroupEntry alarmGroupEntry in _iecSymbolPublishingEditor.AlarmGroupEntrySetToRead.AlarmGroupEntries)
+      {
+        if (ELREVIA.CommunicationShared.UtilsService.IsAlarmGroup(metaObject.ProjectHandle, alarmGroupEntry.ObjectGuid, APEnvironment.ObjectMgr))
+        {
+          ulong alarms = IecSymbolSetVariableCollectorService.CountPublishedAlarms(metaObject.ProjectHandle, alarmGroupEntry.ObjectGuid);
+          string stAlarmGroup = APEnvironment.ObjectMgr.GetObjectToRead(metaObject.ProjectHandle, alarmGroupEntry.ObjectGuid).Name;
+          tableModel.AddNode(new AlarmGroupResultNode(true, stAlarmGroup, alarms));
+          iCountExportedSymbols += (int)alarms;
+        }
+      }
+
+      _resultModelListener.SetTableModel(tableModel);
+      _resultModelListener.ShowNumberOfExportedSymbols(iCountExportedSymbols);
     }
 
     /// <summary>

@@ -13,12 +13,8 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
     using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync;
     using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
     using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
-    using ELREVIA.IecSymbolPublishing.Infrastructure.Logging;
     using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
     using ELREVIA.IecSymbolPublishing.UI.AccessRights;
-    using ELREVIA.IecSymbolPublishing.UI.Common;
-    using ELREVIA.IecSymbolPublishing.UI.DataTypeEditor;
-    using ELREVIA.IecSymbolPublishing.UI.Domain;
     using ELREVIA.IecSymbolPublishing.UI.Model;
     using ELREVIA.IecSymbolPublishing.UI.View;
 

@@ -8,7 +8,7 @@ using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 using ELREVIA.IecSymbolPublishing.UI.Actions;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 using ELREVIA.IecSymbolPublishing.UI.View;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Objects;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Presenter
 {

@@ -8,9 +8,8 @@ using ELREVIA.IecSymbolPublishing.UI.Model.AlarmGroup;
 using ELREVIA.IecSymbolPublishing.UI.View;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
-using ELREVIA.IecSymbolPublishing.Domain.OpcUaCommon;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.Core.Objects;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Presenter
@@ -39,15 +38,15 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
                 Icon result;
                 if (_bExistsChecked && !_bExistsUnchecked)
                 {
-                    result = global::ELREVIA.IecSymbolPublishing.UI.View.Icons.Checked;
+                    result = global::ELREVIA.IecSymbolPublishing.Icons.Checked;
                 }
                 else if (!_bExistsChecked && _bExistsUnchecked)
                 {
-                    result = global::ELREVIA.IecSymbolPublishing.UI.View.Icons.Unchecked;
+                    result = global::ELREVIA.IecSymbolPublishing.Icons.Unchecked;
                 }
                 else
                 {
-                    result = global::ELREVIA.IecSymbolPublishing.UI.View.Icons.CheckedGrayed;
+                    result = global::ELREVIA.IecSymbolPublishing.Icons.CheckedGrayed;
                 }
 
                 return result;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using _3S.ElreVia.Controls.Controls;
-using ELREVIA.IecSymbolPublishing.UI.Localization;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Renderer

@@ -291,13 +291,13 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
 
 			switch (eEditorPosition)
 			{
-				case Infrastructure.Messages.EEditorPosition.External:
-				case Infrastructure.Messages.EEditorPosition.NetVarList:
+				case Infrastructure.Messages.EEditorPosition.PrecompileSet:
+				case Infrastructure.Messages.EEditorPosition.SymbolSet:
 					tabPage = _tabPageSymbolEditor;
 					break;
 
-				case Infrastructure.Messages.EEditorPosition.ImportedTypeList:
-				case Infrastructure.Messages.EEditorPosition.ExportedDataType:
+				case Infrastructure.Messages.EEditorPosition.DataTypeBrowser:
+				case Infrastructure.Messages.EEditorPosition.DataTypeSet:
 					tabPage = _tabPageDataTypeEditor;
 					break;
 			}

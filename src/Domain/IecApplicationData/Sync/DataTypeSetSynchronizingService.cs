@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.DataType;
-using ELREVIA.IecSymbolPublishing.Infrastructure.IecMappingEditing;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
-using ELREVIA.IecSymbolPublishing.Infrastructure.PoUHandling;
-using ELREVIA.IecSymbolPublishing.Infrastructure.VariableFiltering;
 using ELREVIA.IecSymbolPublishing.UI.Actions;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.LanguageModelManager;
-using PELTELOR.ElreVia.LanguageModelManager.InternalInterfaces;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.LanguageModelManager;
+using _3S.ElreVia.LanguageModelManager.InternalInterfaces;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 
@@ -70,7 +67,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync
                 };
             }
 
-            int compileContextChecksum =
+            uint compileContextChecksum =
                 IecSymbolCollectorService.InstanceCollector.CalculateChecksumForUserdefType(preCompileSetOfSignature, sign);
             // A matching checksum means the member layout is unchanged, so only referenced types
             // that no longer resolve and enum base types are rechecked; added, removed and changed

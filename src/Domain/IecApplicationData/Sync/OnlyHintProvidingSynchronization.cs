@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.Core.Objects;
 
 namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync
 {

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.SymbolSet;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
-using ELREVIA.IecSymbolPublishing.Infrastructure.PoUHandling;
 using ELREVIA.IecSymbolPublishing.UI.Actions;
-using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.LanguageModelManager;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.LanguageModelManager;
 
 namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync
 {
@@ -121,7 +120,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync
             {
                 // Reported as a warning with no action; the item stays in the set.
                 yield return new SymbolSet.OnlyHintProvidingSynchronization(Infrastructure.Messages.EMessageId.WrnEnumWithUnsupportedBaseType, iecSymbolPublishingMessage.PlainMessageWithoutMessageIdPrefix,
-                    PELTELOR.ElreVia.Core.Messages.Severity.Warning, 2);
+                    _3S.ElreVia.Core.Messages.Severity.Warning, 2);
             }
         }
 

@@ -7,7 +7,6 @@ using _3S.ElreVia.Utilities;
 
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
-using ELREVIA.IecSymbolPublishing.Domain.IecSymbolPublishing;
 
 
 namespace ELREVIA.IecSymbolPublishing.Domain.LanguageModelProvision.Precompile

@@ -5,7 +5,6 @@ using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.IecSymbolPublishing;
 using _3S.ElreVia.ObjectManagerUtilities;
 using _3S.ElreVia.SymbolConfigObject;
 using ELREVIA.IecSymbolPublishing.Infrastructure;

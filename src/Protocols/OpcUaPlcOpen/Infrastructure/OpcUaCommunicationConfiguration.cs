@@ -1,7 +1,7 @@
 using ELREVIA.IecSymbolPublishing.Infrastructure;
-using GenericObject2 = PELTELOR.ElreVia.Core.Objects.GenericObject2;
-using TypeGuidAttribute = PELTELOR.ElreVia.Core.Components.TypeGuidAttribute;
-using StorageVersionAttribute = PELTELOR.ElreVia.Core.StorageVersionAttribute;
+using GenericObject2 = _3S.ElreVia.Core.Objects.GenericObject2;
+using TypeGuidAttribute = _3S.ElreVia.Core.Components.TypeGuidAttribute;
+using StorageVersionAttribute = _3S.ElreVia.Core.Objects.StorageVersionAttribute;
 
 namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure
 {

@@ -2,15 +2,15 @@ using System;
 using ELREVIA.CommunicationManager;
 using ELREVIA.IecSymbolPublishing.Infrastructure;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageModelProvision.Precompile;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Objects;
-using GenericObject2 = PELTELOR.ElreVia.Core.Objects.GenericObject2;
-using DefaultDuplicationAttribute = PELTELOR.ElreVia.Core.Objects.DefaultDuplicationAttribute;
-using DuplicationMethod = PELTELOR.ElreVia.Core.Objects.DuplicationMethod;
-using DefaultSerializationAttribute = PELTELOR.ElreVia.Core.Objects.DefaultSerializationAttribute;
-using TypeGuidAttribute = PELTELOR.ElreVia.Core.Components.TypeGuidAttribute;
-using StorageVersionAttribute = PELTELOR.ElreVia.Core.StorageVersionAttribute;
-using StorageDefaultValueAttribute = PELTELOR.ElreVia.Core.StorageDefaultValueAttribute;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.Objects;
+using GenericObject2 = _3S.ElreVia.Core.Objects.GenericObject2;
+using DefaultDuplicationAttribute = _3S.ElreVia.Core.Objects.DefaultDuplicationAttribute;
+using DuplicationMethod = _3S.ElreVia.Core.Objects.DuplicationMethod;
+using DefaultSerializationAttribute = _3S.ElreVia.Core.Objects.DefaultSerializationAttribute;
+using TypeGuidAttribute = _3S.ElreVia.Core.Components.TypeGuidAttribute;
+using StorageVersionAttribute = _3S.ElreVia.Core.Objects.StorageVersionAttribute;
+using StorageDefaultValueAttribute = _3S.ElreVia.Core.Objects.StorageDefaultValueAttribute;
 
 namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure
 {
@@ -118,10 +118,10 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure
         private void GetParentGuids(out Guid deviceGuid, out Guid applicationGuid)
         {
             var applObj = APEnvironment.ObjectMgrUtilities
-                .FindOwningObject(MetaObject.ProjectHandle, MetaObject.ObjectGuid, typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject));
+                .FindOwningObject(MetaObject.ProjectHandle, MetaObject.ObjectGuid, typeof(_3S.ElreVia.ApplicationObject.IApplicationObject));
 
             var devObj = APEnvironment.ObjectMgrUtilities
-                .FindOwningObject(MetaObject.ProjectHandle, MetaObject.ObjectGuid, typeof(PELTELOR.ElreVia.DeviceObject.IDeviceObject));
+                .FindOwningObject(MetaObject.ProjectHandle, MetaObject.ObjectGuid, typeof(_3S.ElreVia.DeviceObject.IDeviceObject));
 
             deviceGuid = devObj.ObjectGuid;
             applicationGuid = applObj.ObjectGuid;

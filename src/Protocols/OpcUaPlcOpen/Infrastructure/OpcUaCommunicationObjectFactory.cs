@@ -2,11 +2,11 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using ELREVIA.CommunicationManager;
-using IObjectFactory = PELTELOR.ElreVia.Core.Objects.IObjectFactory;
-using IObject = PELTELOR.ElreVia.Core.Objects.IObject;
-using IMetaObject = PELTELOR.ElreVia.Core.Objects.IMetaObject;
-using IObjectManager = PELTELOR.ElreVia.Core.Objects.IObjectManager;
-using TypeGuidAttribute = PELTELOR.ElreVia.Core.Components.TypeGuidAttribute;
+using IObjectFactory = _3S.ElreVia.Core.Objects.IObjectFactory;
+using IObject = _3S.ElreVia.Core.Objects.IObject;
+using IMetaObject = _3S.ElreVia.Core.Objects.IMetaObject;
+using IObjectManager = _3S.ElreVia.Core.Objects.IObjectManager;
+using TypeGuidAttribute = _3S.ElreVia.Core.Components.TypeGuidAttribute;
 
 namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure
 {

@@ -2,7 +2,7 @@ using System;
 using ELREVIA.CommunicationManager;
 using System.Linq;
 
-using IObject = PELTELOR.ElreVia.Core.Objects.IObject;
+using IObject = _3S.ElreVia.Core.Objects.IObject;
 
 namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure
 {
@@ -43,7 +43,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure
         {
             // Without an owning application there is nothing to compare against, so no existing
             // configuration is reported.
-            var parentApp = APEnvironment.ObjectMgrUtilities.FindOwningObject(nProjectHandle, gdChild, typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject));
+            var parentApp = APEnvironment.ObjectMgrUtilities.FindOwningObject(nProjectHandle, gdChild, typeof(_3S.ElreVia.ApplicationObject.IApplicationObject));
             if (parentApp == null)
             {
                 return false;
@@ -51,7 +51,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure
 
             // The search is limited to symbol configuration objects below the owning application.
             return
-                APEnvironment.ObjectMgrUtilities.GetAllMetaObjectStubs(nProjectHandle, typeof(PELTELOR.ElreVia.SymbolConfigObject.ISymbolConfigObject), parentApp.ObjectGuid)
+                APEnvironment.ObjectMgrUtilities.GetAllMetaObjectStubs(nProjectHandle, typeof(_3S.ElreVia.SymbolConfigObject.ISymbolConfigObject), parentApp.ObjectGuid)
                 .Any();
         }
 

@@ -32,7 +32,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Infrastructure
         public Control ObjectNameControl => this._wizard.NameControl;
         public Control WizardPage => this._wizard;
         public Type ObjectType { get { return typeof(PubSubCommunicationObject); } }
-        public Icon SmallIcon => ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Icons.PubSubComm;
+        public Icon SmallIcon => ELREVIA.IecSymbolPublishing.Icons.PubSubComm;
 
         /// <summary>
         /// Determines if this instance of <see cref="T:IecSymbolPublishing.PubSubCommunicationObject" /> is meant to be added to

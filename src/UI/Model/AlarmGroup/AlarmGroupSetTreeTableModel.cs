@@ -4,14 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using _3S.ElreVia.Controls.Controls;
-using ELREVIA.IecSymbolPublishing.UI.Command;
 using ELREVIA.IecSymbolPublishing.UI.Renderer;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Controls;
-using ELREVIA.IecSymbolPublishing.UI.Command.AlarmGroup;
-using ELREVIA.IecSymbolPublishing.UI.Command.Refresh;
-using ELREVIA.IecSymbolPublishing.Exchange;
 using _3S.ElreVia.Core.Options.OptionPage;
 using ELREVIA.CommunicationShared;
 using ELREVIA.IecSymbolPublishing.Domain.AlarmGroupEditing;
@@ -66,7 +62,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model.AlarmGroup
         /// </summary>
         private AlarmGroupSetTreeTableModel()
             :
-            this(null)
+            this((IModelListenerSupportsFilter)null)
         {
         }
 

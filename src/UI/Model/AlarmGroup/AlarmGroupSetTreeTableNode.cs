@@ -8,7 +8,6 @@ using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Controls.Controls;
 using _3S.ElreVia.Core.Spawning;
 using ELREVIA.IecSymbolPublishing.Domain.AlarmGroupEditing;
-using ELREVIA.IecSymbolPublishing.UI.Command;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.AlarmGroup;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Messages;
 using _3S.ElreVia.Core.Objects;
-using ELREVIA.IecSymbolPublishing.Exchange;
 using _3S.ElreVia.Core.Spawning;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.AlarmGroup;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync;

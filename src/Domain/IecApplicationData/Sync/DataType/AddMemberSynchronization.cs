@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using _3S.ElreVia.Core.Messages;
 using _3S.ElreVia.Core.Objects;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
-using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing.Util;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;

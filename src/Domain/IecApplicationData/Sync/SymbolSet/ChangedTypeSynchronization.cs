@@ -5,8 +5,8 @@ using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
 using ELREVIA.IecSymbolPublishing.UI.Actions;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
-using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.Core.Objects;
 
 namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.SymbolSet
 {

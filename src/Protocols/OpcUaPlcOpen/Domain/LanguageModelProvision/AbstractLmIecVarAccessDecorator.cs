@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ELREVIA.OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.LanguageModel;
 using LmIecVarAccess = ELREVIA.OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess.ILmIecVarAccess4;
 
 namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageModelProvision
@@ -18,7 +18,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageMode
             _lmIecVarAccess = (LmIecVarAccess)lmIecVarAccess;
         }
 
-        internal virtual void CreateInitPou(PELTELOR.ElreVia.Core.LanguageModel.ILanguageModel lm, Guid gdObject)
+        internal virtual void CreateInitPou(_3S.ElreVia.Core.LanguageModel.ILanguageModel lm, Guid gdObject)
         {
             _lmIecVarAccess.CreateInitPou(lm, gdObject);
         }
@@ -29,7 +29,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageMode
             _lmIecVarAccess.InitTypesAndNodes(Enumerable.Empty<IecVarAccessFeatureFlag>());
         }
 
-        internal virtual void CreatePrepareOnlineChangePou(PELTELOR.ElreVia.Core.LanguageModel.ILanguageModel lm)
+        internal virtual void CreatePrepareOnlineChangePou(_3S.ElreVia.Core.LanguageModel.ILanguageModel lm)
         {
             _lmIecVarAccess.CreatePrepareOnlineChangePou(lm);
         }

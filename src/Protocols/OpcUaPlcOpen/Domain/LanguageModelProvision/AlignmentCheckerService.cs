@@ -7,7 +7,7 @@ using ELREVIA.IecSymbolPublishing.Infrastructure;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageModelProvision.Precompile;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure;
-using PELTELOR.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.LanguageModel;
 using IecSymbolPublishingObject = ELREVIA.IecSymbolPublishing.Infrastructure.IecSymbolPublishingObject;
 
 namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageModelProvision
@@ -147,7 +147,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageMode
                 symbolPubObj.MetaObject.ProjectHandle,
                 symbolPubObj.MetaObject.ObjectGuid,
                 lPosition,
-                PELTELOR.ElreVia.Core.Messages.Severity.Error);
+                _3S.ElreVia.Core.Messages.Severity.Error);
             APEnvironment.MessageStorage.AddMessage(APEnvironment.CreateBuildMessageCategory(), msg);
         }
 
@@ -158,15 +158,15 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageMode
             switch (type.Class)
             {
                 case TypeClass.Subrange:
-                    return GetGranularity((type as PELTELOR.ElreVia.LanguageModelManager.InternalInterfaces._ISubrangeType)._Base, iMinSize, scope);
+                    return GetGranularity((type as _3S.ElreVia.LanguageModelManager.InternalInterfaces._ISubrangeType)._Base, iMinSize, scope);
                 case TypeClass.Array:
-                    return GetGranularity((type.DeRefType as PELTELOR.ElreVia.LanguageModelManager.InternalInterfaces._IArrayType)._Base, iMinSize, scope);
+                    return GetGranularity((type.DeRefType as _3S.ElreVia.LanguageModelManager.InternalInterfaces._IArrayType)._Base, iMinSize, scope);
                 case TypeClass.String:
                     return 1;
                 case TypeClass.WString:
                     return 2;
                 case TypeClass.Enum:
-                    return GetGranularity(((PELTELOR.ElreVia.LanguageModelManager.InternalInterfaces._IEnumType)type)._Base, iMinSize, scope);
+                    return GetGranularity(((_3S.ElreVia.LanguageModelManager.InternalInterfaces._IEnumType)type)._Base, iMinSize, scope);
                 case TypeClass.Userdef:
                     // Nested structures report 0, so they are never flagged here.
                     return 0;

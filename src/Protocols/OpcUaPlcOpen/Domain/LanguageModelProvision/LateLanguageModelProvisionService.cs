@@ -1,12 +1,13 @@
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
+using ELREVIA.IecSymbolPublishing.Domain.LanguageModelProvision;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.Domain.IecLanguageModel;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 using ELREVIA.IecSymbolPublishing.Infrastructure;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageModelProvision.LateLm.CoreOpcUaModel;
-using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageModelProvision.LateLm.OpcUaDi;
+using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageModelProvision.Precompile;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure;
 using ELREVIA.OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess;
 using ELREVIA.OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess.Nodes;
@@ -150,7 +151,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageMode
       /// by SetRoot. Type metadata is decorated only after AddToRoot has collected all type
       /// descriptions.
       /// </summary>
-      private static LateLm.AbstractLmIecVarAccessDecorator CreateCoreOpcUaBasedModel(
+      private static AbstractLmIecVarAccessDecorator CreateCoreOpcUaBasedModel(
          ILanguageModelBuilder3 lmb,
          IMetaObject symbolPubMos,
          LateLm.LateLmContext lmContext,
@@ -171,7 +172,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageMode
       /// Uses the server object's name, not the symbol set's name, as the model name for the
       /// PLCopen converter.
       /// </summary>
-      private static LateLm.AbstractLmIecVarAccessDecorator CreatePlcOpenModel(OpcUaCommunicationObject opcUaProtocolObj, string applicationName, LateLm.LateLmContext lmContext, OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess.ILmIecVarAccess lmIecVarAccess)
+      private static AbstractLmIecVarAccessDecorator CreatePlcOpenModel(OpcUaCommunicationObject opcUaProtocolObj, string applicationName, LateLm.LateLmContext lmContext, OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess.ILmIecVarAccess lmIecVarAccess)
       {
          var decorator = new LateLm.LmIecVarAccessPLCopenModelDecorator(lmIecVarAccess);
          var lateLmConverter = LateLm.SymbolsToPLCopenModelConverter.Create(lmContext, lmIecVarAccess.TypeDescCollector, opcUaProtocolObj.MetaObject.Name);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Utilities;
+using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
 using ELREVIA.IecSymbolPublishing.Domain.IecLanguageModel;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 
@@ -134,6 +135,36 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Domain.LanguageModel
 			get
 			{
 				return _varDescriptions;
+			}
+		}
+
+		/// <summary>
+		/// Adds one description per published item, in the order of the symbol set, named after the
+		/// item and accessed by its full path. Only variables can be published; any other item, or a
+		/// variable that no longer exists, throws.
+		/// </summary>
+		internal void CollectDescriptions()
+		{
+			foreach (IecSymbolSetItem item in _iecSymbolSet.All())
+			{
+				VariableSymbolSetItem varItem = item as VariableSymbolSetItem;
+				if (varItem == null)
+				{
+					_iecLmProxy.ThrowLmErrorException(StringsPubSub.ErrorLm_SymbolDecl);
+					return;
+				}
+
+				IVariable variable = IecLanguageModelService.Instance.VariableForId(varItem.VariableId);
+				if (variable == null)
+				{
+					_iecLmProxy.ThrowLmErrorException(StringsPubSub.Error_VariableNotFound);
+					return;
+				}
+
+				// The declaring signature's scope resolves the type names of the variable.
+				_iecLmProxy.LocalScopeFor(varItem.GetRelevantSignature(), variable);
+				CreateVarDescription(varItem.Name, varItem.FullPath, variable.Type, _varDescriptions);
+				_iecLmProxy.ParentScope();
 			}
 		}
 
