@@ -1,0 +1,125 @@
+// Stand-in for the host: the project file the stand-in host loads (its own plain JSON format, not the
+// host's). Read with Newtonsoft.Json; names in the file are the property names in camel case.
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace _3S.ElreVia.StandIn
+{
+    public class ProjectFile
+    {
+        public string Name { get; set; }
+
+        public List<DeviceData> Devices { get; set; } = new List<DeviceData>();
+
+        public static ProjectFile Load(string stPath)
+        {
+            return JsonConvert.DeserializeObject<ProjectFile>(File.ReadAllText(stPath));
+        }
+    }
+
+    public class DeviceData
+    {
+        public string Name { get; set; }
+
+        public TargetData Target { get; set; } = new TargetData();
+
+        public List<ApplicationData> Applications { get; set; } = new List<ApplicationData>();
+    }
+
+    // The device's target settings.
+    public class TargetData
+    {
+        public string Processor { get; set; } = "x86";
+
+        public string CodeGenerator { get; set; }
+
+        public string RuntimeVersion { get; set; }
+
+        public Dictionary<string, string> Settings { get; set; } = new Dictionary<string, string>();
+    }
+
+    public class ApplicationData
+    {
+        public string Name { get; set; }
+
+        // Name of the communication manager object below the application; none when empty.
+        public string CommunicationManager { get; set; }
+
+        public List<string> Tasks { get; set; } = new List<string>();
+
+        public List<PouData> Pous { get; set; } = new List<PouData>();
+
+        public List<PouData> Gvls { get; set; } = new List<PouData>();
+
+        public List<PouData> Duts { get; set; } = new List<PouData>();
+
+        public AlarmConfigurationData AlarmConfiguration { get; set; }
+    }
+
+    // A POU (Kind PROGRAM, FUNCTION_BLOCK, FUNCTION), a GVL, or a DUT (Kind STRUCT, ENUM).
+    public class PouData
+    {
+        public string Name { get; set; }
+
+        public string Kind { get; set; }
+
+        // FUNCTION: the return type; ENUM: the base type (INT when empty); FUNCTION_BLOCK, STRUCT: EXTENDS.
+        public string ReturnType { get; set; }
+
+        public string BaseType { get; set; }
+
+        public string Extends { get; set; }
+
+        public Dictionary<string, string> Attributes { get; set; } = new Dictionary<string, string>();
+
+        public List<VariableData> Variables { get; set; } = new List<VariableData>();
+
+        public List<EnumValueData> Values { get; set; } = new List<EnumValueData>();
+    }
+
+    public class VariableData
+    {
+        public string Name { get; set; }
+
+        // IEC type text: INT, STRING(80), ARRAY[0..9] OF REAL, ST_Point, POINTER TO INT, ...
+        public string Type { get; set; }
+
+        // VAR, VAR_INPUT, VAR_OUTPUT, VAR_IN_OUT, VAR_GLOBAL, VAR_STAT, VAR_TEMP; VAR when empty (VAR_GLOBAL in a GVL).
+        public string Scope { get; set; }
+
+        public string Initial { get; set; }
+
+        public string Comment { get; set; }
+
+        public Dictionary<string, string> Attributes { get; set; } = new Dictionary<string, string>();
+    }
+
+    public class EnumValueData
+    {
+        public string Name { get; set; }
+
+        public long Value { get; set; }
+    }
+
+    public class AlarmConfigurationData
+    {
+        public string Name { get; set; } = "AlarmConfiguration";
+
+        public List<AlarmGroupData> AlarmGroups { get; set; } = new List<AlarmGroupData>();
+    }
+
+    public class AlarmGroupData
+    {
+        public string Name { get; set; }
+
+        public List<AlarmData> Alarms { get; set; } = new List<AlarmData>();
+    }
+
+    public class AlarmData
+    {
+        public string Id { get; set; }
+
+        public string Message { get; set; }
+    }
+}
