@@ -108,6 +108,10 @@ namespace _3S.ElreVia.Controls.Controls
     public enum TokenType
     {
         pou_Identifier,
+        Keyword,
+        Number,
+        Other,
+        EndOfText,
     }
 
     public interface IScanner3

@@ -76,36 +76,37 @@ namespace _3S.ElreVia.Core.LanguageModel
     {
     }
 
-    // Numbered like the IEC TYPE_CLASS of the runtime: the plug-in writes (int)TypeClass into
-    // generated code. Differently spelled members that name the same class are aliases.
+    // The class of a type. Differently spelled members that name the same class are aliases.
     public enum TypeClass
     {
-        BOOL = 0,
-        BYTE = 2,
-        WORD = 3,
-        DWORD = 4,
-        LWORD = 5,
-        SINT = 6,
-        INT = 7,
-        DINT = 8,
-        LINT = 9,
-        USINT = 10,
-        UINT = 11,
-        UDINT = 12,
-        ULINT = 13,
-        REAL = 14,
-        LREAL = 15,
-        STRING = 16,
-        WSTRING = 17,
-        TIME = 18,
-        DATE = 19,
-        DT = 20,
-        TOD = 21,
-        SUBRANGE = 24,
-        ENUM = 25,
-        ARRAY = 26,
-        USERDEF = 28,
-        LTIME = 37,
+        BOOL,
+        BYTE,
+        WORD,
+        DWORD,
+        LWORD,
+        SINT,
+        INT,
+        DINT,
+        LINT,
+        USINT,
+        UINT,
+        UDINT,
+        ULINT,
+        REAL,
+        LREAL,
+        STRING,
+        WSTRING,
+        TIME,
+        DATE,
+        DT,
+        TOD,
+        LTIME,
+        SUBRANGE,
+        ENUM,
+        ARRAY,
+        USERDEF,
+        POINTER,
+        REFERENCE,
         LONG,
         UNSIGNED_LONG,
         UNSIGNED_INTEGER,
@@ -293,22 +294,24 @@ namespace _3S.ElreVia.Core.LanguageModel
         pou_Mod = GVL,
     }
 
-    // Spellings that name the same flag are aliases.
+    // Spellings that name the same flag are aliases. EXCEPTION marks a structure (the plug-in expands
+    // STRUCT signatures that carry it); the plug-in reads Struct through _ISignature.HasFlag as "is an
+    // enumeration" (IecTypeInfo's bIsEnum), so Struct names the Enum flag.
     [Flags]
     public enum SignatureFlag
     {
         c_None = 0,
-        Struct = 1,
+        EXCEPTION = 1,
         UNION = 2,
         Alias = 4,
         Enum = 8,
         c_Internal = 16,
-        pou_Struct = Struct,
-        EXCEPTION = Struct,
+        pou_Struct = EXCEPTION,
         pou_Union = UNION,
         pou_Alias = Alias,
         Type = Alias,
         pou_Enum = Enum,
+        Struct = Enum,
     }
 
     [Flags]
@@ -348,6 +351,8 @@ namespace _3S.ElreVia.Core.LanguageModel
         UNCONVERTED = 1L << 30,
         COULD_BE_PROPERTY_ASSIGNMENT = 1L << 31,
         TEMPINIT = 1L << 32,
+        VAR_STAT = 1L << 33,
+        VAR_TEMP = 1L << 34,
         vfLocalVar = VAR,
         c_VarDecl_Local = VAR,
         c_VarInput = VAR_INPUT,

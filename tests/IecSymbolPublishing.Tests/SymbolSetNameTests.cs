@@ -1,8 +1,11 @@
-using ELREVIA.IecSymbolPublishing.Infrastructure;
+using System;
+using _3S.ElreVia.StandIn;
+using ELREVIA.IecSymbolPublishing;
 using Xunit;
 
 namespace IecSymbolPublishing.Tests
 {
+    // A further symbol set below the OPC UA server: its name goes through the factory's wizard page.
     public class SymbolSetNameTests
     {
         [Theory]
@@ -11,15 +14,23 @@ namespace IecSymbolPublishing.Tests
         [InlineData("My$Set")]
         public void RefusesEmptyNamesAndQuotesAndDollars(string stName)
         {
-            Assert.False(IecSymbolPublishingObject.IsValidObjectName(stName, out string stError));
-            Assert.False(string.IsNullOrEmpty(stError));
+            Host host = TestHost.StartWithOpcUaServer(out string stServerPath);
+
+            Assert.Equal(Guid.Empty, host.AddObject(stServerPath, TestHost.SymbolSetFactory, stName));
+            string stExpected = stName == "" ? Strings.EmptyObjectName_Error : string.Format(Strings.InvalidObjectName_Error, stName);
+            Assert.Contains("Error: " + stExpected, host.MessageService.Shown);
+            Assert.Equal(Guid.Empty, host.GuidAtPath(stServerPath + "/" + stName));
         }
 
         [Fact]
-        public void AcceptsPlainName()
+        public void AddsAPlainName()
         {
-            Assert.True(IecSymbolPublishingObject.IsValidObjectName("SymbolSet_1", out string stError));
-            Assert.Null(stError);
+            Host host = TestHost.StartWithOpcUaServer(out string stServerPath);
+
+            Guid symbolSet = host.AddObject(stServerPath, TestHost.SymbolSetFactory, "SymbolSet_1");
+
+            Assert.NotEqual(Guid.Empty, symbolSet);
+            Assert.Equal(symbolSet, host.GuidAtPath(stServerPath + "/SymbolSet_1"));
         }
     }
 }

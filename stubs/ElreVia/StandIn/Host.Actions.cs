@@ -1,0 +1,170 @@
+// Stand-in for the host: what the host's user does in the IDE (Add Object through the factory's wizard, the object tree).
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using _3S.ElreVia.Core.ComponentModel;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Views;
+
+namespace _3S.ElreVia.StandIn
+{
+    public partial class Host
+    {
+        // "Add Object" below the object at the parent path with the plug-in's factory of that type GUID: the factory must
+        // accept the parent, the name goes through the factory's wizard page (its check), then the object is created, added
+        // and handed back to the factory. A name of null keeps the wizard's proposal. Returns the new object's GUID, or
+        // Guid.Empty when the factory is not offered there or the name is refused (both printed).
+        public Guid AddObject(string stParentPath, Guid factoryTypeGuid, string stName)
+        {
+            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
+            IObjectFactory factory = Factory(factoryTypeGuid);
+            Guid parentGuid = GuidAtPath(stParentPath);
+            if (parentGuid == Guid.Empty)
+            {
+                throw new ArgumentException("No object " + stParentPath);
+            }
+            IMetaObject parent = objectManager.GetObjectToRead(ProjectHandle, parentGuid);
+            if (!factory.AcceptsParentObject(parent.Object))
+            {
+                Out.WriteLine("Add Object: \"" + factory.Name + "\" is not offered below " + stParentPath);
+                return Guid.Empty;
+            }
+
+            Control nameControl = factory.ObjectNameControl;
+            nameControl.Text = ProposedName(parent, factory.ObjectBaseName);
+            if (stName != null && !(nameControl is TextBoxBase textBox && textBox.ReadOnly))
+            {
+                nameControl.Text = stName;
+            }
+            string stMessage = null;
+            Control failedControl = null;
+            if (factory.WizardPage is IValidateableControl page && !page.Validate(ref stMessage, ref failedControl))
+            {
+                MessageService.Show("Error", stMessage);
+                return Guid.Empty;
+            }
+            string stObjectName = nameControl.Text;
+            if (ChildNamed(parent, stObjectName) != Guid.Empty)
+            {
+                MessageService.Show("Error", "An object named \"" + stObjectName + "\" already exists below " + stParentPath);
+                return Guid.Empty;
+            }
+
+            Guid objectGuid = GuidOf(stParentPath + "/" + stObjectName);
+            objectManager.AddObject(ProjectHandle, parentGuid, objectGuid, factory.Create(), stObjectName, -1);
+            Out.WriteLine("Added " + factory.Name + " \"" + stObjectName + "\" below " + stParentPath);
+            factory.ObjectCreated(ProjectHandle, objectGuid);
+            return objectGuid;
+        }
+
+        // The GUID of the object at a path of names below the project ("Device/Application/Communication"), or Guid.Empty.
+        public Guid GuidAtPath(string stPath)
+        {
+            string[] names = stPath.Split('/');
+            Guid guid = RootGuids().FirstOrDefault(root => NameOf(root).Equals(names[0], StringComparison.OrdinalIgnoreCase));
+            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
+            for (int i = 1; i < names.Length && guid != Guid.Empty; i++)
+            {
+                guid = ChildNamed(objectManager.GetObjectToRead(ProjectHandle, guid), names[i]);
+            }
+            return guid;
+        }
+
+        // The path of the first child of the parent that the factory of that type GUID makes, or null.
+        public string FindChildPath(string stParentPath, Guid factoryTypeGuid)
+        {
+            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
+            Type objectType = Factory(factoryTypeGuid).ObjectType;
+            IMetaObject parent = objectManager.GetObjectToRead(ProjectHandle, GuidAtPath(stParentPath));
+            IMetaObject child = parent.SubObjectGuids.Select(guid => objectManager.GetObjectToRead(ProjectHandle, guid))
+                .FirstOrDefault(metaObject => objectType.IsInstanceOfType(metaObject.Object));
+            return child == null ? null : stParentPath + "/" + child.Name;
+        }
+
+        // Prints the project's objects, indented: name, type, and what the object offers (OPC UA namespace URI, tag count).
+        public void PrintTree()
+        {
+            Out.WriteLine(Project.Name);
+            foreach (Guid guid in RootGuids())
+            {
+                PrintObject(guid, 1);
+            }
+        }
+
+        private void PrintObject(Guid objectGuid, int nDepth)
+        {
+            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
+            IMetaObject metaObject = objectManager.GetObjectToRead(ProjectHandle, objectGuid);
+            IObject obj = metaObject.Object;
+            IObjectFactory factory = ComponentModel.Singleton.FindPlugInTypes(typeof(IObjectFactory))
+                .Select(type => (IObjectFactory)ComponentModel.Singleton.GetSharedInstance(type))
+                .FirstOrDefault(f => f.ObjectType == obj.GetType());
+            string stLine = new string(' ', 2 * nDepth) + metaObject.Name + " (" + (factory?.Name ?? obj.GetType().Name) + ")";
+            if (obj is IProvidesOpcUaNamespaceURI namespaceProvider)
+            {
+                stLine += "  namespace: " + namespaceProvider.OpcUaNamespaceURI;
+            }
+            if (obj is IOpcUaTagLicensedSoftwareMetricsProvider2 metricsProvider)
+            {
+                try
+                {
+                    ulong? nTagCount = metricsProvider.GetMaybeUnavailableTagCount(metaObject);
+                    stLine += "  tags: " + (nTagCount?.ToString() ?? "excluded from build");
+                }
+                catch (NotSupportedException)
+                {
+                    // The stand-in cannot count yet (the language model is missing): no tag count.
+                }
+                catch (Exception exception)
+                {
+                    // The plug-in failed to count (e.g. a set below PubSub): shown, the tree goes on.
+                    stLine += "  tags: failed (" + exception.GetType().Name + ")";
+                }
+            }
+            Out.WriteLine(stLine);
+            foreach (Guid childGuid in metaObject.SubObjectGuids)
+            {
+                PrintObject(childGuid, nDepth + 1);
+            }
+        }
+
+        private static IObjectFactory Factory(Guid factoryTypeGuid)
+        {
+            Type factoryType = ComponentModel.Singleton.FindPlugInType(factoryTypeGuid);
+            if (factoryType == null || !typeof(IObjectFactory).IsAssignableFrom(factoryType))
+            {
+                throw new ArgumentException("The plug-in has no object factory " + factoryTypeGuid.ToString("B"));
+            }
+            return (IObjectFactory)ComponentModel.Singleton.GetSharedInstance(factoryType);
+        }
+
+        // The objects at the top of the project: its devices.
+        private System.Collections.Generic.IEnumerable<Guid> RootGuids()
+        {
+            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
+            return Project.Devices.Select(device => GuidOf(device.Name)).Where(guid => objectManager.ExistsObject(ProjectHandle, guid));
+        }
+
+        private static string NameOf(Guid objectGuid)
+        {
+            return SharedService<IObjectManager8>(typeof(IObjectManager8)).GetMetaObjectStub(ProjectHandle, objectGuid).Name;
+        }
+
+        // The child with that name (IEC names ignore case), or Guid.Empty.
+        private static Guid ChildNamed(IMetaObject parent, string stName)
+        {
+            return parent.SubObjectGuids.FirstOrDefault(guid => NameOf(guid).Equals(stName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        // What the wizard proposes: the factory's base name, numbered when a sibling has it already.
+        private static string ProposedName(IMetaObject parent, string stBaseName)
+        {
+            string stName = stBaseName;
+            for (int i = 1; ChildNamed(parent, stName) != Guid.Empty; i++)
+            {
+                stName = stBaseName + i;
+            }
+            return stName;
+        }
+    }
+}

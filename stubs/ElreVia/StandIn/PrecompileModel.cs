@@ -1,0 +1,189 @@
+// Stand-in for the host: the precompile model built from the project file (one precompile set per application).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using _3S.ElreVia.Core.LanguageModel;
+
+namespace _3S.ElreVia.StandIn
+{
+    internal class PrecompileModel
+    {
+        private readonly List<PrecompileSet> _applicationSets = new List<PrecompileSet>();
+        private readonly Dictionary<Guid, string> _applicationNames = new Dictionary<Guid, string>();
+
+        public PrecompileModel(ProjectFile project)
+        {
+            Load(project);
+        }
+
+        // The global scope: the pool of types created outside any application; the project file has none.
+        public PrecompileSet GlobalSet { get; } = new PrecompileSet(Guid.Empty, null, 4);
+
+        public IEnumerable<PrecompileSet> ApplicationSets => _applicationSets;
+
+        // The project file references no libraries.
+        public IEnumerable<PrecompileSet> LibrarySets => Enumerable.Empty<PrecompileSet>();
+
+        public IEnumerable<PrecompileSet> AllSets => new[] { GlobalSet }.Concat(_applicationSets).Concat(LibrarySets);
+
+        // (Re)builds the sets from the project; the same project gives the same signature ids.
+        public void Load(ProjectFile project)
+        {
+            _applicationSets.Clear();
+            _applicationNames.Clear();
+            int id = 1;
+            foreach (DeviceData device in project.Devices)
+            {
+                int pointerSize = (device.Target?.Processor ?? string.Empty).Contains("64") ? 8 : 4;
+                foreach (ApplicationData application in device.Applications)
+                {
+                    string stApplicationPath = device.Name + "/" + application.Name;
+                    var set = new PrecompileSet(Host.GuidOf(stApplicationPath), null, pointerSize);
+                    _applicationNames[set.ApplicationGuid] = application.Name;
+                    foreach (PouData pou in application.Pous.Concat(application.Gvls).Concat(application.Duts))
+                    {
+                        set.Add(CreateSignature(set, id++, pou, Host.GuidOf(stApplicationPath + "/" + pou.Name)));
+                    }
+                    ResolveUserdefTypes(set);
+                    _applicationSets.Add(set);
+                }
+            }
+        }
+
+        public PrecompileSet GetApplicationSet(Guid applicationGuid)
+        {
+            return applicationGuid == Guid.Empty ? GlobalSet : _applicationSets.FirstOrDefault(set => set.ApplicationGuid == applicationGuid);
+        }
+
+        public string GetApplicationName(Guid applicationGuid)
+        {
+            return _applicationNames.TryGetValue(applicationGuid, out string stName) ? stName : null;
+        }
+
+        public PrecompileSignature GetSignature(int id)
+        {
+            return AllSets.SelectMany(set => set.Signatures).FirstOrDefault(signature => signature.Id == id);
+        }
+
+        private static PrecompileSignature CreateSignature(PrecompileSet set, int id, PouData pou, Guid objectGuid)
+        {
+            string stKind = (pou.Kind ?? string.Empty).ToUpperInvariant();
+            Operator pouType;
+            SignatureFlag flags = SignatureFlag.c_None;
+            VarFlag defaultScope = VarFlag.VAR;
+            switch (stKind)
+            {
+                case "PROGRAM":
+                    pouType = Operator.PROGRAM;
+                    break;
+                case "FUNCTION_BLOCK":
+                    pouType = Operator.FUNCTION_BLOCK;
+                    break;
+                case "FUNCTION":
+                    pouType = Operator.tokFUNCTION;
+                    break;
+                case "GVL":
+                    pouType = Operator.GVL;
+                    defaultScope = VarFlag.VAR_GLOBAL;
+                    break;
+                case "STRUCT":
+                    pouType = Operator.STRUCT;
+                    flags = SignatureFlag.EXCEPTION;
+                    break;
+                case "ENUM":
+                    // An enumeration is a namespace of constants.
+                    pouType = Operator.GVL;
+                    flags = SignatureFlag.Enum;
+                    break;
+                default:
+                    throw new FormatException("Unknown kind '" + pou.Kind + "' of " + pou.Name);
+            }
+            var signature = new PrecompileSignature(set, id, pou.Name, objectGuid, pouType, flags)
+            {
+                Attributes = new Dictionary<string, string>(pou.Attributes ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase),
+            };
+            if (!string.IsNullOrEmpty(pou.Extends))
+            {
+                signature._BaseSignature = new IdentifierExpression(pou.Extends);
+            }
+            if (pouType == Operator.tokFUNCTION && !string.IsNullOrEmpty(pou.ReturnType))
+            {
+                signature.ReturnType = TypeParser.Parse(pou.ReturnType);
+            }
+            if (stKind == "ENUM")
+            {
+                var valueType = new EnumType(pou.Name, TypeParser.Parse(string.IsNullOrEmpty(pou.BaseType) ? "INT" : pou.BaseType));
+                foreach (EnumValueData value in pou.Values)
+                {
+                    signature.Add(new PrecompileVariable(signature, value.Name, valueType, VarFlag.VAR_GLOBAL) { Initial = new LiteralExpression(value.Value) });
+                }
+            }
+            foreach (VariableData data in pou.Variables)
+            {
+                var variable = new PrecompileVariable(signature, data.Name, TypeParser.Parse(data.Type), ParseScope(data.Scope, defaultScope))
+                {
+                    Comment = data.Comment,
+                    Attributes = new Dictionary<string, string>(data.Attributes ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase),
+                };
+                if (!string.IsNullOrEmpty(data.Initial))
+                {
+                    variable.Initial = LanguageModelExpression.Parse(data.Initial);
+                }
+                signature.Add(variable);
+            }
+            return signature;
+        }
+
+        // "VAR_INPUT", "VAR_GLOBAL RETAIN", ...: each word a flag (RETAIN stands for VAR_RETAIN); CONSTANT
+        // has no flag.
+        private static VarFlag ParseScope(string stScope, VarFlag defaultScope)
+        {
+            if (string.IsNullOrWhiteSpace(stScope))
+            {
+                return defaultScope;
+            }
+            VarFlag flags = VarFlag.none;
+            foreach (string stWord in stScope.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (stWord.Equals("CONSTANT", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+                if (!Enum.TryParse(stWord, true, out VarFlag flag) && !Enum.TryParse("VAR_" + stWord, true, out flag))
+                {
+                    throw new FormatException("Unknown variable scope '" + stScope + "'");
+                }
+                flags |= flag;
+            }
+            return flags;
+        }
+
+        private static void ResolveUserdefTypes(PrecompileSet set)
+        {
+            foreach (PrecompileSignature signature in set.Signatures)
+            {
+                Resolve(signature.ReturnType, set);
+                foreach (PrecompileVariable variable in signature.AllVariables.Cast<PrecompileVariable>())
+                {
+                    Resolve(variable.CompiledType, set);
+                }
+            }
+        }
+
+        private static void Resolve(ICompiledType type, PrecompileSet set)
+        {
+            switch (type)
+            {
+                case UserdefType userdefType:
+                    userdefType.Signature = set.FindSignature(userdefType.ToString());
+                    break;
+                case ArrayType arrayType:
+                    Resolve(arrayType._Base, set);
+                    break;
+                case PointerType pointerType:
+                    Resolve(pointerType.Base, set);
+                    break;
+            }
+        }
+    }
+}

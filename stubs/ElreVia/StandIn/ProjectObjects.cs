@@ -1,0 +1,181 @@
+// Stand-in for the host: the host's own project objects (device, application, communication manager, tasks, POUs, alarms) from the project file.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using _3S.ElreVia.AlarmConfigurationObjects;
+using _3S.ElreVia.ApplicationObject;
+using _3S.ElreVia.Core.Device;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.TaskConfig;
+using ELREVIA.CommunicationManager;
+
+namespace _3S.ElreVia.StandIn
+{
+    // What every host object does as an IObject: it accepts any parent and child and any name.
+    internal abstract class HostObject : IObject
+    {
+        public IMetaObject MetaObject { get; set; }
+
+        public IEmbeddedObject[] EmbeddedObjects => new IEmbeddedObject[0];
+
+        public Guid Namespace => Guid.Empty;
+
+        public IUniqueIdGenerator UniqueIdGenerator => null;
+
+        public bool CanRename => true;
+
+        public bool AcceptsChildObject(Type childObjectType)
+        {
+            return true;
+        }
+
+        public bool AcceptsParentObject(IObject parentObject)
+        {
+            return true;
+        }
+
+        public int CheckRelationships(IObject parentObject, IObject[] childObjects)
+        {
+            return 0;
+        }
+
+        public bool CheckName(string stName)
+        {
+            return !string.IsNullOrWhiteSpace(stName);
+        }
+
+        public void HandleRenamed()
+        {
+        }
+
+        public string GetContentString(ref long nPosition, ref int nLength, bool bWord)
+        {
+            return string.Empty;
+        }
+
+        public string GetPositionText(long nPosition)
+        {
+            return string.Empty;
+        }
+    }
+
+    // Identifies the device for the target settings: the device's name and its target from the project file.
+    internal class DeviceIdentification : IDeviceIdentification
+    {
+        public DeviceIdentification(string stDeviceName, TargetData target)
+        {
+            DeviceName = stDeviceName;
+            Target = target;
+        }
+
+        public string DeviceName { get; }
+
+        public TargetData Target { get; }
+    }
+
+    internal class DeviceObject : HostObject, IDeviceObject
+    {
+        public DeviceObject(DeviceData data)
+        {
+            Data = data;
+            DeviceIdentification = new DeviceIdentification(data.Name, data.Target);
+        }
+
+        public DeviceData Data { get; }
+
+        public IDeviceIdentification DeviceIdentification { get; }
+    }
+
+    internal class ApplicationObject : HostObject, IApplicationObject
+    {
+        public ApplicationObject(ApplicationData data)
+        {
+            Data = data;
+        }
+
+        public ApplicationData Data { get; }
+    }
+
+    internal class CommunicationManagerObject : HostObject, ICommunicationManagerObject
+    {
+    }
+
+    internal class TaskConfigurationObject : HostObject, ITaskConfigObject
+    {
+        // The name of the task configuration object below the application (the file names only the tasks).
+        public const string ObjectName = "Task Configuration";
+
+        public List<TaskObject> TaskObjects { get; } = new List<TaskObject>();
+
+        public IEnumerable<ITaskObject> Tasks => TaskObjects;
+    }
+
+    internal class TaskObject : HostObject, ITaskObject
+    {
+        public TaskObject(string stName)
+        {
+            Name = stName;
+        }
+
+        public string Name { get; }
+    }
+
+    // A POU, GVL or DUT of the project file (PouData.Kind tells which).
+    internal class PouObject : HostObject
+    {
+        public PouObject(PouData data)
+        {
+            Data = data;
+        }
+
+        public PouData Data { get; }
+    }
+
+    internal class AlarmConfigurationObject : HostObject, IAlarmConfigurationObject3
+    {
+        // The file has no setting for it: alarm IDs are unique per alarm group.
+        public bool GlobalUniqueAlarmIds => false;
+    }
+
+    internal class AlarmGroupObject : HostObject, IAlarmGroupObject5
+    {
+        private readonly List<Alarm> _alarms;
+
+        public AlarmGroupObject(AlarmGroupData data, uint nInternalId)
+        {
+            InternalID = nInternalId;
+            _alarms = data.Alarms.Select((alarm, nIndex) => new Alarm(alarm, (uint)nIndex + 1)).ToList();
+        }
+
+        public uint InternalID { get; }
+
+        public IEnumerable<IAlarm> AlarmsFast => _alarms;
+
+        // The project file gives no alarm instances.
+        public IEnumerable<IAlarmInstance> AlarmInstances => new IAlarmInstance[0];
+
+        public uint GetEffectiveInternalAlarmId(IAlarm alarm)
+        {
+            var configuration = MetaObject == null ? null : Host.Current.Objects.GetObjectToRead(MetaObject.ProjectHandle, MetaObject.ParentObjectGuid)?.Object as IAlarmConfigurationObject3;
+            return configuration != null && configuration.GlobalUniqueAlarmIds ? (InternalID << 16) | alarm.InternalID : alarm.InternalID;
+        }
+    }
+
+    internal class Alarm : IAlarm
+    {
+        public Alarm(AlarmData data, uint nInternalId)
+        {
+            ID = data.Id;
+            Message = data.Message;
+            InternalID = nInternalId;
+        }
+
+        public string ID { get; }
+
+        public string Message { get; }
+
+        public uint InternalID { get; }
+    }
+}

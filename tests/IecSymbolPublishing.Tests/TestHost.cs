@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.StandIn;
+using ELREVIA.IecSymbolPublishing.Infrastructure;
+using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure;
+using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Infrastructure;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IecSymbolPublishing.Tests
+{
+    // Starts the stand-in host on the sample project the way the example does; what it prints is kept in Out.
+    internal static class TestHost
+    {
+        public const string CommunicationManager = "Device/Application/Communication";
+
+        public static readonly Guid OpcUaServerFactory = TypeGuidOf(typeof(OpcUaCommunicationObjectFactory));
+        public static readonly Guid SymbolSetFactory = TypeGuidOf(typeof(IecSymbolPublishingObjectFactory));
+        public static readonly Guid PubSubFactory = TypeGuidOf(typeof(PubSubCommunicationObjectFactory));
+
+        public static Host Start(bool bDebug = false)
+        {
+            string stDirectory = Path.GetDirectoryName(typeof(TestHost).Assembly.Location);
+            Host host = Host.Start(Path.Combine(stDirectory, "sample.project.json"), bDebug ? new[] { "debug" } : new string[0],
+                Path.Combine(stDirectory, "ELREVIA.IecSymbolPublishing.dll"));
+            host.Out = new StringWriter();
+            return host;
+        }
+
+        // A host whose communication manager has an OPC UA server; its path.
+        public static Host StartWithOpcUaServer(out string stServerPath)
+        {
+            Host host = Start();
+            host.AddObject(CommunicationManager, OpcUaServerFactory, null);
+            stServerPath = host.FindChildPath(CommunicationManager, OpcUaServerFactory);
+            return host;
+        }
+
+        private static Guid TypeGuidOf(Type type)
+        {
+            return type.GetCustomAttribute<TypeGuidAttribute>().Guid;
+        }
+    }
+}
