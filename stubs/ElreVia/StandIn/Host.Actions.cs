@@ -1,5 +1,6 @@
 // Stand-in for the host: what the host's user does in the IDE (Add Object through the factory's wizard, the object tree).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using _3S.ElreVia.Core.ComponentModel;
@@ -10,6 +11,38 @@ namespace _3S.ElreVia.StandIn
 {
     public partial class Host
     {
+        // The plug-in's object factories, by their TypeGuid.
+        private static readonly Guid OpcUaServerFactory = new Guid("{3DB2165F-AC88-4AFB-B1B7-16508FB94CA5}");
+        private static readonly Guid SymbolSetFactory = new Guid("{40C5CEFF-4D88-4FC5-B539-848F65ABC5DC}");
+        private static readonly Guid PubSubFactory = new Guid("{E4C83938-5ECB-4D6D-A8CF-50D0D81682DE}");
+
+        static partial void AddObjectActions(Dictionary<string, HostAction> actions)
+        {
+            actions["add-opcua"] = new HostAction("add-opcua", 0, (host, arguments) => host.AddObject(host.CommunicationManagerPath(), OpcUaServerFactory, null));
+            actions["add-symbolset"] = new HostAction("add-symbolset NAME", 1, (host, arguments) => host.AddSymbolSet(arguments[0]));
+            actions["add-pubsub"] = new HostAction("add-pubsub NAME", 1, (host, arguments) => host.AddObject(host.CommunicationManagerPath(), PubSubFactory, arguments[0]));
+            actions["tree"] = new HostAction("tree", 0, (host, arguments) => host.PrintTree());
+        }
+
+        private void AddSymbolSet(string stName)
+        {
+            string stServerPath = FindChildPath(CommunicationManagerPath(), OpcUaServerFactory);
+            if (stServerPath == null)
+            {
+                Out.WriteLine("add-symbolset: there is no OPC UA server (add-opcua adds one)");
+                return;
+            }
+            AddObject(stServerPath, SymbolSetFactory, stName);
+        }
+
+        // The communication manager of the project's first application.
+        public string CommunicationManagerPath()
+        {
+            DeviceData device = Project.Devices.First(d => d.Applications.Count > 0);
+            ApplicationData application = device.Applications[0];
+            return device.Name + "/" + application.Name + "/" + application.CommunicationManager;
+        }
+
         // "Add Object" below the object at the parent path with the plug-in's factory of that type GUID: the factory must
         // accept the parent, the name goes through the factory's wizard page (its check), then the object is created, added
         // and handed back to the factory. A name of null keeps the wizard's proposal. Returns the new object's GUID, or

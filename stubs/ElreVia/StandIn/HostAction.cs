@@ -1,0 +1,77 @@
+// Stand-in for the host: one thing the host's user does, as the start runs it (a name and its arguments).
+using System;
+using System.Collections.Generic;
+
+namespace _3S.ElreVia.StandIn
+{
+    public class HostAction
+    {
+        // Arguments the action takes: a number, or -1 for all remaining words.
+        public HostAction(string stUsage, int nArgumentCount, Action<Host, string[]> run)
+        {
+            Usage = stUsage;
+            ArgumentCount = nArgumentCount;
+            Run = run;
+        }
+
+        public string Usage { get; }
+
+        public int ArgumentCount { get; }
+
+        public Action<Host, string[]> Run { get; }
+    }
+
+    public partial class Host
+    {
+        // The actions of the start, by name; each area of the stand-in adds its own.
+        public static IReadOnlyDictionary<string, HostAction> Actions { get; } = CreateActions();
+
+        private static Dictionary<string, HostAction> CreateActions()
+        {
+            var actions = new Dictionary<string, HostAction>();
+            AddObjectActions(actions);
+            AddEditorActions(actions);
+            AddBuildActions(actions);
+            AddCommandActions(actions);
+            AddRefactoringActions(actions);
+            return actions;
+        }
+
+        static partial void AddObjectActions(Dictionary<string, HostAction> actions);
+
+        static partial void AddEditorActions(Dictionary<string, HostAction> actions);
+
+        static partial void AddBuildActions(Dictionary<string, HostAction> actions);
+
+        static partial void AddCommandActions(Dictionary<string, HostAction> actions);
+
+        static partial void AddRefactoringActions(Dictionary<string, HostAction> actions);
+
+        // Reads the actions given as words (name, then its arguments) in order; false when one is unknown or lacks
+        // arguments.
+        public static bool TryParseActions(IList<string> words, out List<KeyValuePair<HostAction, string[]>> parsed)
+        {
+            parsed = new List<KeyValuePair<HostAction, string[]>>();
+            for (int i = 0; i < words.Count; i++)
+            {
+                if (!Actions.TryGetValue(words[i], out HostAction action))
+                {
+                    return false;
+                }
+                int nCount = action.ArgumentCount < 0 ? words.Count - i - 1 : action.ArgumentCount;
+                if (nCount > words.Count - i - 1)
+                {
+                    return false;
+                }
+                var arguments = new string[nCount];
+                for (int j = 0; j < nCount; j++)
+                {
+                    arguments[j] = words[i + 1 + j];
+                }
+                parsed.Add(new KeyValuePair<HostAction, string[]>(action, arguments));
+                i += nCount;
+            }
+            return true;
+        }
+    }
+}
