@@ -359,12 +359,12 @@ namespace _3S.ElreVia.Controls.Controls
         // Callers dispose the brushes they get.
         protected virtual Brush GetBackColorBrush(TreeTableViewNode node, int nColumnIndex)
         {
-            return new SolidBrush(node.View.IsShownSelected(node) ? SystemColors.Highlight : node.View.BackColor);
+            return new SolidBrush(node.View.GetCellBackColor(node));
         }
 
         protected virtual Brush GetForeColorBrush(TreeTableViewNode node, int nColumnIndex)
         {
-            return new SolidBrush(node.View.IsShownSelected(node) ? SystemColors.HighlightText : node.View.ForeColor);
+            return new SolidBrush(node.View.ForeColor);
         }
 
         protected virtual FontStyle GetFontStyle(TreeTableViewNode node, int nColumnIndex)
@@ -449,7 +449,7 @@ namespace _3S.ElreVia.Controls.Controls
         public void DrawCell(TreeTableViewNode node, int nModelColumnIndex, Graphics g)
         {
             Rectangle content = node.GetBounds(nModelColumnIndex, CellBoundsPortion.Content);
-            using (Brush back = new SolidBrush(node.View.IsShownSelected(node) ? SystemColors.Highlight : node.View.BackColor))
+            using (Brush back = new SolidBrush(node.View.GetCellBackColor(node)))
             {
                 g.FillRectangle(back, content);
             }
@@ -635,6 +635,12 @@ namespace _3S.ElreVia.Controls.Controls
             return View.IsEditingCell(this, nColumnIndex);
         }
 
+        // Starts editing the cell with its column's editor, as a double click or F2 does.
+        public void BeginEdit(int nColumnIndex)
+        {
+            View.BeginCellEdit(this, nColumnIndex, '\0');
+        }
+
         public void EndEdit(int nColumnIndex, bool bAccept)
         {
             if (IsEditing(nColumnIndex))
@@ -662,6 +668,10 @@ namespace _3S.ElreVia.Controls.Controls
         private Control _editControl;
         private Point _dragStart;
         private bool _bDragRaised;
+        private TreeTableView _dropTarget;
+        private TreeTableViewNode _deferredSelection;
+        private readonly ToolTip _toolTip = new ToolTip();
+        private string _stToolTipCell;
 
         public TreeTableView()
         {
@@ -827,6 +837,62 @@ namespace _3S.ElreVia.Controls.Controls
             OnLayoutChanged();
         }
 
+        // The plug-in starts its drags with this: a drag begun by DragSelectedNodesTo drops straight into its target,
+        // any other is a WinForms drag with the mouse.
+        public new DragDropEffects DoDragDrop(object data, DragDropEffects allowedEffects)
+        {
+            TreeTableView target = _dropTarget;
+            _dropTarget = null;
+            return target == null ? base.DoDragDrop(data, allowedEffects) : target.Drop(new DataObject(data), allowedEffects);
+        }
+
+        // Stand-in only, for automation: drags the selected nodes onto the target view and drops them there, raising the
+        // same events (NodeDrag here; DragEnter, DragOver, DragDrop there) as a drag with the mouse.
+        public void DragSelectedNodesTo(TreeTableView target)
+        {
+            _dropTarget = target;
+            try
+            {
+                NodeDrag?.Invoke(this, new TreeTableViewDragEventArgs());
+            }
+            finally
+            {
+                _dropTarget = null;
+            }
+        }
+
+        // Stand-in only, for automation: a click of the mouse at the point (client coordinates) and a key press, raising
+        // the same events as the real ones.
+        public void PerformClick(Point location, MouseButtons button)
+        {
+            var e = new MouseEventArgs(button, 1, location.X, location.Y, 0);
+            OnMouseDown(e);
+            OnMouseUp(e);
+            OnMouseClick(e);
+        }
+
+        public void PerformKey(Keys keyData)
+        {
+            var e = new KeyEventArgs(keyData);
+            OnKeyDown(e);
+            OnKeyUp(e);
+        }
+
+        private DragDropEffects Drop(IDataObject data, DragDropEffects allowedEffects)
+        {
+            Point center = PointToScreen(new Point(ClientSize.Width / 2, ClientSize.Height / 2));
+            var e = new DragEventArgs(data, 0, center.X, center.Y, allowedEffects, DragDropEffects.None);
+            OnDragEnter(e);
+            OnDragOver(e);
+            if ((e.Effect & allowedEffects) == DragDropEffects.None)
+            {
+                OnDragLeave(EventArgs.Empty);
+                return DragDropEffects.None;
+            }
+            OnDragDrop(e);
+            return e.Effect;
+        }
+
         public TreeTableViewNode GetFocusedNode(out int nColumnIndex)
         {
             nColumnIndex = _nFocusedColumn;
@@ -907,6 +973,19 @@ namespace _3S.ElreVia.Controls.Controls
         internal bool IsShownSelected(TreeTableViewNode node)
         {
             return node.SelectedState && (Focused || ContainsFocus || !HideSelection);
+        }
+
+        // Selected rows get a light blue (the plug-in's renderers draw blue link text on it); the view fills each cell with
+        // it before the cell's renderer draws, since not every renderer paints a background.
+        internal Color GetCellBackColor(TreeTableViewNode node)
+        {
+            return !Enabled ? SystemColors.Control : IsShownSelected(node) ? Color.FromArgb(185, 217, 244) : BackColor;
+        }
+
+        protected override void OnEnabledChanged(EventArgs e)
+        {
+            base.OnEnabledChanged(e);
+            Invalidate();
         }
 
         internal void SetSelected(TreeTableViewNode node, bool bSelected)
@@ -1026,7 +1105,7 @@ namespace _3S.ElreVia.Controls.Controls
                 EndCellEdit(true);
                 return;
             }
-            control.KeyDown += OnEditControlKeyDown;
+            HandleEditKeys(control, true);
             control.Leave += OnEditControlLeave;
             Controls.Add(control);
             if (control.CanSelect)
@@ -1047,7 +1126,7 @@ namespace _3S.ElreVia.Controls.Controls
                 return;
             }
             _editControl = null;
-            control.KeyDown -= OnEditControlKeyDown;
+            HandleEditKeys(control, false);
             control.Leave -= OnEditControlLeave;
             if (bAccept)
             {
@@ -1090,6 +1169,10 @@ namespace _3S.ElreVia.Controls.Controls
                         continue;
                     }
                     g.SetClip(cell);
+                    using (Brush back = new SolidBrush(GetCellBackColor(node)))
+                    {
+                        g.FillRectangle(back, node.GetBounds(nColumn, CellBoundsPortion.Content));
+                    }
                     _model.UnderlyingModel.Columns[nColumn].Renderer?.DrawCell(node, nColumn, g);
                     if (nColumn == 0 && ShowPlusMinus && node.ModelNode.HasChildren)
                     {
@@ -1142,7 +1225,12 @@ namespace _3S.ElreVia.Controls.Controls
             else if (node != null)
             {
                 bool bWasSelected = node.SelectedState;
-                ClickSelect(node, e.Button);
+                // A plain click into a selection of several nodes keeps them for a drag; it selects the one on release.
+                _deferredSelection = bWasSelected && e.Button == MouseButtons.Left && ModifierKeys == Keys.None && AllNodes().Count(n => n.SelectedState) > 1 ? node : null;
+                if (_deferredSelection == null)
+                {
+                    ClickSelect(node, e.Button);
+                }
                 SetFocusedNode(node, Math.Max(nColumn, 0));
                 _dragStart = e.Location;
                 _bDragRaised = false;
@@ -1163,7 +1251,45 @@ namespace _3S.ElreVia.Controls.Controls
                 _bDragRaised = true;
                 NodeDrag?.Invoke(this, new TreeTableViewDragEventArgs());
             }
+            ShowToolTip(e.Location);
             base.OnMouseMove(e);
+        }
+
+        // The node's tool tip for the cell under the mouse (ITreeTableNode2), shown when the mouse enters the cell.
+        private void ShowToolTip(Point location)
+        {
+            TreeTableViewNode node = GetNodeAt(location.X, location.Y);
+            int nColumn = GetColumnAt(location.X);
+            string stText = node != null && nColumn >= 0 && node.ModelNode is ITreeTableNode2 node2 ? node2.GetToolTipText(nColumn) : null;
+            string stCell = node == null ? null : RowOf(node) + "/" + nColumn + "/" + stText;
+            if (stCell != _stToolTipCell)
+            {
+                _stToolTipCell = stCell;
+                _toolTip.Hide(this);
+                if (!string.IsNullOrEmpty(stText))
+                {
+                    _toolTip.Show(stText, this, location.X, location.Y + 20, 5000);
+                }
+            }
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            _stToolTipCell = null;
+            _toolTip.Hide(this);
+            base.OnMouseLeave(e);
+        }
+
+        // The mouse is released before the plug-in's MouseUp handlers run: they may open a context menu, which needs it.
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            if (_deferredSelection != null && !_bDragRaised)
+            {
+                ClickSelect(_deferredSelection, MouseButtons.Left);
+            }
+            _deferredSelection = null;
+            Capture = false;
+            base.OnMouseUp(e);
         }
 
         protected override void OnMouseDoubleClick(MouseEventArgs e)
@@ -1391,6 +1517,45 @@ namespace _3S.ElreVia.Controls.Controls
             }
         }
 
+        // Enter and Escape end the edit in the editor control and in the controls inside it (e.g. a combo box next to a
+        // link label); choosing an item of a combo box ends it too.
+        private void HandleEditKeys(Control control, bool bAttach)
+        {
+            if (bAttach)
+            {
+                control.KeyDown += OnEditControlKeyDown;
+            }
+            else
+            {
+                control.KeyDown -= OnEditControlKeyDown;
+            }
+            if (control is ComboBox comboBox)
+            {
+                if (bAttach)
+                {
+                    comboBox.SelectionChangeCommitted += OnEditComboBoxCommitted;
+                }
+                else
+                {
+                    comboBox.SelectionChangeCommitted -= OnEditComboBoxCommitted;
+                }
+            }
+            foreach (Control child in control.Controls)
+            {
+                HandleEditKeys(child, bAttach);
+            }
+        }
+
+        private void OnEditComboBoxCommitted(object sender, EventArgs e)
+        {
+            // After the combo box has finished its own handling of the choice.
+            BeginInvoke(new Action(() =>
+            {
+                EndCellEdit(true);
+                Focus();
+            }));
+        }
+
         private void OnEditControlKeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
@@ -1517,8 +1682,9 @@ namespace _3S.ElreVia.Controls.Controls
 
     public class LinkLabelControl : Control
     {
+        private const TextFormatFlags TokenFlags = TextFormatFlags.NoPadding | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix;
+
         private ILinkLabelControlContentProvider _contentProvider;
-        private readonly List<KeyValuePair<Rectangle, AttributedString>> _linkAreas = new List<KeyValuePair<Rectangle, AttributedString>>();
 
         public LinkLabelControl()
         {
@@ -1538,28 +1704,13 @@ namespace _3S.ElreVia.Controls.Controls
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            _linkAreas.Clear();
-            if (_contentProvider == null)
+            foreach (KeyValuePair<Rectangle, AttributedString> area in LayOutTokens(e.Graphics))
             {
-                return;
-            }
-            TextFormatFlags flags = TextFormatFlags.NoPadding | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix;
-            bool bTop = TextAlign == ContentAlignment.TopLeft || TextAlign == ContentAlignment.TopCenter || TextAlign == ContentAlignment.TopRight;
-            int x = 0;
-            foreach (AttributedString token in _contentProvider.GetStringTokens())
-            {
-                using (Font font = token.DrawAsLinkLabel ? new Font(Font, Font.Style | FontStyle.Underline) : new Font(Font, Font.Style))
+                AttributedString token = area.Value;
+                Color color = !token.DrawAsLinkLabel ? ForeColor : token.Enabled ? Color.Blue : Color.Red;
+                using (Font font = FontOf(token))
                 {
-                    Size size = TextRenderer.MeasureText(e.Graphics, token.Text, font, Size.Empty, flags);
-                    int y = VerticalOffset + (bTop ? 0 : (ClientSize.Height - size.Height) / 2);
-                    var bounds = new Rectangle(x, y, size.Width, size.Height);
-                    Color color = !token.DrawAsLinkLabel ? ForeColor : token.Enabled ? Color.Blue : Color.Red;
-                    TextRenderer.DrawText(e.Graphics, token.Text, font, bounds, color, flags);
-                    if (token.DrawAsLinkLabel)
-                    {
-                        _linkAreas.Add(new KeyValuePair<Rectangle, AttributedString>(bounds, token));
-                    }
-                    x += size.Width;
+                    TextRenderer.DrawText(e.Graphics, token.Text, font, area.Key, color, TokenFlags);
                 }
             }
         }
@@ -1567,14 +1718,44 @@ namespace _3S.ElreVia.Controls.Controls
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
-            foreach (KeyValuePair<Rectangle, AttributedString> area in _linkAreas)
+            PerformClick(e.Location);
+        }
+
+        // What a click at the point (client coordinates) does: a link there tells the content provider; also for automation.
+        public void PerformClick(Point location)
+        {
+            using (Graphics g = CreateGraphics())
             {
-                if (area.Key.Contains(e.Location))
+                AttributedString link = LayOutTokens(g).Where(area => area.Value.DrawAsLinkLabel && area.Key.Contains(location)).Select(area => area.Value).FirstOrDefault();
+                if (link != null)
                 {
-                    _contentProvider?.LinkLabelClicked(area.Value);
-                    break;
+                    _contentProvider.LinkLabelClicked(link);
                 }
             }
+        }
+
+        // Where each token of the content goes, one after the other.
+        private List<KeyValuePair<Rectangle, AttributedString>> LayOutTokens(Graphics g)
+        {
+            var areas = new List<KeyValuePair<Rectangle, AttributedString>>();
+            bool bTop = TextAlign == ContentAlignment.TopLeft || TextAlign == ContentAlignment.TopCenter || TextAlign == ContentAlignment.TopRight;
+            int x = 0;
+            foreach (AttributedString token in _contentProvider?.GetStringTokens() ?? Enumerable.Empty<AttributedString>())
+            {
+                using (Font font = FontOf(token))
+                {
+                    Size size = TextRenderer.MeasureText(g, token.Text, font, Size.Empty, TokenFlags);
+                    int y = VerticalOffset + (bTop ? 0 : (ClientSize.Height - size.Height) / 2);
+                    areas.Add(new KeyValuePair<Rectangle, AttributedString>(new Rectangle(x, y, size.Width, size.Height), token));
+                    x += size.Width;
+                }
+            }
+            return areas;
+        }
+
+        private Font FontOf(AttributedString token)
+        {
+            return new Font(Font, token.DrawAsLinkLabel ? Font.Style | FontStyle.Underline : Font.Style);
         }
     }
 
@@ -1654,7 +1835,7 @@ namespace _3S.ElreVia.Controls.Controls
                     e.Graphics.DrawIcon(iconItem.Icon, new Rectangle(e.Bounds.Left + 1, e.Bounds.Top + (e.Bounds.Height - nSize) / 2, nSize, nSize));
                     text = Rectangle.FromLTRB(e.Bounds.Left + nSize + 4, e.Bounds.Top, e.Bounds.Right, e.Bounds.Bottom);
                 }
-                TextRenderer.DrawText(e.Graphics, GetItemText(item), e.Font, text, e.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+                TextRenderer.DrawText(e.Graphics, GetItemText(item), e.Font, text, e.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
             }
             e.DrawFocusRectangle();
             base.OnDrawItem(e);

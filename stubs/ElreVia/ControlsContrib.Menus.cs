@@ -32,10 +32,19 @@ namespace _3S.ElreVia.ControlsContrib.Menus
     {
         public MenuCommandCollection MenuCommands { get; } = new MenuCommandCollection();
 
+        // Stand-in only, for automation: when set, TrackPopup does not open the menu but clicks the command this picks (or none).
+        public static Func<PopupMenu, MenuCommand> Choose { get; set; }
+
         // Shows the commands at the screen position, waits until the menu closes and returns the chosen command.
         public MenuCommand TrackPopup(Point screenPos)
         {
             MenuCommand chosen = null;
+            if (Choose != null)
+            {
+                chosen = Choose(this);
+                chosen?.PerformClick();
+                return chosen;
+            }
             using (var menu = new ContextMenuStrip())
             {
                 foreach (MenuCommand command in MenuCommands)

@@ -535,7 +535,19 @@ namespace Opc.Ua
 
     public static class DataTypeIds
     {
+        public static readonly NodeId Boolean = new NodeId(1u, 0);
+        public static readonly NodeId SByte = new NodeId(2u, 0);
+        public static readonly NodeId Byte = new NodeId(3u, 0);
+        public static readonly NodeId Int16 = new NodeId(4u, 0);
         public static readonly NodeId UInt16 = new NodeId(5u, 0);
+        public static readonly NodeId Int32 = new NodeId(6u, 0);
+        public static readonly NodeId UInt32 = new NodeId(7u, 0);
+        public static readonly NodeId Int64 = new NodeId(8u, 0);
+        public static readonly NodeId UInt64 = new NodeId(9u, 0);
+        public static readonly NodeId Float = new NodeId(10u, 0);
+        public static readonly NodeId Double = new NodeId(11u, 0);
+        public static readonly NodeId String = new NodeId(12u, 0);
+        public static readonly NodeId DateTime = new NodeId(13u, 0);
         public static readonly NodeId Structure = new NodeId(22u, 0);
         public static readonly NodeId Enumeration = new NodeId(29u, 0);
         public static readonly NodeId PublishedVariableDataType = new NodeId(14273u, 0);
@@ -545,6 +557,7 @@ namespace Opc.Ua
     public static class ObjectIds
     {
         public static readonly NodeId ObjectsFolder = new NodeId(85u, 0);
+        public static readonly NodeId Server = new NodeId(2253u, 0);
         public static readonly NodeId PublishSubscribe = new NodeId(14443u, 0);
         public static readonly NodeId PublishSubscribe_PublishedDataSets = new NodeId(17371u, 0);
     }
@@ -554,6 +567,9 @@ namespace Opc.Ua
         public static readonly NodeId BaseObjectType = new NodeId(58u, 0);
         public static readonly NodeId FolderType = new NodeId(61u, 0);
         public static readonly NodeId DataTypeEncodingType = new NodeId(76u, 0);
+        public static readonly NodeId ServerType = new NodeId(2004u, 0);
+        public static readonly NodeId PublishSubscribeType = new NodeId(14416u, 0);
+        public static readonly NodeId DataSetFolderType = new NodeId(14477u, 0);
         public static readonly NodeId PubSubConnectionType = new NodeId(14209u, 0);
         public static readonly NodeId PublishedDataItemsType = new NodeId(14534u, 0);
         public static readonly NodeId DataSetWriterType = new NodeId(15298u, 0);
@@ -564,6 +580,8 @@ namespace Opc.Ua
     {
         public static readonly NodeId Organizes = new NodeId(35u, 0);
         public static readonly NodeId HasEncoding = new NodeId(38u, 0);
+        public static readonly NodeId HasTypeDefinition = new NodeId(40u, 0);
+        public static readonly NodeId HasSubtype = new NodeId(45u, 0);
         public static readonly NodeId HasProperty = new NodeId(46u, 0);
         public static readonly NodeId HasComponent = new NodeId(47u, 0);
         public static readonly NodeId DataSetToWriter = new NodeId(14936u, 0);

@@ -51,9 +51,16 @@ namespace TD.SandBar
 
         public ToolbarItemBaseCollection Items { get; } = new ToolbarItemBaseCollection();
 
+        // Stand-in only, for automation: when set, Show does not open the menu but returns the item this picks (or null).
+        public static System.Func<MenuBarItem, MenuButtonItem> Choose { get; set; }
+
         // Shows the items as a context menu, waits until it closes and returns the clicked item (or null).
         public MenuButtonItem Show(Control control, Point position)
         {
+            if (Choose != null)
+            {
+                return Choose(this);
+            }
             MenuButtonItem clicked = null;
             using (var menu = new ContextMenuStrip())
             {

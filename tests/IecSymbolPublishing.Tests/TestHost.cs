@@ -28,6 +28,9 @@ namespace IecSymbolPublishing.Tests
             Host host = Host.Start(Path.Combine(stDirectory, "sample.project.json"), bDebug ? new[] { "debug" } : new string[0],
                 Path.Combine(stDirectory, "ELREVIA.IecSymbolPublishing.dll"));
             host.Out = new StringWriter();
+            // An editor keeps its host's precompile set in the plug-in's static sync service: each test host starts
+            // without it, as a new process would.
+            ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.SymbolSetSynchronizingService.Instance.ApplicationPrecompileSet = null;
             return host;
         }
 

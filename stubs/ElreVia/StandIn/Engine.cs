@@ -20,7 +20,7 @@ namespace _3S.ElreVia.StandIn
 
         public IProjectManager Projects => this;
 
-        public IFrame Frame => throw new NotSupportedException("The stand-in host has no frame yet.");
+        public IFrame Frame { get; } = new Frame();
 
         public IResourceManager ResourceManager => this;
 
@@ -32,9 +32,9 @@ namespace _3S.ElreVia.StandIn
 
         IEnumerable<IProject> IProjectManager.Projects => new IProject[] { _project };
 
+        // Every build asks each language model provider anew: there is nothing to refresh ahead of it.
         public void UpdateLanguageModel(int nProjectHandle, Guid objectGuid)
         {
-            throw new NotSupportedException();
         }
 
         public void InvokeInPrimaryThread(Delegate method, object[] args, bool bAsync)
@@ -53,12 +53,12 @@ namespace _3S.ElreVia.StandIn
             return FindBatchCommand(stCategory, stCommand);
         }
 
-        // The command whose BatchCommand words are the given words (case ignored), or null.
-        // The host's own batch commands (e.g. "project generatecodeactiveapp", the build) belong here too: they come with the build.
+        // The command whose BatchCommand words are the given words (case ignored), or null: the host's own batch
+        // commands (e.g. "project generatecodeactiveapp", the build) and the plug-in's.
         internal ICommand FindBatchCommand(params string[] words)
         {
-            return ComponentModel.Singleton.FindPlugInTypes(typeof(ICommand))
-                .Select(type => (ICommand)ComponentModel.Singleton.GetSharedInstance(type))
+            return Host.BatchCommands.Concat(ComponentModel.Singleton.FindPlugInTypes(typeof(ICommand))
+                .Select(type => (ICommand)ComponentModel.Singleton.GetSharedInstance(type)))
                 .FirstOrDefault(command => command.BatchCommand != null && command.BatchCommand.SequenceEqual(words, StringComparer.OrdinalIgnoreCase));
         }
 

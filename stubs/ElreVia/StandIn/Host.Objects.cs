@@ -77,6 +77,12 @@ namespace _3S.ElreVia.StandIn
                     AlarmGroupData alarmGroup = application.AlarmConfiguration.AlarmGroups[nIndex];
                     AddProjectObject(alarmConfigurationGuid, stAlarmConfigurationPath + "/" + alarmGroup.Name, new AlarmGroupObject(alarmGroup, (uint)nIndex + 1));
                 }
+                int nGroupCount = application.AlarmConfiguration.AlarmGroups.Count;
+                for (int nIndex = 0; nIndex < application.AlarmConfiguration.AlarmGroupTemplates.Count; nIndex++)
+                {
+                    AlarmGroupData template = application.AlarmConfiguration.AlarmGroupTemplates[nIndex];
+                    AddProjectObject(alarmConfigurationGuid, stAlarmConfigurationPath + "/" + template.Name, new AlarmGroupTemplateObject(template, (uint)(nGroupCount + nIndex) + 1));
+                }
             }
         }
 

@@ -38,7 +38,11 @@ namespace _3S.ElreVia.StandIn
             Register<IOnlineManager>(() => new OnlineManager());
             Register<IRequiredPlaceholderLibrary>(() => new RequiredPlaceholderLibrary());
             Register<IRequiredInterfaceLibrary>(() => new RequiredInterfaceLibrary());
+            Register<_3S.ElreVia.BrowserCommands.IBrowserCommandHelper3>(() => new BrowserCommandHelper());
             ComponentModel.Singleton.FrameFormProxy = new FrameFormProxy();
+            RegisterOpcUaServices();
+            RegisterRefactoringServices();
+            RegisterBuildServices();
         }
 
         // A library the plug-in's generated code needs, as the library manager records it.

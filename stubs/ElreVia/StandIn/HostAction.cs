@@ -1,12 +1,13 @@
 // Stand-in for the host: one thing the host's user does, as the start runs it (a name and its arguments).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace _3S.ElreVia.StandIn
 {
     public class HostAction
     {
-        // Arguments the action takes: a number, or -1 for all remaining words.
+        // Arguments the action takes: a number, or -1 for the words up to the next action name.
         public HostAction(string stUsage, int nArgumentCount, Action<Host, string[]> run)
         {
             Usage = stUsage;
@@ -58,7 +59,7 @@ namespace _3S.ElreVia.StandIn
                 {
                     return false;
                 }
-                int nCount = action.ArgumentCount < 0 ? words.Count - i - 1 : action.ArgumentCount;
+                int nCount = action.ArgumentCount < 0 ? words.Skip(i + 1).TakeWhile(word => !Actions.ContainsKey(word)).Count() : action.ArgumentCount;
                 if (nCount > words.Count - i - 1)
                 {
                     return false;

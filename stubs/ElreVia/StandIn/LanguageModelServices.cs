@@ -89,10 +89,9 @@ namespace _3S.ElreVia.StandIn
     {
         public ITypeInfo TypeInfo { get; } = new LanguageModelTypeInfo();
 
-        // The language model builder comes with the build.
         public ILanguageModelBuilder CreateLanguageModelBuilder()
         {
-            throw new NotSupportedException();
+            return new LanguageModelBuilder();
         }
 
         public IScanner3 CreateScanner(string stText, bool b1, bool b2, bool b3, bool b4)

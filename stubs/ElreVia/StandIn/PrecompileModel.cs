@@ -29,6 +29,7 @@ namespace _3S.ElreVia.StandIn
         // (Re)builds the sets from the project; the same project gives the same signature ids.
         public void Load(ProjectFile project)
         {
+            List<PrecompileSet> previousSets = _applicationSets.ToList();
             _applicationSets.Clear();
             _applicationNames.Clear();
             int id = 1;
@@ -38,11 +39,15 @@ namespace _3S.ElreVia.StandIn
                 foreach (ApplicationData application in device.Applications)
                 {
                     string stApplicationPath = device.Name + "/" + application.Name;
-                    var set = new PrecompileSet(Host.GuidOf(stApplicationPath), null, pointerSize);
+                    // A rebuild refills the application's set: the plug-in keeps the set it got (one precompile context
+                    // per application, as in the host).
+                    Guid applicationGuid = Host.GuidOf(stApplicationPath);
+                    PrecompileSet set = previousSets.FirstOrDefault(previous => previous.ApplicationGuid == applicationGuid) ?? new PrecompileSet(applicationGuid, null, pointerSize);
+                    set.Clear();
                     _applicationNames[set.ApplicationGuid] = application.Name;
                     foreach (PouData pou in application.Pous.Concat(application.Gvls).Concat(application.Duts))
                     {
-                        set.Add(CreateSignature(set, id++, pou, Host.GuidOf(stApplicationPath + "/" + pou.Name)));
+                        set.Add(CreateSignature(set, id++, pou, Host.ObjectGuidOf(pou, stApplicationPath + "/" + pou.Name)));
                     }
                     ResolveUserdefTypes(set);
                     _applicationSets.Add(set);

@@ -34,6 +34,15 @@ namespace _3S.ElreVia.StandIn
             _signatures.Add(signature);
         }
 
+        // Counts the reloads, so that a view made of the signatures knows when it is out of date.
+        public int Generation { get; private set; }
+
+        public void Clear()
+        {
+            _signatures.Clear();
+            Generation++;
+        }
+
         // By name, case-insensitive; a qualified name (Namespace.Name) is also found by its last part.
         public ISignature GetSignature(string stName)
         {

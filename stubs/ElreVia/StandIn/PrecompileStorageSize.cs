@@ -22,6 +22,14 @@ namespace _3S.ElreVia.StandIn
             return LayoutOf(signature, new HashSet<PrecompileSignature>()).Size;
         }
 
+        // The offset of each member of a structure or function block in its instance (its bases' members first).
+        public static Dictionary<PrecompileVariable, int> MemberOffsets(PrecompileSignature signature)
+        {
+            var offsets = new Dictionary<PrecompileVariable, int>();
+            LayoutOf(signature, new HashSet<PrecompileSignature>(), offsets);
+            return offsets;
+        }
+
         private struct SizeAndAlignment
         {
             public SizeAndAlignment(int size, int alignment)
@@ -75,7 +83,8 @@ namespace _3S.ElreVia.StandIn
             return Scalar(ElementarySize(type.Class));
         }
 
-        private static SizeAndAlignment LayoutOf(PrecompileSignature signature, HashSet<PrecompileSignature> open)
+        // {attribute 'pack_mode' := 'n'} caps the alignment of the members at n bytes.
+        private static SizeAndAlignment LayoutOf(PrecompileSignature signature, HashSet<PrecompileSignature> open, Dictionary<PrecompileVariable, int> offsets = null)
         {
             if (!open.Add(signature))
             {
@@ -100,12 +109,19 @@ namespace _3S.ElreVia.StandIn
                 }
                 int offset = 0;
                 int alignment = 1;
+                int pack = signature.Attributes.TryGetValue("pack_mode", out string stPack) && int.TryParse(stPack, out int nPack) && nPack > 0 ? nPack : int.MaxValue;
                 foreach (PrecompileVariable member in members.Where(member => !member.HasFlag(VarFlag.VAR_TEMP | VarFlag.VAR_STAT)))
                 {
                     // VAR_IN_OUT holds a reference to the caller's variable.
                     SizeAndAlignment layout = member.HasFlag(VarFlag.VAR_IN_OUT) ? Scalar(signature.Set.PointerSize) : Layout(member.Type, signature.Set, open);
-                    offset = Align(offset, layout.Alignment) + layout.Size;
-                    alignment = Math.Max(alignment, layout.Alignment);
+                    int memberAlignment = Math.Min(layout.Alignment, pack);
+                    offset = Align(offset, memberAlignment);
+                    if (offsets != null)
+                    {
+                        offsets[member] = offset;
+                    }
+                    offset += layout.Size;
+                    alignment = Math.Max(alignment, memberAlignment);
                 }
                 return new SizeAndAlignment(Align(offset, alignment), alignment);
             }

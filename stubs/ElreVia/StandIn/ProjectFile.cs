@@ -107,6 +107,9 @@ namespace _3S.ElreVia.StandIn
         public string Name { get; set; } = "AlarmConfiguration";
 
         public List<AlarmGroupData> AlarmGroups { get; set; } = new List<AlarmGroupData>();
+
+        // Alarm group templates: the alarms each instance of a function block raises.
+        public List<AlarmGroupData> AlarmGroupTemplates { get; set; } = new List<AlarmGroupData>();
     }
 
     public class AlarmGroupData
@@ -114,6 +117,20 @@ namespace _3S.ElreVia.StandIn
         public string Name { get; set; }
 
         public List<AlarmData> Alarms { get; set; } = new List<AlarmData>();
+
+        // A template: the function block type its alarms are defined for.
+        public string FunctionBlock { get; set; }
+
+        // An alarm group: the function block instances (of a template) whose alarms it holds.
+        public List<AlarmInstanceData> Instances { get; set; } = new List<AlarmInstanceData>();
+    }
+
+    public class AlarmInstanceData
+    {
+        public string Template { get; set; }
+
+        // The instance variable, e.g. "PLC_PRG.fbMotor".
+        public string Variable { get; set; }
     }
 
     public class AlarmData

@@ -142,24 +142,73 @@ namespace _3S.ElreVia.StandIn
     internal class AlarmGroupObject : HostObject, IAlarmGroupObject5
     {
         private readonly List<Alarm> _alarms;
+        private readonly List<AlarmInstance> _instances;
 
         public AlarmGroupObject(AlarmGroupData data, uint nInternalId)
         {
             InternalID = nInternalId;
             _alarms = data.Alarms.Select((alarm, nIndex) => new Alarm(alarm, (uint)nIndex + 1)).ToList();
+            _instances = data.Instances.Select((instance, nIndex) => new AlarmInstance(instance, (uint)nIndex + 1)).ToList();
         }
 
         public uint InternalID { get; }
 
         public IEnumerable<IAlarm> AlarmsFast => _alarms;
 
-        // The project file gives no alarm instances.
-        public IEnumerable<IAlarmInstance> AlarmInstances => new IAlarmInstance[0];
+        public IEnumerable<IAlarmInstance> AlarmInstances => _instances;
 
         public uint GetEffectiveInternalAlarmId(IAlarm alarm)
         {
             var configuration = MetaObject == null ? null : Host.Current.Objects.GetObjectToRead(MetaObject.ProjectHandle, MetaObject.ParentObjectGuid)?.Object as IAlarmConfigurationObject3;
             return configuration != null && configuration.GlobalUniqueAlarmIds ? (InternalID << 16) | alarm.InternalID : alarm.InternalID;
+        }
+    }
+
+    internal class AlarmGroupTemplateObject : HostObject, IAlarmGroupTemplateObject, IAlarmGroupObject4
+    {
+        private readonly List<Alarm> _alarms;
+
+        public AlarmGroupTemplateObject(AlarmGroupData data, uint nInternalId)
+        {
+            InternalID = nInternalId;
+            TypeForAlarmDefinition = data.FunctionBlock;
+            _alarms = data.Alarms.Select((alarm, nIndex) => new Alarm(alarm, (uint)nIndex + 1)).ToList();
+        }
+
+        public uint InternalID { get; }
+
+        public string TypeForAlarmDefinition { get; }
+
+        public IEnumerable<IAlarm> AlarmsFast => _alarms;
+    }
+
+    // A function block instance whose template's alarms an alarm group holds.
+    internal class AlarmInstance : IAlarmInstance2
+    {
+        private readonly string _stTemplate;
+        private readonly uint _nNumber;
+
+        public AlarmInstance(AlarmInstanceData data, uint nNumber)
+        {
+            _stTemplate = data.Template;
+            VariableInstance = data.Variable;
+            _nNumber = nNumber;
+        }
+
+        public string VariableInstance { get; }
+
+        // The template of that name below the alarm configuration.
+        public IAlarmGroupTemplateObject GetAlarmGroupTemplate(int nProjectHandle, Guid alarmConfigurationGuid)
+        {
+            IMetaObject configuration = Host.Current.Objects.GetObjectToRead(nProjectHandle, alarmConfigurationGuid);
+            return configuration?.SubObjectGuids.Select(guid => Host.Current.Objects.GetObjectToRead(nProjectHandle, guid))
+                .Where(metaObject => metaObject.Name == _stTemplate).Select(metaObject => metaObject.Object).OfType<IAlarmGroupTemplateObject>().FirstOrDefault();
+        }
+
+        // Apart from the group's own alarms: the instance's number (in its group) in the upper 16 bits.
+        public uint GetEffectiveInternalAlarmId(IAlarm alarm, int nProjectHandle, Guid alarmConfigurationGuid)
+        {
+            return (_nNumber << 16) | alarm.InternalID;
         }
     }
 

@@ -1,0 +1,211 @@
+// Stand-in for the host: the browser selection, the plug-in's commands (context menu and batch) and the scripting interface.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using _3S.ElreVia.ApplicationObject;
+using _3S.ElreVia.BrowserCommands;
+using _3S.ElreVia.Core.Commands;
+using _3S.ElreVia.Core.ComponentModel;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Views;
+
+namespace _3S.ElreVia.StandIn
+{
+    public partial class Host
+    {
+        private static readonly string[] ScriptActions = { "add-symbol", "change-symbol-type", "user-management", "nodeid-as-string" };
+
+        // What the user picks in the next modal dialog the plug-in shows; null: the user answers it in its window.
+        private string _stDialogAnswer;
+
+        static partial void AddCommandActions(Dictionary<string, HostAction> actions)
+        {
+            actions["select"] = new HostAction("select POU[.VAR]", 1, (host, arguments) => host.Select(arguments[0]));
+            actions["answer"] = new HostAction("answer ENTRY", 1, (host, arguments) => host._stDialogAnswer = arguments[0]);
+            actions["command"] = new HostAction("command NAME", 1, (host, arguments) => host.RunContextMenuCommand(arguments[0]));
+            actions["batch"] = new HostAction("batch WORD... -- ARG...", -1, (host, arguments) => host.RunBatch(arguments));
+            actions["script"] = new HostAction("script ACTION ARG...", -1, (host, arguments) => host.RunScript(arguments));
+            // The editor windows commands open stay open: the host closes them when it ends (Mono fails finalizing open ones).
+            AppDomain.CurrentDomain.ProcessExit += CloseWindows;
+        }
+
+        // Selects a POU or one of its variables of the active application in the browser.
+        public void Select(string stIdentifier)
+        {
+            var browser = SharedService<BrowserCommandHelper>(typeof(IBrowserCommandHelper3));
+            if (browser.Select(Engine.PrimaryProject.ActiveApplication, stIdentifier))
+            {
+                Out.WriteLine("Selected " + stIdentifier);
+            }
+            else
+            {
+                Out.WriteLine("select: the application has no POU or variable " + stIdentifier);
+            }
+        }
+
+        // Runs a plug-in command (by its class name or its menu text) as its context menu entry does: only when the menu shows
+        // it enabled; it gathers its arguments itself (a dialog may ask) and runs with them.
+        public void RunContextMenuCommand(string stName)
+        {
+            IStandardCommand command = ComponentModel.Singleton.FindPlugInTypes(typeof(IStandardCommand))
+                .Select(type => (IStandardCommand)ComponentModel.Singleton.GetSharedInstance(type))
+                .FirstOrDefault(candidate => candidate.GetType().Name.Equals(stName, StringComparison.OrdinalIgnoreCase)
+                    || candidate.Name.Equals(stName, StringComparison.OrdinalIgnoreCase));
+            if (command == null)
+            {
+                Out.WriteLine("command: the plug-in has no command " + stName);
+                return;
+            }
+            if (!command.IsVisible(true))
+            {
+                Out.WriteLine("command: the context menu does not show \"" + command.Name + "\"");
+                return;
+            }
+            if (!command.Enabled)
+            {
+                Out.WriteLine("command: \"" + command.Name + "\" is disabled in the context menu");
+                return;
+            }
+            Out.WriteLine("Context menu: \"" + command.Name + "\"");
+            string[] arguments;
+            using (AnswerNextDialog())
+            {
+                arguments = command.CreateBatchArguments();
+            }
+            if (arguments == null)
+            {
+                Out.WriteLine("\"" + command.Name + "\" gave no arguments: nothing done");
+                return;
+            }
+            Execute(command, arguments);
+        }
+
+        // The host's batch interface: the command whose BatchCommand words are the words before "--", with the words after it.
+        public void RunBatch(string[] words)
+        {
+            string[] commandWords = words.TakeWhile(word => word != "--").ToArray();
+            string[] arguments = words.Skip(commandWords.Length + 1).ToArray();
+            ICommand command = Engine.FindBatchCommand(commandWords);
+            if (command == null)
+            {
+                Out.WriteLine("batch: no command \"" + string.Join(" ", commandWords) + "\"");
+                return;
+            }
+            Execute(command, arguments);
+        }
+
+        // Like the host, shows what a command throws in a message box.
+        private void Execute(ICommand command, string[] arguments)
+        {
+            Out.WriteLine("Running \"" + string.Join(" ", command.BatchCommand) + "\" with " + string.Join(" ", arguments.Select(argument => "\"" + argument + "\"")));
+            try
+            {
+                command.ExecuteBatch(arguments);
+                // The focus goes back to where the command was given: an editor view it worked in saves its object.
+                (Engine.Frame.ActiveView as IEditorView)?.Editor.Save(false);
+                Out.WriteLine("\"" + string.Join(" ", command.BatchCommand) + "\" done");
+            }
+            catch (Exception exception)
+            {
+                MessageService.Show("Error", exception.Message);
+            }
+        }
+
+        // When an answer is given: a timer of the dialog's message loop that picks the entry in the dialog's list and presses
+        // its OK button (Cancel when no entry has that text), through the dialog's own controls. Null otherwise.
+        private Timer AnswerNextDialog()
+        {
+            if (_stDialogAnswer == null)
+            {
+                return null;
+            }
+            string stAnswer = _stDialogAnswer;
+            _stDialogAnswer = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+                if (dialog == null)
+                {
+                    return;
+                }
+                timer.Stop();
+                List<Control> controls = ControlsOf(dialog).ToList();
+                ComboBox list = controls.OfType<ComboBox>().FirstOrDefault();
+                int nIndex = list == null ? -1 : list.Items.Cast<object>().ToList().FindIndex(item => item.ToString() == stAnswer);
+                if (nIndex >= 0)
+                {
+                    list.SelectedIndex = nIndex;
+                }
+                DialogResult result = nIndex >= 0 ? DialogResult.OK : DialogResult.Cancel;
+                Button button = controls.OfType<Button>().First(candidate => candidate.DialogResult == result);
+                Out.WriteLine("Dialog \"" + dialog.Text + "\": " + (nIndex >= 0 ? "picked \"" + stAnswer + "\", " : "no entry \"" + stAnswer + "\", ") + "pressed " + button.Text);
+                button.PerformClick();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static void CloseWindows(object sender, EventArgs e)
+        {
+            foreach (Form window in Application.OpenForms.Cast<Form>().ToList())
+            {
+                window.Close();
+            }
+        }
+
+        private static IEnumerable<Control> ControlsOf(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(ControlsOf(child)));
+        }
+
+        // The scripting interface of the plug-in's test automation service, on a symbol set given by its name or path:
+        // add-symbol SET PATH, change-symbol-type SET SYMBOL TYPE, user-management SET true|false, nodeid-as-string SET true|false.
+        // Like a script, it takes the object to modify, lets the service change it and stores it.
+        public void RunScript(string[] words)
+        {
+            string stAction = words.FirstOrDefault();
+            string[] arguments = words.Skip(1).ToArray();
+            if (!ScriptActions.Contains(stAction) || arguments.Length != (stAction == "change-symbol-type" ? 3 : 2))
+            {
+                Out.WriteLine("script: one of add-symbol SET PATH | change-symbol-type SET SYMBOL TYPE | user-management SET true|false | nodeid-as-string SET true|false");
+                return;
+            }
+            Guid setGuid = arguments[0].Contains("/") ? GuidAtPath(arguments[0]) : FindObjectNamed(arguments[0]);
+            if (setGuid == Guid.Empty)
+            {
+                Out.WriteLine("script: there is no object " + arguments[0]);
+                return;
+            }
+            var service = (ITestAutomationSupportService2)ComponentModel.Singleton.GetSharedInstance(
+                ComponentModel.Singleton.FindPlugInTypes(typeof(ITestAutomationSupportService2)).First());
+            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
+            IMetaObject metaObject = objectManager.GetObjectToModify(ProjectHandle, setGuid);
+            try
+            {
+                switch (stAction)
+                {
+                    case "add-symbol":
+                        service.AddSymbol(metaObject, arguments[1]);
+                        break;
+                    case "change-symbol-type":
+                        service.ChangeSymbolType(metaObject, arguments[1], arguments[2]);
+                        break;
+                    case "user-management":
+                        service.UseUsermanagmentForAccessRights(metaObject, bool.Parse(arguments[1]));
+                        break;
+                    default:
+                        service.NodeIdAsString(metaObject, bool.Parse(arguments[1]));
+                        break;
+                }
+                objectManager.SetObject(metaObject, true, null);
+                Out.WriteLine("script " + string.Join(" ", words) + ": done");
+            }
+            catch (Exception exception)
+            {
+                MessageService.Show("Error", "script " + stAction + ": " + exception.Message);
+            }
+        }
+    }
+}

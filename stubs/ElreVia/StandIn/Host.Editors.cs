@@ -1,0 +1,111 @@
+// Stand-in for the host: opening an object's editor in a window, and the online login/logout of the active application.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Views;
+
+namespace _3S.ElreVia.StandIn
+{
+    public partial class Host
+    {
+        // With the switch --close-editors-after=SECONDS a window opened by "open" closes itself that long after it is shown.
+        private const string CloseEditorsAfterSwitch = "close-editors-after=";
+
+        static partial void AddEditorActions(Dictionary<string, HostAction> actions)
+        {
+            actions["open"] = new HostAction("open OBJECTPATH-or-NAME", 1, (host, arguments) => host.OpenAndWait(arguments[0]));
+            actions["login"] = new HostAction("login", 0, (host, arguments) => host.Login());
+            actions["logout"] = new HostAction("logout", 0, (host, arguments) => host.Logout());
+        }
+
+        // Opens the object's editor view in a window of the frame; the object is given by its path or by its name.
+        public IEditorView OpenEditor(string stObjectPathOrName)
+        {
+            Guid objectGuid = stObjectPathOrName.Contains("/") ? GuidAtPath(stObjectPathOrName) : FindObjectNamed(stObjectPathOrName);
+            if (objectGuid == Guid.Empty)
+            {
+                Out.WriteLine("open: there is no object " + stObjectPathOrName);
+                return null;
+            }
+            IMetaObjectStub stub = SharedService<IObjectManager8>(typeof(IObjectManager8)).GetMetaObjectStub(ProjectHandle, objectGuid);
+            IEditorView view = Engine.Frame.OpenEditorView(stub, Guid.Empty, null);
+            if (view == null)
+            {
+                Out.WriteLine("open: the plug-in offers no editor for " + stObjectPathOrName);
+            }
+            return view;
+        }
+
+        // The "open" action: the window stays until the user closes it (or the --close-editors-after time is over).
+        private void OpenAndWait(string stObjectPathOrName)
+        {
+            IEditorView view = OpenEditor(stObjectPathOrName);
+            if (view == null)
+            {
+                return;
+            }
+            Form window = view.Control.FindForm();
+            Out.WriteLine("Opened \"" + window.Text + "\" in a window; close it to go on");
+            string stSeconds = Switches.Where(s => s.StartsWith(CloseEditorsAfterSwitch)).Select(s => s.Substring(CloseEditorsAfterSwitch.Length)).FirstOrDefault();
+            if (stSeconds != null)
+            {
+                var timer = new Timer { Interval = (int)(double.Parse(stSeconds, CultureInfo.InvariantCulture) * 1000) };
+                timer.Tick += (sender, e) =>
+                {
+                    timer.Dispose();
+                    window.Close();
+                };
+                timer.Start();
+            }
+            Application.Run(window);
+            Out.WriteLine("Closed \"" + window.Text + "\"");
+        }
+
+        // The first object with that name (IEC names ignore case) anywhere in the project, or Guid.Empty.
+        private Guid FindObjectNamed(string stName)
+        {
+            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
+            var pending = new Queue<Guid>(RootGuids());
+            while (pending.Count > 0)
+            {
+                IMetaObject metaObject = objectManager.GetObjectToRead(ProjectHandle, pending.Dequeue());
+                if (metaObject.Name.Equals(stName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return metaObject.ObjectGuid;
+                }
+                foreach (Guid childGuid in metaObject.SubObjectGuids)
+                {
+                    pending.Enqueue(childGuid);
+                }
+            }
+            return Guid.Empty;
+        }
+
+        // The host's Edit > Undo / Redo: they go to the active editor view.
+        public void Undo()
+        {
+            Frame.ExecuteStandardCommand((IEditorView)Engine.Frame.ActiveView, Frame.EditUndo);
+        }
+
+        public void Redo()
+        {
+            Frame.ExecuteStandardCommand((IEditorView)Engine.Frame.ActiveView, Frame.EditRedo);
+        }
+
+        // Online login / logout of the project's active application.
+        public void Login()
+        {
+            OnlineManager.Login(Engine.PrimaryProject.ActiveApplication);
+            Out.WriteLine("Logged in to the application");
+        }
+
+        public void Logout()
+        {
+            OnlineManager.Logout(Engine.PrimaryProject.ActiveApplication);
+            Out.WriteLine("Logged out of the application");
+        }
+    }
+}

@@ -1,0 +1,89 @@
+// Stand-in for the host: the cross-reference service, which asks the plug-ins' providers for the accesses of a name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using _3S.ElreVia.Core.ComponentModel;
+using _3S.ElreVia.Core.LanguageModel;
+using _3S.ElreVia.Refactoring;
+
+namespace _3S.ElreVia.StandIn
+{
+    internal class CrossReferenceService : ICrossReferenceService2
+    {
+        public IAccessInfo2 CreateAccessInfo(ISourcePosition position, AccessFlag accessFlag, Guid contextGuid, Guid objectGuid)
+        {
+            return new AccessInfo(position, accessFlag, contextGuid, objectGuid);
+        }
+
+        public ICrossReferenceNode CreateNode(string stName, IAccessInfo2 accessInfo, IVariable variable, ISignature signature, CrossRefSearchType searchType, CrossRefOccurence occurence, CrossReferenceMatchType matchType)
+        {
+            return new CrossReferenceNode(stName, (AccessInfo)accessInfo, variable, signature);
+        }
+
+        // The accesses of the name ("ST_Point.rX", case ignored) that the plug-ins' additional providers report.
+        public IEnumerable<CrossReferenceNode> Find(string stName)
+        {
+            Predicate<string> matches = stCandidate => string.Equals(stCandidate, stName, StringComparison.OrdinalIgnoreCase);
+            return ComponentModel.Singleton.FindPlugInTypes(typeof(ISimpleFilteredAdditionalCrossReferenceProvider))
+                .Select(type => (ISimpleFilteredAdditionalCrossReferenceProvider)ComponentModel.Singleton.GetSharedInstance(type))
+                .SelectMany(provider => provider.ProvideAdditionalCrossReferences(matches))
+                .Cast<CrossReferenceNode>()
+                .Where(node => matches(node.Name))
+                .ToList();
+        }
+    }
+
+    // Where an access is: the position in the object, the object and its context.
+    internal class AccessInfo : IAccessInfo2
+    {
+        public AccessInfo(ISourcePosition position, AccessFlag accessFlag, Guid contextGuid, Guid objectGuid)
+        {
+            Position = position;
+            AccessFlag = accessFlag;
+            ContextGuid = contextGuid;
+            ObjectGuid = objectGuid;
+        }
+
+        public ISourcePosition Position { get; }
+
+        public AccessFlag AccessFlag { get; }
+
+        public Guid ContextGuid { get; }
+
+        public Guid ObjectGuid { get; }
+    }
+
+    internal class CrossReferenceNode : ICrossReferenceNode
+    {
+        public CrossReferenceNode(string stName, AccessInfo accessInfo, IVariable variable, ISignature signature)
+        {
+            Name = stName;
+            AccessInfo = accessInfo;
+            Variable = variable;
+            Signature = signature;
+        }
+
+        public string Name { get; }
+
+        public AccessInfo AccessInfo { get; }
+
+        public IVariable Variable { get; }
+
+        public ISignature Signature { get; }
+    }
+
+    // A position in an object (the host's own references start at the object's beginning).
+    internal class CrossReferencePosition : ISourcePosition
+    {
+        public CrossReferencePosition(long nPosition)
+        {
+            Position = nPosition;
+        }
+
+        public long Position { get; }
+
+        public short PositionOffset => 0;
+
+        public short Length => 0;
+    }
+}

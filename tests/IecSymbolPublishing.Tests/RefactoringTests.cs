@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using _3S.ElreVia.Controls.Controls;
+using _3S.ElreVia.Core.ComponentModel;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Views;
+using _3S.ElreVia.StandIn;
+using ELREVIA.IecSymbolPublishing.Application;
+using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
+using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
+using ELREVIA.IecSymbolPublishing.Infrastructure;
+using Xunit;
+
+namespace IecSymbolPublishing.Tests
+{
+    // Renames through the host's refactoring, which hands them to the plug-in's refactoring support; cross references.
+    public class RefactoringTests
+    {
+        private static IObjectManager8 Objects => (IObjectManager8)ComponentModel.Singleton.GetSharedInstance(typeof(IObjectManager8));
+
+        // A host whose first symbol set publishes the variables (through the plug-in's scripting entry); the set's path.
+        private static Host StartPublishing(out string stSetPath, params string[] paths)
+        {
+            Host host = TestHost.StartWithOpcUaServer(out string stServerPath);
+            stSetPath = host.FindChildPath(stServerPath, TestHost.SymbolSetFactory);
+            IMetaObject metaObject = Objects.GetObjectToModify(Host.ProjectHandle, host.GuidAtPath(stSetPath));
+            foreach (string stPath in paths)
+            {
+                new TestAutomationSupportService().AddSymbol(metaObject, stPath);
+            }
+            Objects.SetObject(metaObject, true, null);
+            return host;
+        }
+
+        private static IecSymbolPublishingObject SymbolSet(Host host, string stSetPath)
+        {
+            return (IecSymbolPublishingObject)Objects.GetObjectToRead(Host.ProjectHandle, host.GuidAtPath(stSetPath)).Object;
+        }
+
+        private static VariableSymbolSetItem Published(Host host, string stSetPath)
+        {
+            return SymbolSet(host, stSetPath).IecSymbolSet.All().OfType<VariableSymbolSetItem>().Single();
+        }
+
+        [Fact]
+        public void RenamingAPublishedVariableUpdatesItsPathAndId()
+        {
+            Host host = StartPublishing(out string stSetPath, "PLC_PRG.stPosition");
+
+            Host.Actions["rename"].Run(host, new[] { "PLC_PRG.stPosition", "stPos" });
+
+            VariableSymbolSetItem item = Published(host, stSetPath);
+            Assert.Equal("PLC_PRG.stPos", item.FullPath);
+            Assert.Equal("stPos", item.VariableId.Name);
+            Assert.Contains("Refactored " + stSetPath, host.Out.ToString());
+        }
+
+        [Fact]
+        public void AnOpenEditorReReadsTheRenamedPou()
+        {
+            Host host = StartPublishing(out string stSetPath, "PLC_PRG.iCounter");
+            IEditorView view = host.OpenEditor(stSetPath);
+
+            host.Rename("PLC_PRG", "MAIN");
+
+            List<string> cells = TreeCells(view.Control).ToList();
+            view.Control.FindForm().Close();
+            Assert.Contains("MAIN", cells);
+            Assert.DoesNotContain("PLC_PRG", cells);
+        }
+
+        // The first column of every row of the editor's trees.
+        private static IEnumerable<string> TreeCells(Control control)
+        {
+            IEnumerable<string> own = control is TreeTableView tree && tree.Model != null ? FirstColumn(tree.Model.Sentinel) : Enumerable.Empty<string>();
+            return own.Concat(control.Controls.Cast<Control>().SelectMany(TreeCells));
+        }
+
+        private static IEnumerable<string> FirstColumn(ITreeTableNode node)
+        {
+            return Enumerable.Range(0, node.ChildCount).Select(node.GetChild).SelectMany(child => new[] { child.GetValue(0)?.ToString() }.Concat(FirstColumn(child)));
+        }
+
+        [Fact]
+        public void RenamingAPouRenamesPathsDeclarationsAndTheObject()
+        {
+            Host host = StartPublishing(out string stSetPath, "PLC_PRG.iCounter");
+            Guid pou = host.GuidAtPath("Device/Application/PLC_PRG");
+
+            Assert.True(host.Rename("PLC_PRG", "MAIN"));
+
+            VariableSymbolSetItem item = Published(host, stSetPath);
+            Assert.Equal("MAIN.iCounter", item.FullPath);
+            Assert.Equal("MAIN", item.VariableId.DeclarationLocation.POUName);
+            Assert.Equal(pou, host.GuidAtPath("Device/Application/MAIN"));
+        }
+
+        // The set stays valid against the rebuilt language model: types and members carry the new names.
+        [Fact]
+        public void RenamingADataTypeAndAMemberUpdatesTypesAndMappings()
+        {
+            Host host = StartPublishing(out string stSetPath, "PLC_PRG.stPosition");
+
+            Assert.True(host.Rename("ST_Point", "ST_Position"));
+            Assert.True(host.Rename("ST_Position.rX", "rPosX"));
+
+            IecSymbolPublishingObject set = SymbolSet(host, stSetPath);
+            UserDefDataTypeEntry dataType = set.IecDataTypeSet.AllDataTypes().Single();
+            Assert.Equal("ST_Position", Published(host, stSetPath).IecType.BaseIecTypeName);
+            Assert.Equal("ST_Position", dataType.IecType.BaseIecTypeName);
+            Assert.Equal(new[] { "rPosX", "rY", "rZ" }, set.IecDataTypeSet.GetMemberEntriesFor(dataType).Select(member => member.Name));
+            Assert.True(set.IsValid(host.GuidAtPath("Device/Application"), out IEnumerable<IMessage> messages), string.Join("; ", messages.Select(m => m.Text)));
+        }
+
+        [Theory]
+        [InlineData("PLC_XYZ", "MAIN", "there is no POU, GVL, DUT or variable PLC_XYZ")]
+        [InlineData("PLC_PRG.iNothing", "iCount", "there is no POU, GVL, DUT or variable PLC_PRG.iNothing")]
+        [InlineData("PLC_PRG", "FB_Motor", "FB_Motor is no IEC identifier or is taken already")]
+        [InlineData("PLC_PRG.iCounter", "bEnable", "bEnable is no IEC identifier or is taken already")]
+        [InlineData("PLC_PRG.iCounter", "1st", "1st is no IEC identifier or is taken already")]
+        public void RefusesUnknownOldNamesAndTakenOrInvalidNewNames(string stOld, string stNew, string stMessage)
+        {
+            Host host = StartPublishing(out string stSetPath, "PLC_PRG.iCounter");
+
+            Assert.False(host.Rename(stOld, stNew));
+
+            Assert.Contains("rename: " + stMessage, host.Out.ToString());
+            Assert.Equal("PLC_PRG.iCounter", Published(host, stSetPath).FullPath);
+        }
+
+        [Fact]
+        public void CrossReferencesOfADataTypeMemberComeFromTheMappings()
+        {
+            Host host = StartPublishing(out string stSetPath, "PLC_PRG.stPosition");
+
+            Host.Actions["crossref"].Run(host, new[] { "st_point.rx" });
+
+            Assert.Contains("Cross references of st_point.rx: 1", host.Out.ToString());
+            Assert.Contains("  ST_Point.rX  Read  " + stSetPath + "  ", host.Out.ToString());
+        }
+    }
+}
