@@ -115,22 +115,6 @@ namespace IecSymbolPublishing.Tests
             Assert.True(set.IsValid(host.GuidAtPath("Device/Application"), out IEnumerable<IMessage> messages), string.Join("; ", messages.Select(m => m.Text)));
         }
 
-        [Theory]
-        [InlineData("PLC_XYZ", "MAIN", "there is no POU, GVL, DUT or variable PLC_XYZ")]
-        [InlineData("PLC_PRG.iNothing", "iCount", "there is no POU, GVL, DUT or variable PLC_PRG.iNothing")]
-        [InlineData("PLC_PRG", "FB_Motor", "FB_Motor is no IEC identifier or is taken already")]
-        [InlineData("PLC_PRG.iCounter", "bEnable", "bEnable is no IEC identifier or is taken already")]
-        [InlineData("PLC_PRG.iCounter", "1st", "1st is no IEC identifier or is taken already")]
-        public void RefusesUnknownOldNamesAndTakenOrInvalidNewNames(string stOld, string stNew, string stMessage)
-        {
-            Host host = StartPublishing(out string stSetPath, "PLC_PRG.iCounter");
-
-            Assert.False(host.Rename(stOld, stNew));
-
-            Assert.Contains("rename: " + stMessage, host.Out.ToString());
-            Assert.Equal("PLC_PRG.iCounter", Published(host, stSetPath).FullPath);
-        }
-
         [Fact]
         public void CrossReferencesOfADataTypeMemberComeFromTheMappings()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.StandIn;
@@ -22,10 +23,10 @@ namespace IecSymbolPublishing.Tests
         public static readonly Guid SymbolSetFactory = TypeGuidOf(typeof(IecSymbolPublishingObjectFactory));
         public static readonly Guid PubSubFactory = TypeGuidOf(typeof(PubSubCommunicationObjectFactory));
 
-        public static Host Start(bool bDebug = false)
+        public static Host Start(bool bDebug = false, params string[] moreSwitches)
         {
             string stDirectory = Path.GetDirectoryName(typeof(TestHost).Assembly.Location);
-            Host host = Host.Start(Path.Combine(stDirectory, "sample.project.json"), bDebug ? new[] { "debug" } : new string[0],
+            Host host = Host.Start(Path.Combine(stDirectory, "sample.project.json"), (bDebug ? new[] { "debug" } : new string[0]).Concat(moreSwitches),
                 Path.Combine(stDirectory, "ELREVIA.IecSymbolPublishing.dll"));
             host.Out = new StringWriter();
             // An editor keeps its host's precompile set in the plug-in's static sync service: each test host starts

@@ -62,13 +62,13 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
 		}
 
 		/// <summary>
-		/// All is disabled when the mask already equals 31, None when it is already 0.
+		/// All is disabled when the mask already equals All (3), None when it is already 0.
 		/// </summary>
 		protected override void HandleEnableDisable()
 		{
 			if (EAlarmGroupSetFilter.All == _eFilter)
 			{
-				Enabled = 31u != _model.FilterColumns;
+				Enabled = (uint)EAlarmGroupSetFilter.All != _model.FilterColumns;
 			}
 			else if (EAlarmGroupSetFilter.None == _eFilter)
 			{

@@ -63,13 +63,13 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
 		}
 
 		/// <summary>
-		/// All is disabled at mask 31, None at mask 0, since clicking would change nothing.
+		/// All is disabled at mask All (3), None at mask 0, since clicking would change nothing.
 		/// </summary>
 		protected override void HandleEnableDisable()
 		{
 			if (EDataTypeSetFilter.All == _eFilter)
 			{
-				Enabled = 31u != _model.FilterColumns;
+				Enabled = (uint)EDataTypeSetFilter.All != _model.FilterColumns;
 			}
 			else if (EDataTypeSetFilter.None == _eFilter)
 			{

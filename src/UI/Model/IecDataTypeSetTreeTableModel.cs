@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using _3S.ElreVia.Controls.Controls;
+using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.UI.Renderer;
 
 namespace ELREVIA.IecSymbolPublishing.UI.Model
@@ -35,7 +37,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
             // The column order must match the column indices used by IecDataTypeSetNode and
             // IecDataTypeSetNodeComparer (0 symbol type, 1 members, 2 data type).
             UnderlyingModel.AddColumn(Strings.ttv_SymbolType_ColumnHeader, HorizontalAlignment.Left, _treeTableModelFilterHelper.RegisterRenderer(new HighlightningLabelTreeTableViewRenderer(false)), TextBoxTreeTableViewEditor.TextBox, true);
-            UnderlyingModel.AddColumn(Strings.ttv_DataTypeMembers_ColumnHeader, HorizontalAlignment.Left, LabelTreeTableViewRenderer.NormalString, TextBoxTreeTableViewEditor.TextBox, false);
+            UnderlyingModel.AddColumn(Strings.ttv_DataTypeMembers_ColumnHeader, HorizontalAlignment.Left, new DetailsButtonRenderer(), TextBoxTreeTableViewEditor.TextBox, false);
             // Editable only so that the link of the data type can be clicked in the editor.
             UnderlyingModel.AddColumn(Strings.ttv_DataType_ColumnHeader, HorizontalAlignment.Left, _treeTableModelFilterHelper.RegisterRenderer(new MultiLinkLabelTreeTableViewRenderer()), MultiLinkLabelTreeTableViewRendererEditor.Editor, true);
 
@@ -190,6 +192,29 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
         public IEnumerable<ITreeTableNodeSupportsSynchronize> GetNodesWithHint()
         {
             return RootNodes.Where(node => HintSeverityHelper.IsSeverityAvailable(node.HintSeverity));
+        }
+
+        /// <summary>
+        /// Draws the details button into the image area of the members column, where a click opens the members
+        /// (DataTypeControlEventListener); only types with members that can be opened get it.
+        /// </summary>
+        private sealed class DetailsButtonRenderer : LabelTreeTableViewRenderer
+        {
+            internal DetailsButtonRenderer() : base(false)
+            {
+            }
+
+            public override void DrawCell(TreeTableViewNode node, int nModelColumnIndex, Graphics g)
+            {
+                base.DrawCell(node, nModelColumnIndex, g);
+                IecDataTypeSetNode setNode = node.View.GetModelNode(node) as IecDataTypeSetNode;
+                if (setNode != null && !(setNode is InvalidDataTypeSetNode) && (setNode.DataTypeEntry as UserDefDataTypeEntry)?.HasChildren == true)
+                {
+                    Rectangle button = node.GetBounds(nModelColumnIndex, CellBoundsPortion.Image);
+                    ControlPaint.DrawButton(g, button, ButtonState.Normal);
+                    TextRenderer.DrawText(g, "...", node.View.Font, button, SystemColors.ControlText, TextFormatFlags.HorizontalCenter | TextFormatFlags.Bottom);
+                }
+            }
         }
     }
 }

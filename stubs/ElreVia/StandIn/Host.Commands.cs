@@ -16,13 +16,10 @@ namespace _3S.ElreVia.StandIn
     {
         private static readonly string[] ScriptActions = { "add-symbol", "change-symbol-type", "user-management", "nodeid-as-string" };
 
-        // What the user picks in the next modal dialog the plug-in shows; null: the user answers it in its window.
-        private string _stDialogAnswer;
-
         static partial void AddCommandActions(Dictionary<string, HostAction> actions)
         {
             actions["select"] = new HostAction("select POU[.VAR]", 1, (host, arguments) => host.Select(arguments[0]));
-            actions["answer"] = new HostAction("answer ENTRY", 1, (host, arguments) => host._stDialogAnswer = arguments[0]);
+            actions["answer"] = new HostAction("answer ENTRY", 1, (host, arguments) => host.AnswerNextDialog(arguments[0]));
             actions["command"] = new HostAction("command NAME", 1, (host, arguments) => host.RunContextMenuCommand(arguments[0]));
             actions["batch"] = new HostAction("batch WORD... -- ARG...", -1, (host, arguments) => host.RunBatch(arguments));
             actions["script"] = new HostAction("script ACTION ARG...", -1, (host, arguments) => host.RunScript(arguments));
@@ -68,11 +65,7 @@ namespace _3S.ElreVia.StandIn
                 return;
             }
             Out.WriteLine("Context menu: \"" + command.Name + "\"");
-            string[] arguments;
-            using (AnswerNextDialog())
-            {
-                arguments = command.CreateBatchArguments();
-            }
+            string[] arguments = command.CreateBatchArguments();
             if (arguments == null)
             {
                 Out.WriteLine("\"" + command.Name + "\" gave no arguments: nothing done");
@@ -112,39 +105,51 @@ namespace _3S.ElreVia.StandIn
             }
         }
 
-        // When an answer is given: a timer of the dialog's message loop that picks the entry in the dialog's list and presses
-        // its OK button (Cancel when no entry has that text), through the dialog's own controls. Null otherwise.
-        private Timer AnswerNextDialog()
+        // The next modal dialog the plug-in shows (a command's or an editor's) is answered through its own controls by a timer
+        // of the message loop it runs in (until a later start of the host): in a file dialog ENTRY is typed as the file name
+        // (its editable list) and its accept button pressed; in another dialog ENTRY is picked in its list and its OK button
+        // pressed (Cancel when no entry has that text). Without an answer the user answers the dialog in its window.
+        public void AnswerNextDialog(string stAnswer)
         {
-            if (_stDialogAnswer == null)
-            {
-                return null;
-            }
-            string stAnswer = _stDialogAnswer;
-            _stDialogAnswer = null;
             var timer = new Timer { Interval = 50 };
             timer.Tick += (sender, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
-                if (dialog == null)
+                if (Current == this && dialog == null)
                 {
                     return;
                 }
-                timer.Stop();
-                List<Control> controls = ControlsOf(dialog).ToList();
-                ComboBox list = controls.OfType<ComboBox>().FirstOrDefault();
-                int nIndex = list == null ? -1 : list.Items.Cast<object>().ToList().FindIndex(item => item.ToString() == stAnswer);
-                if (nIndex >= 0)
+                timer.Dispose();
+                if (Current == this)
                 {
-                    list.SelectedIndex = nIndex;
+                    Button button = FillIn(dialog, stAnswer, out string stDone);
+                    Out.WriteLine("Dialog \"" + dialog.Text + "\": " + stDone + ", pressed " + button.Text.Replace("&", string.Empty));
+                    button.PerformClick();
                 }
-                DialogResult result = nIndex >= 0 ? DialogResult.OK : DialogResult.Cancel;
-                Button button = controls.OfType<Button>().First(candidate => candidate.DialogResult == result);
-                Out.WriteLine("Dialog \"" + dialog.Text + "\": " + (nIndex >= 0 ? "picked \"" + stAnswer + "\", " : "no entry \"" + stAnswer + "\", ") + "pressed " + button.Text);
-                button.PerformClick();
             };
             timer.Start();
-            return timer;
+        }
+
+        // Fills the answer into the dialog; the button to press.
+        private static Button FillIn(Form dialog, string stAnswer, out string stDone)
+        {
+            List<Control> controls = ControlsOf(dialog).ToList();
+            ComboBox fileName = controls.OfType<ComboBox>().FirstOrDefault(box => box.DropDownStyle == ComboBoxStyle.DropDown);
+            if (fileName != null)
+            {
+                fileName.Text = stAnswer;
+                stDone = "typed \"" + stAnswer + "\"";
+                return (Button)dialog.AcceptButton;
+            }
+            ComboBox list = controls.OfType<ComboBox>().FirstOrDefault();
+            int nIndex = list == null ? -1 : list.Items.Cast<object>().ToList().FindIndex(item => item.ToString() == stAnswer);
+            if (nIndex >= 0)
+            {
+                list.SelectedIndex = nIndex;
+            }
+            stDone = (nIndex >= 0 ? "picked \"" : "no entry \"") + stAnswer + "\"";
+            DialogResult result = nIndex >= 0 ? DialogResult.OK : DialogResult.Cancel;
+            return controls.OfType<Button>().First(candidate => candidate.DialogResult == result);
         }
 
         private static void CloseWindows(object sender, EventArgs e)

@@ -1,4 +1,4 @@
-// Stand-in for the host: opening an object's editor in a window, and the online login/logout of the active application.
+// Stand-in for the host: opening an object's editor in a window, online login/logout, and deleting from the project.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,6 +19,41 @@ namespace _3S.ElreVia.StandIn
             actions["open"] = new HostAction("open OBJECTPATH-or-NAME", 1, (host, arguments) => host.OpenAndWait(arguments[0]));
             actions["login"] = new HostAction("login", 0, (host, arguments) => host.Login());
             actions["logout"] = new HostAction("logout", 0, (host, arguments) => host.Logout());
+            actions["remove"] = new HostAction("remove OBJECTPATH-or-NAME | POU.VAR", 1, (host, arguments) => host.Remove(arguments[0]));
+        }
+
+        // What the user deletes in the project while editors are open (they see it after their Refresh): an object of the
+        // project tree ("MotorAlarms"), with its declaration when it is a POU, GVL or DUT; or a variable declaration
+        // ("ST_Point.rZ"). The language model is rebuilt from the project.
+        public void Remove(string stName)
+        {
+            string[] names = stName.Split('.');
+            if (names.Length == 2 && FindDeclaration(names[0], out _, out _, out PouData pou)
+                && pou.Variables.RemoveAll(variable => variable.Name.Equals(names[1], StringComparison.OrdinalIgnoreCase)) > 0)
+            {
+                PrecompileModel.Load(Project);
+                Out.WriteLine("Removed the declaration " + stName);
+                return;
+            }
+            Guid objectGuid = names.Length == 1 ? (stName.Contains("/") ? GuidAtPath(stName) : FindObjectNamed(stName)) : Guid.Empty;
+            if (objectGuid == Guid.Empty)
+            {
+                Out.WriteLine("remove: there is no object or variable " + stName);
+                return;
+            }
+            PouData declaration = (Objects.GetObjectToRead(ProjectHandle, objectGuid).Object as PouObject)?.Data;
+            if (!Objects.RemoveObject(ProjectHandle, objectGuid))
+            {
+                Out.WriteLine("remove: a plug-in keeps " + stName);
+                return;
+            }
+            if (declaration != null)
+            {
+                Project.Devices.SelectMany(device => device.Applications).ToList()
+                    .ForEach(application => new[] { application.Pous, application.Gvls, application.Duts }.ToList().ForEach(list => list.Remove(declaration)));
+                PrecompileModel.Load(Project);
+            }
+            Out.WriteLine("Removed " + stName);
         }
 
         // Opens the object's editor view in a window of the frame; the object is given by its path or by its name.

@@ -92,10 +92,15 @@ namespace _3S.ElreVia.StandIn
 
         public ISequenceStatement Body { get; set; }
 
-        // The interface (pragmas, the header with its declarations, more declarations), the body, then the
-        // header's END_ keyword.
+        // The task that calls the POU (a comment), the interface (pragmas, the header with its declarations, more
+        // declarations), the body, then the header's END_ keyword.
         public void Write(List<string> lines)
         {
+            if (TaskReference != Guid.Empty)
+            {
+                string stTask = Host.Current.Objects.GetMetaObjectStub(Host.ProjectHandle, TaskReference)?.Name ?? TaskReference.ToString("B");
+                lines.Add("(* called by task " + stTask + " in slot " + Slot + " *)");
+            }
             Statement.WriteAll(Interface, lines, string.Empty);
             Statement.WriteAll(Body, lines, string.Empty);
             var declaration = (Interface as SequenceStatement)?.Statements.OfType<POUDeclarationStatement>().FirstOrDefault();

@@ -1,5 +1,6 @@
 // Stand-in for the host's OPC UA information model repository: the NodeSet2 models installed in it, found by model URI and
-// publication date. It comes with the OPC UA core model installed (the part of it the plug-in's PubSub export refers to).
+// publication date. It comes with the OPC UA core model installed (the part of it the plug-in's PubSub export refers to),
+// unless the host is started with the switch --no-opcua-core-model (an installation that lacks it).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,9 +15,14 @@ namespace _3S.ElreVia.StandIn
     {
         private readonly List<InstalledInformationModel> _models = new List<InstalledInformationModel>();
 
+        public const string NoCoreModelSwitch = "no-opcua-core-model";
+
         public OpcUaInformationModelRepository()
         {
-            Install(OpcUaCoreModel.Create());
+            if (!Host.Current.Switches.Contains(NoCoreModelSwitch))
+            {
+                Install(OpcUaCoreModel.Create());
+            }
         }
 
         // A model with the same URI, published on the date asked for or later (a newer model replaces the older one).
