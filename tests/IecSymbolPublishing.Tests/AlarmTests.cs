@@ -8,7 +8,6 @@ using _3S.ElreVia.Core.Views;
 using _3S.ElreVia.StandIn;
 using ELREVIA.IecSymbolPublishing;
 using ELREVIA.IecSymbolPublishing.Infrastructure.Messages;
-using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen;
 using ELREVIA.IecSymbolPublishing.UI.Model.AlarmGroup;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
 using ELREVIA.IecSymbolPublishing.UI.View;
@@ -29,8 +28,7 @@ namespace IecSymbolPublishing.Tests
 
         public AlarmTests()
         {
-            _host = TestHost.StartWithOpcUaServer(out string stServerPath);
-            _view = _host.OpenEditor(stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName);
+            _view = TestHost.OpenFirstSymbolSetEditor(out _host);
             _editor = (IecSymbolPublishingEditor)_view.Editor;
             var tabs = (TabControl)_view.Control.Controls.Find("_tabControlEditor", true).Single();
             tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(page => page.Controls.OfType<AlarmsGroupPublishingControl>().Any());

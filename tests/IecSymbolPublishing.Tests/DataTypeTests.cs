@@ -10,7 +10,6 @@ using _3S.ElreVia.Core.Views;
 using _3S.ElreVia.StandIn;
 using ELREVIA.IecSymbolPublishing;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
-using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen;
 using ELREVIA.IecSymbolPublishing.UI.Model;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
 using ELREVIA.IecSymbolPublishing.UI.View;
@@ -32,8 +31,7 @@ namespace IecSymbolPublishing.Tests
 
         public DataTypeTests()
         {
-            _host = TestHost.StartWithOpcUaServer(out string stServerPath);
-            _view = _host.OpenEditor(stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName);
+            _view = TestHost.OpenFirstSymbolSetEditor(out _host);
             _editor = (IecSymbolPublishingEditor)_view.Editor;
             var tabs = (TabControl)_view.Control.Controls.Find("_tabControlEditor", true).Single();
             tabs.SelectedTab = (TabPage)tabs.Controls.Find("_tabPageDataTypeEditor", false).Single();

@@ -31,8 +31,7 @@ namespace IecSymbolPublishing.Tests
 
         public EditorTests()
         {
-            _host = TestHost.StartWithOpcUaServer(out string stServerPath);
-            _view = _host.OpenEditor(stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName);
+            _view = TestHost.OpenFirstSymbolSetEditor(out _host);
             _editor = (IecSymbolPublishingEditor)_view.Editor;
             _precompile = Find<TreeTableView>("_ttvPrecompileSet");
             _symbols = Find<TreeTableView>("_ttvSymbolSet");

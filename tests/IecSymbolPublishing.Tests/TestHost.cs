@@ -5,7 +5,9 @@ using System.Linq;
 using System.Reflection;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.StandIn;
+using _3S.ElreVia.Core.Views;
 using ELREVIA.IecSymbolPublishing.Infrastructure;
+using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Infrastructure;
 using Xunit;
@@ -42,6 +44,13 @@ namespace IecSymbolPublishing.Tests
             host.AddObject(CommunicationManager, OpcUaServerFactory, null);
             stServerPath = host.FindChildPath(CommunicationManager, OpcUaServerFactory);
             return host;
+        }
+
+        // A host with an OPC UA server whose first symbol set's editor the frame has opened in a window.
+        public static IEditorView OpenFirstSymbolSetEditor(out Host host)
+        {
+            host = StartWithOpcUaServer(out string stServerPath);
+            return host.OpenEditor(stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName);
         }
 
         private static Guid TypeGuidOf(Type type)
