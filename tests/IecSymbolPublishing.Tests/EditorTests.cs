@@ -152,6 +152,23 @@ namespace IecSymbolPublishing.Tests
         }
 
         [Fact]
+        public void SyncOfARemovedVariableIsOneStepThatUndoTakesBackAndRedoAppliesAgain()
+        {
+            Drag("PLC_PRG", "iCounter");
+            Drag("PLC_PRG", "bEnable");
+            _host.Remove("PLC_PRG.iCounter");
+            Find<ToolStrip>("_toolStrip").Items["_RefreshToolStripButton"].PerformClick();
+
+            Find<ToolStrip>("toolStrip1").Items["_SyncToolStripButton"].PerformClick();
+            Assert.Equal(new[] { "bEnable" }, SymbolNames());
+            _host.Undo();
+            Assert.Equal(new[] { "iCounter", "bEnable" }, SymbolNames());
+            Assert.Equal(new[] { "iCounter", "bEnable" }, RowNames());
+            _host.Redo();
+            Assert.Equal(new[] { "bEnable" }, SymbolNames());
+        }
+
+        [Fact]
         public void TheResultsTabCountsThePublishedTagsAndItsLinkGeneratesCodeFromTheSavedSet()
         {
             Drag("PLC_PRG", "stPosition");
@@ -189,6 +206,18 @@ namespace IecSymbolPublishing.Tests
             Assert.False(_view.Control.Enabled);
             _host.Logout();
             Assert.True(_view.Control.Enabled);
+        }
+
+        [Fact]
+        public void AnEditorOpenedWhileTheApplicationIsLoggedInStartsLocked()
+        {
+            _view.Control.FindForm().Close();
+            _host.Login();
+            IEditorView view = _host.OpenEditor(StringsOpcUa.FirstSymbolSetDefaultName);
+            Assert.False(view.Control.Enabled);
+            _host.Logout();
+            Assert.True(view.Control.Enabled);
+            view.Control.FindForm().Close();
         }
 
         [Fact]

@@ -53,8 +53,10 @@ namespace ELREVIA.IecSymbolPublishing.UI.Actions
                     bool bIsLastRow = (selectedItem.SymbolSetItem == _symbolSetItems.Last().SymbolSetItem);
                     var enumedSymbol = _symbolPublishingUndoRedoPerformer.RemoveItemFromSymbolSet(bIsLastRow, selectedItem.SymbolSetItem.Id);
                     // The stored list is rebuilt from the items the performer returns, so undo
-                    // re-adds exactly what was removed.
-                    lstNewSymbolSetItems.Add(new RemoveNodeInfo(enumedSymbol, selectedItem.Index)); //should be non null as this happened previously
+                    // re-adds exactly what was removed; an item another action already removed is
+                    // not stored.
+                    if (enumedSymbol != null)
+                        lstNewSymbolSetItems.Add(new RemoveNodeInfo(enumedSymbol, selectedItem.Index));
                 }
             }
 

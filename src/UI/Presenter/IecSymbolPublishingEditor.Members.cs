@@ -7,7 +7,8 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
     public partial class IecSymbolPublishingEditor
     {
         /// <summary>
-        /// Sets the object this editor shows, and the application and device that own it.
+        /// Sets the object this editor shows, and the application and device that own it; the view starts locked
+        /// while that application is logged in.
         /// </summary>
         public void SetObject(int nProjectHandle, Guid objectGuid)
         {
@@ -15,6 +16,8 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
             this.ProjectHandle = nProjectHandle;
             this.ObjectGuid = objectGuid;
             ((IecSymbolPublishingObject)this.GetObjectToRead().Object).GetParentGuids(out _plcObjectGuid, out _applObjectGuid);
+            if (_owningIecSymbolPublishingEditorView != null)
+                _owningIecSymbolPublishingEditorView.Enabled = !this.IsLoggedIn();
         }
 
         /// <summary>
