@@ -8,6 +8,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
     public enum AcknowledgeMethod
     {
         AllAndComment,
+        All,
     }
 
     public interface IAlarm

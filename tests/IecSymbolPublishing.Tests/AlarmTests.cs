@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using _3S.ElreVia.AlarmConfigurationObjects;
 using _3S.ElreVia.Controls.Controls;
 using _3S.ElreVia.ControlsContrib.Menus;
 using _3S.ElreVia.Core.Views;
@@ -69,6 +70,21 @@ namespace IecSymbolPublishing.Tests
             sync.PerformClick();
             Assert.Empty(RowNames());
             Assert.False(sync.Enabled);
+        }
+
+        [Fact]
+        public void OnlyAlarmsWhoseClassAcknowledgesAllWithACommentAreStandard()
+        {
+            Drag("MotorTemplate");
+            var row = (AlarmGroupSetTreeTableNode)_groups.GetModelNode(_groups.Nodes[0]);
+            Assert.Contains("'All'", row.GetToolTipText(0));
+            Assert.Contains(APEnvironment.MessageStorage.GetMessages(IecSymbolPublishingMessageCategory.Instance), message => message.Text.StartsWith("SP0016") && message.Text.Contains("'All'"));
+
+            _host.Project.Devices[0].Applications[0].AlarmConfiguration.AlarmClasses.Single(alarmClass => alarmClass.Name == "Info").AcknowledgeMethod = AcknowledgeMethod.AllAndComment;
+            Find<ToolStrip>("_toolStrip").Items["_RefreshToolStripButton"].PerformClick();
+            row = (AlarmGroupSetTreeTableNode)_groups.GetModelNode(_groups.Nodes[0]);
+            Assert.Equal("MotorTemplate", row.GetToolTipText(0));
+            Assert.DoesNotContain(APEnvironment.MessageStorage.GetMessages(IecSymbolPublishingMessageCategory.Instance), message => message.Text.StartsWith("SP0016"));
         }
 
         [Fact]

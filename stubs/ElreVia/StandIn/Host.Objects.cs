@@ -71,7 +71,7 @@ namespace _3S.ElreVia.StandIn
             if (application.AlarmConfiguration != null)
             {
                 string stAlarmConfigurationPath = stPath + "/" + application.AlarmConfiguration.Name;
-                Guid alarmConfigurationGuid = AddProjectObject(applicationGuid, stAlarmConfigurationPath, new AlarmConfigurationObject());
+                Guid alarmConfigurationGuid = AddProjectObject(applicationGuid, stAlarmConfigurationPath, new AlarmConfigurationObject(application.AlarmConfiguration));
                 for (int nIndex = 0; nIndex < application.AlarmConfiguration.AlarmGroups.Count; nIndex++)
                 {
                     AlarmGroupData alarmGroup = application.AlarmConfiguration.AlarmGroups[nIndex];

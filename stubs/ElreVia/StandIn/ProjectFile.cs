@@ -2,6 +2,7 @@
 // host's). Read with Newtonsoft.Json; names in the file are the property names in camel case.
 using System.Collections.Generic;
 using System.IO;
+using _3S.ElreVia.AlarmConfigurationObjects;
 using Newtonsoft.Json;
 
 namespace _3S.ElreVia.StandIn
@@ -110,6 +111,16 @@ namespace _3S.ElreVia.StandIn
 
         // Alarm group templates: the alarms each instance of a function block raises.
         public List<AlarmGroupData> AlarmGroupTemplates { get; set; } = new List<AlarmGroupData>();
+
+        public List<AlarmClassData> AlarmClasses { get; set; } = new List<AlarmClassData>();
+    }
+
+    // An alarm class; the file names its acknowledge method ("AllAndComment", "All").
+    public class AlarmClassData : IAlarmClassObject
+    {
+        public string Name { get; set; }
+
+        public AcknowledgeMethod AcknowledgeMethod { get; set; }
     }
 
     public class AlarmGroupData
@@ -138,5 +149,8 @@ namespace _3S.ElreVia.StandIn
         public string Id { get; set; }
 
         public string Message { get; set; }
+
+        // The name of one of the alarm configuration's alarm classes.
+        public string AlarmClass { get; set; }
     }
 }

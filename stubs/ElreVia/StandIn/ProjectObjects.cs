@@ -135,8 +135,15 @@ namespace _3S.ElreVia.StandIn
 
     internal class AlarmConfigurationObject : HostObject, IAlarmConfigurationObject3
     {
+        public AlarmConfigurationObject(AlarmConfigurationData data)
+        {
+            AlarmClasses = data.AlarmClasses;
+        }
+
         // The file has no setting for it: alarm IDs are unique per alarm group.
         public bool GlobalUniqueAlarmIds => false;
+
+        public List<AlarmClassData> AlarmClasses { get; }
     }
 
     internal class AlarmGroupObject : HostObject, IAlarmGroupObject5
@@ -212,13 +219,25 @@ namespace _3S.ElreVia.StandIn
         }
     }
 
-    internal class Alarm : IAlarm
+    internal class Alarm : IAlarm4
     {
+        private readonly string _stAlarmClass;
+
         public Alarm(AlarmData data, uint nInternalId)
         {
             ID = data.Id;
             Message = data.Message;
             InternalID = nInternalId;
+            _stAlarmClass = data.AlarmClass;
+        }
+
+        // The alarm class of that name in the application's alarm configuration; none when the alarm names none or an unknown one.
+        public IAlarmClassObject GetAlarmClass2(int nProjectHandle, Guid applicationGuid)
+        {
+            IMetaObject application = Host.Current.Objects.GetObjectToRead(nProjectHandle, applicationGuid);
+            AlarmConfigurationObject configuration = application?.SubObjectGuids.Select(guid => Host.Current.Objects.GetObjectToRead(nProjectHandle, guid).Object)
+                .OfType<AlarmConfigurationObject>().FirstOrDefault();
+            return configuration?.AlarmClasses.FirstOrDefault(alarmClass => alarmClass.Name == _stAlarmClass);
         }
 
         public string ID { get; }
