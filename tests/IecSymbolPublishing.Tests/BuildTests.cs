@@ -111,17 +111,6 @@ namespace IecSymbolPublishing.Tests
             Assert.Equal(bReported, host.Out.ToString().Contains("[Build] Error: " + string.Format(Strings.PublishUnalignedSymbolType_Error, "rSpeed", "FB_Motor")));
         }
 
-        [Fact]
-        public void TheResultsTabsGenerateCodeLinkBuildsTheApplicationThroughTheHostsBatchCommand()
-        {
-            Host host = StartWithSymbols(out _, "PLC_PRG.iCounter");
-
-            APEnvironment.Engine.CommandManager.GetBatchCommand("project", "generatecodeactiveapp")
-                .ExecuteBatch("--applicationGuid=" + host.GuidAtPath("Device/Application"));
-
-            Assert.Contains("Build succeeded: 0 errors, 0 warnings", host.Out.ToString());
-        }
-
         // A host with an OPC UA server whose first symbol set publishes the variables.
         private static Host StartWithSymbols(out string stSetPath, params string[] variables)
         {

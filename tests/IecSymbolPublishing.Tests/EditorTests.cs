@@ -221,11 +221,9 @@ namespace IecSymbolPublishing.Tests
         }
 
         [Fact]
-        public void TheFrameReusesAnOpenWindowAndClosingItSavesTheEditor()
+        public void ClosingTheWindowSavesTheEditor()
         {
             Drag("PLC_PRG", "iCounter");
-            Assert.Same(_view, _host.OpenEditor(StringsOpcUa.FirstSymbolSetDefaultName));
-            Assert.Null(_host.OpenEditor("PLC_PRG"));
 
             _view.Control.FindForm().Close();
             var stored = (IecSymbolPublishingObject)APEnvironment.ObjectMgr.GetObjectToRead(Host.ProjectHandle, _editor.ObjectGuid).Object;

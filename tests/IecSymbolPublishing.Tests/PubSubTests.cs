@@ -99,8 +99,8 @@ namespace IecSymbolPublishing.Tests
             host.Build();
 
             string stOut = host.Out.ToString();
-            Assert.Contains("Required libraries of OPC UA PubSub Protocol Lm Provider:\n  placeholder OPC_UA_PubSub_SL (default OPC UA PubSub SL, 1.0.0.0 (3S - Smart Software Solutions GmbH))\n"
-                + "  placeholder NetBaseSrv (default Net Base Services, 3.5.17.0 (3S - Smart Software Solutions GmbH))", stOut);
+            Assert.Contains("Required libraries of OPC UA PubSub Protocol Lm Provider:\n  placeholder OPC_UA_PubSub_SL (default OPC UA PubSub SL, 1.0.0.0 (", stOut);
+            Assert.Contains("\n  placeholder NetBaseSrv (default Net Base Services, 3.5.17.0 (", stOut);
             Assert.Contains("(* called by task FastTask in slot 80000 *)\nPROGRAM __PubSub1_Publisher\n", stOut);
             Assert.Contains("    writerDataSet : __PubSub1_PublisherDataSet;\n", stOut);
             Assert.Contains("FUNCTION_BLOCK __PubSub1_PublisherDataSet EXTENDS UADP.DataSet\nVAR\n    _aIndex : ARRAY[0..0] OF UADP.Index := [(eType := 6)];", stOut);

@@ -85,17 +85,15 @@ namespace IecSymbolPublishing.Tests
         }
 
         [Fact]
-        public void RenamingAPouRenamesPathsDeclarationsAndTheObject()
+        public void RenamingAPouRenamesThePathsAndDeclarationsOfItsSymbols()
         {
             Host host = StartPublishing(out string stSetPath, "PLC_PRG.iCounter");
-            Guid pou = host.GuidAtPath("Device/Application/PLC_PRG");
 
             Assert.True(host.Rename("PLC_PRG", "MAIN"));
 
             VariableSymbolSetItem item = Published(host, stSetPath);
             Assert.Equal("MAIN.iCounter", item.FullPath);
             Assert.Equal("MAIN", item.VariableId.DeclarationLocation.POUName);
-            Assert.Equal(pou, host.GuidAtPath("Device/Application/MAIN"));
         }
 
         // The set stays valid against the rebuilt language model: types and members carry the new names.

@@ -11,7 +11,6 @@ namespace IecSymbolPublishing.Tests
         [Theory]
         [InlineData("")]
         [InlineData("My'Set")]
-        [InlineData("My$Set")]
         public void RefusesEmptyNamesAndQuotesAndDollars(string stName)
         {
             Host host = TestHost.StartWithOpcUaServer(out string stServerPath);

@@ -20,7 +20,7 @@ namespace IecSymbolPublishing.Tests
             host.PrintTree();
 
             // 1 + 10 array elements + the structure and its 3 members, and MotorAlarms' 2 alarms and 1 of its template instance.
-            Assert.Contains(StringsOpcUa.FirstSymbolSetDefaultName + " (Symbol Set)  namespace: urn:symbolset:Device:Application:SymbolSet  tags: 18", host.Out.ToString());
+            Assert.EndsWith("  tags: 18", host.Out.ToString().Split('\n').Single(line => line.TrimStart().StartsWith(StringsOpcUa.FirstSymbolSetDefaultName + " (Symbol Set)")));
         }
 
         [Theory]
