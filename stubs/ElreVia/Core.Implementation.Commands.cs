@@ -8,16 +8,7 @@ namespace _3S.ElreVia.Core.Implementation.Commands
         public BatchTooFewArgumentsException(string[] batchCommand, int nActual, int nExpected)
             : base(string.Format("Too few arguments for '{0}': {1} given, at least {2} expected.", string.Join(" ", batchCommand), nActual, nExpected))
         {
-            BatchCommand = batchCommand;
-            Actual = nActual;
-            Expected = nExpected;
         }
-
-        public string[] BatchCommand { get; }
-
-        public int Actual { get; }
-
-        public int Expected { get; }
     }
 
     public class BatchTooManyArgumentsException : Exception
@@ -25,15 +16,6 @@ namespace _3S.ElreVia.Core.Implementation.Commands
         public BatchTooManyArgumentsException(string[] batchCommand, int nActual, int nExpected)
             : base(string.Format("Too many arguments for '{0}': {1} given, at most {2} expected.", string.Join(" ", batchCommand), nActual, nExpected))
         {
-            BatchCommand = batchCommand;
-            Actual = nActual;
-            Expected = nExpected;
         }
-
-        public string[] BatchCommand { get; }
-
-        public int Actual { get; }
-
-        public int Expected { get; }
     }
 }

@@ -18,7 +18,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void ValidationReportsAPublishedVariableThatNoLongerExistsWithASummaryInTheBuild()
         {
-            Host host = StartWithSymbols(out _, "PLC_PRG.iCounter");
+            Host host = TestHost.StartWithSymbols(out _, "PLC_PRG.iCounter");
             host.Project.Devices[0].Applications[0].Pous.Single(pou => pou.Name == "PLC_PRG").Variables.RemoveAll(variable => variable.Name == "iCounter");
 
             Assert.False(host.Build());
@@ -32,7 +32,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void AnInvalidSymbolSetNameIsAFatalErrorThatStopsTheBuild()
         {
-            Host host = StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter");
             // A project from an older version may hold a name the plug-in refuses now: the host renames without asking it.
             object objectManager = ComponentModel.Singleton.GetSharedInstance(typeof(IObjectManager8));
             objectManager.GetType().GetMethod("RenameObject").Invoke(objectManager, new object[] { Host.ProjectHandle, host.GuidAtPath(stSetPath), "Set$1" });
@@ -48,10 +48,8 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void TheSymbolSetsLanguageModelTouchesThePublishedPathsAndHasAStructPerSymbolType()
         {
-            Host host = StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter", "PLC_PRG.stPosition");
-            IMetaObject set = APEnvironment.ObjectMgr.GetObjectToModify(Host.ProjectHandle, host.GuidAtPath(stSetPath));
-            ((IecSymbolPublishingObject)set.Object).MappedAlarmGroups.AddAlarmGroupEntry(host.GuidAtPath("Device/Application/AlarmConfiguration/MotorAlarms"), false);
-            APEnvironment.ObjectMgr.SetObject(set, true, null);
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter", "PLC_PRG.stPosition");
+            TestHost.Modify(host, stSetPath, set => set.MappedAlarmGroups.AddAlarmGroupEntry(host.GuidAtPath("Device/Application/AlarmConfiguration/MotorAlarms"), false));
 
             Assert.True(host.Build());
 
@@ -65,7 +63,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void TheOpcUaServersLanguageModelHasItsConfigurationANodeSetPerSetAndItsLibraries()
         {
-            Host host = StartWithSymbols(out string stSetPath, "PLC_PRG.stPosition");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.stPosition");
             host.AddObject(stSetPath.Substring(0, stSetPath.LastIndexOf('/')), TestHost.SymbolSetFactory, "Set2");
 
             Assert.True(host.Build());
@@ -83,7 +81,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void TheLateLanguageModelBuildsTheAddressSpaceWithTheSetsOptions()
         {
-            Host host = StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter");
             host.RunScript(new[] { "user-management", stSetPath, "true" });
             host.RunScript(new[] { "nodeid-as-string", stSetPath, "true" });
 
@@ -103,24 +101,12 @@ namespace IecSymbolPublishing.Tests
         [InlineData("x86", false)]
         public void OnATargetOtherThanX86TheUnalignedMembersOfAPackedFunctionBlockAreReported(string stProcessor, bool bReported)
         {
-            Host host = StartWithSymbols(out _, "PLC_PRG.fbMotor");
+            Host host = TestHost.StartWithSymbols(out _, "PLC_PRG.fbMotor");
             host.Project.Devices[0].Target.Processor = stProcessor;
 
             Assert.Equal(!bReported, host.Build());
 
             Assert.Equal(bReported, host.Out.ToString().Contains("[Build] Error: " + string.Format(Strings.PublishUnalignedSymbolType_Error, "rSpeed", "FB_Motor")));
-        }
-
-        // A host with an OPC UA server whose first symbol set publishes the variables.
-        private static Host StartWithSymbols(out string stSetPath, params string[] variables)
-        {
-            Host host = TestHost.StartWithOpcUaServer(out string stServerPath);
-            stSetPath = stServerPath + "/" + SetName;
-            foreach (string stVariable in variables)
-            {
-                host.RunScript(new[] { "add-symbol", stSetPath, stVariable });
-            }
-            return host;
         }
     }
 }

@@ -76,11 +76,8 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void ConditionIdExportWritesARowPerAlarmAndAlarmInstanceOfTheMappedGroups()
         {
-            Host host = TestHost.StartWithOpcUaServer(out string stServerPath);
-            string stSetPath = stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName;
-            IMetaObject set = APEnvironment.ObjectMgr.GetObjectToModify(Host.ProjectHandle, host.GuidAtPath(stSetPath));
-            ((IecSymbolPublishingObject)set.Object).MappedAlarmGroups.AddAlarmGroupEntry(host.GuidAtPath("Device/Application/AlarmConfiguration/MotorAlarms"), false);
-            APEnvironment.ObjectMgr.SetObject(set, true, null);
+            Host host = TestHost.StartWithSymbols(out string stSetPath);
+            TestHost.Modify(host, stSetPath, set => set.MappedAlarmGroups.AddAlarmGroupEntry(host.GuidAtPath("Device/Application/AlarmConfiguration/MotorAlarms"), false));
             string stCsv = Path.GetTempFileName();
             string stJson = Path.GetTempFileName();
 
@@ -117,7 +114,7 @@ namespace IecSymbolPublishing.Tests
                 "script", "change-symbol-type", "SymbolSet", "stPosition", "FB_Motor",
                 "script", "user-management", "SymbolSet", "true", "script", "nodeid-as-string", "SymbolSet", "true");
 
-            IecSymbolPublishingObject set = SymbolSet(host, stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName);
+            IecSymbolPublishingObject set = TestHost.SymbolSet(host, stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName);
             Assert.Equal(new[] { "stPosition:FB_Motor", "fbMotor:FB_Motor" }, set.IecSymbolSet.All().Select(item => item.Name + ":" + item.SymbolType));
             Assert.True(set.UseUsermanagmentForAccessRights && set.NodeIdAsString);
         }
@@ -155,14 +152,9 @@ namespace IecSymbolPublishing.Tests
             return host.Out.ToString();
         }
 
-        private static IecSymbolPublishingObject SymbolSet(Host host, string stPath)
-        {
-            return (IecSymbolPublishingObject)APEnvironment.ObjectMgr.GetObjectToRead(Host.ProjectHandle, host.GuidAtPath(stPath)).Object;
-        }
-
         private static string[] SymbolNames(Host host, string stPath)
         {
-            return SymbolSet(host, stPath).IecSymbolSet.All().Select(item => item.Name).ToArray();
+            return TestHost.SymbolSet(host, stPath).IecSymbolSet.All().Select(item => item.Name).ToArray();
         }
     }
 }

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core.ComponentModel;
 using _3S.ElreVia.Core.Messages;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.Views;
 using _3S.ElreVia.StandIn;
-using ELREVIA.IecSymbolPublishing.Application;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration;
 using ELREVIA.IecSymbolPublishing.Infrastructure;
@@ -19,36 +17,15 @@ namespace IecSymbolPublishing.Tests
     // Renames through the host's refactoring, which hands them to the plug-in's refactoring support; cross references.
     public class RefactoringTests
     {
-        private static IObjectManager8 Objects => (IObjectManager8)ComponentModel.Singleton.GetSharedInstance(typeof(IObjectManager8));
-
-        // A host whose first symbol set publishes the variables (through the plug-in's scripting entry); the set's path.
-        private static Host StartPublishing(out string stSetPath, params string[] paths)
-        {
-            Host host = TestHost.StartWithOpcUaServer(out string stServerPath);
-            stSetPath = host.FindChildPath(stServerPath, TestHost.SymbolSetFactory);
-            IMetaObject metaObject = Objects.GetObjectToModify(Host.ProjectHandle, host.GuidAtPath(stSetPath));
-            foreach (string stPath in paths)
-            {
-                new TestAutomationSupportService().AddSymbol(metaObject, stPath);
-            }
-            Objects.SetObject(metaObject, true, null);
-            return host;
-        }
-
-        private static IecSymbolPublishingObject SymbolSet(Host host, string stSetPath)
-        {
-            return (IecSymbolPublishingObject)Objects.GetObjectToRead(Host.ProjectHandle, host.GuidAtPath(stSetPath)).Object;
-        }
-
         private static VariableSymbolSetItem Published(Host host, string stSetPath)
         {
-            return SymbolSet(host, stSetPath).IecSymbolSet.All().OfType<VariableSymbolSetItem>().Single();
+            return TestHost.SymbolSet(host, stSetPath).IecSymbolSet.All().OfType<VariableSymbolSetItem>().Single();
         }
 
         [Fact]
         public void RenamingAPublishedVariableUpdatesItsPathAndId()
         {
-            Host host = StartPublishing(out string stSetPath, "PLC_PRG.stPosition");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.stPosition");
 
             Host.Actions["rename"].Run(host, new[] { "PLC_PRG.stPosition", "stPos" });
 
@@ -61,7 +38,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void AnOpenEditorReReadsTheRenamedPou()
         {
-            Host host = StartPublishing(out string stSetPath, "PLC_PRG.iCounter");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter");
             IEditorView view = host.OpenEditor(stSetPath);
 
             host.Rename("PLC_PRG", "MAIN");
@@ -87,7 +64,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void RenamingAPouRenamesThePathsAndDeclarationsOfItsSymbols()
         {
-            Host host = StartPublishing(out string stSetPath, "PLC_PRG.iCounter");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter");
 
             Assert.True(host.Rename("PLC_PRG", "MAIN"));
 
@@ -100,12 +77,12 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void RenamingADataTypeAndAMemberUpdatesTypesAndMappings()
         {
-            Host host = StartPublishing(out string stSetPath, "PLC_PRG.stPosition");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.stPosition");
 
             Assert.True(host.Rename("ST_Point", "ST_Position"));
             Assert.True(host.Rename("ST_Position.rX", "rPosX"));
 
-            IecSymbolPublishingObject set = SymbolSet(host, stSetPath);
+            IecSymbolPublishingObject set = TestHost.SymbolSet(host, stSetPath);
             UserDefDataTypeEntry dataType = set.IecDataTypeSet.AllDataTypes().Single();
             Assert.Equal("ST_Position", Published(host, stSetPath).IecType.BaseIecTypeName);
             Assert.Equal("ST_Position", dataType.IecType.BaseIecTypeName);
@@ -116,7 +93,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void CrossReferencesOfADataTypeMemberComeFromTheMappings()
         {
-            Host host = StartPublishing(out string stSetPath, "PLC_PRG.stPosition");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.stPosition");
 
             Host.Actions["crossref"].Run(host, new[] { "st_point.rx" });
 

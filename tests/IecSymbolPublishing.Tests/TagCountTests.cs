@@ -14,8 +14,8 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void TreeShowsTheTagCountOfThePublishedSymbolsAndMappedAlarms()
         {
-            Host host = StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter", "PLC_PRG.aValues", "PLC_PRG.stPosition");
-            Modify(host, stSetPath, set => set.MappedAlarmGroups.AddAlarmGroupEntry(host.GuidAtPath("Device/Application/AlarmConfiguration/MotorAlarms"), false));
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.iCounter", "PLC_PRG.aValues", "PLC_PRG.stPosition");
+            TestHost.Modify(host, stSetPath, set => set.MappedAlarmGroups.AddAlarmGroupEntry(host.GuidAtPath("Device/Application/AlarmConfiguration/MotorAlarms"), false));
 
             host.PrintTree();
 
@@ -31,7 +31,7 @@ namespace IecSymbolPublishing.Tests
         [InlineData("PLC_PRG", 26)]
         public void AnArrayCountsItsElementsAStructureOrPouItselfAndItsMembers(string stSymbol, int nExpected)
         {
-            Host host = StartWithSymbols(out string stSetPath, stSymbol);
+            Host host = TestHost.StartWithSymbols(out string stSetPath, stSymbol);
 
             Assert.Equal((ulong)nExpected, TagCount(host, stSetPath));
         }
@@ -39,9 +39,9 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void AnUncheckedMemberOfAPublishedPouIsNotCounted()
         {
-            Host host = StartWithSymbols(out string stSetPath, "PLC_PRG");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG");
 
-            Modify(host, stSetPath, set => set.IecDataTypeSet.GetMemberEntriesFor(set.IecDataTypeSet.AllDataTypes().Single(type => type.SymbolType == "PLC_PRG"))
+            TestHost.Modify(host, stSetPath, set => set.IecDataTypeSet.GetMemberEntriesFor(set.IecDataTypeSet.AllDataTypes().Single(type => type.SymbolType == "PLC_PRG"))
                 .Single(member => member.Name == "aValues").Checked = false);
 
             Assert.Equal(16ul, TagCount(host, stSetPath));
@@ -50,7 +50,7 @@ namespace IecSymbolPublishing.Tests
         [Fact]
         public void TheResultsListAStructureWithItsMembersAndAnArrayWithItsElementType()
         {
-            Host host = StartWithSymbols(out string stSetPath, "PLC_PRG.stPosition", "PLC_PRG.aValues");
+            Host host = TestHost.StartWithSymbols(out string stSetPath, "PLC_PRG.stPosition", "PLC_PRG.aValues");
             IMetaObject set = APEnvironment.ObjectMgr.GetObjectToRead(Host.ProjectHandle, host.GuidAtPath(stSetPath));
             var symbolSet = (IecSymbolPublishingObject)set.Object;
 
@@ -60,24 +60,6 @@ namespace IecSymbolPublishing.Tests
             Assert.Equal(new[] { "stPosition DataType ST_Point 4", "aValues Array INT 10" },
                 roots.Select(symbol => symbol.PathToSymbol + " " + symbol.KindOfSymbol + " " + symbol.SymbolType + " " + symbol.TotalSymbols));
             Assert.Equal(new[] { "rX", "rY", "rZ" }, roots[0].SubItems.Select(member => member.PathToSymbol));
-        }
-
-        private static Host StartWithSymbols(out string stSetPath, params string[] symbols)
-        {
-            Host host = TestHost.StartWithOpcUaServer(out string stServerPath);
-            stSetPath = stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName;
-            foreach (string stSymbol in symbols)
-            {
-                host.RunScript(new[] { "add-symbol", stSetPath, stSymbol });
-            }
-            return host;
-        }
-
-        private static void Modify(Host host, string stSetPath, System.Action<IecSymbolPublishingObject> change)
-        {
-            IMetaObject set = APEnvironment.ObjectMgr.GetObjectToModify(Host.ProjectHandle, host.GuidAtPath(stSetPath));
-            change((IecSymbolPublishingObject)set.Object);
-            APEnvironment.ObjectMgr.SetObject(set, true, null);
         }
 
         private static ulong TagCount(Host host, string stSetPath)

@@ -4,8 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.StandIn;
 using _3S.ElreVia.Core.Views;
+using ELREVIA.IecSymbolPublishing;
 using ELREVIA.IecSymbolPublishing.Infrastructure;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen;
 using ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Infrastructure;
@@ -44,6 +46,31 @@ namespace IecSymbolPublishing.Tests
             host.AddObject(CommunicationManager, OpcUaServerFactory, null);
             stServerPath = host.FindChildPath(CommunicationManager, OpcUaServerFactory);
             return host;
+        }
+
+        // A host with an OPC UA server whose first symbol set publishes the variables (through the plug-in's scripting entry); the set's path.
+        public static Host StartWithSymbols(out string stSetPath, params string[] variables)
+        {
+            Host host = StartWithOpcUaServer(out string stServerPath);
+            stSetPath = stServerPath + "/" + StringsOpcUa.FirstSymbolSetDefaultName;
+            foreach (string stVariable in variables)
+            {
+                host.RunScript(new[] { "add-symbol", stSetPath, stVariable });
+            }
+            return host;
+        }
+
+        public static IecSymbolPublishingObject SymbolSet(Host host, string stSetPath)
+        {
+            return (IecSymbolPublishingObject)APEnvironment.ObjectMgr.GetObjectToRead(Host.ProjectHandle, host.GuidAtPath(stSetPath)).Object;
+        }
+
+        // Changes the symbol set and stores it.
+        public static void Modify(Host host, string stSetPath, Action<IecSymbolPublishingObject> change)
+        {
+            IMetaObject set = APEnvironment.ObjectMgr.GetObjectToModify(Host.ProjectHandle, host.GuidAtPath(stSetPath));
+            change((IecSymbolPublishingObject)set.Object);
+            APEnvironment.ObjectMgr.SetObject(set, true, null);
         }
 
         // A host with an OPC UA server whose first symbol set's editor the frame has opened in a window.
