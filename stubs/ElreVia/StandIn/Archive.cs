@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.Text;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.Objects;
@@ -22,10 +21,7 @@ namespace _3S.ElreVia.StandIn
             Primitive,
             String,
             Guid,
-            DateTime,
-            TimeSpan,
             Enum,
-            Array,
             List,
             Dictionary,
             Object,
@@ -82,29 +78,12 @@ namespace _3S.ElreVia.StandIn
                 field.SetValue(target, value);
                 return;
             }
-            var property = (PropertyInfo)member;
-            if (property.GetSetMethod(true) != null)
-            {
-                property.SetValue(target, value);
-                return;
-            }
-            // A get-only auto property: its backing field.
-            FieldInfo backingField = property.DeclaringType.GetField("<" + property.Name + ">k__BackingField", MemberFlags);
-            if (backingField == null)
-            {
-                throw new NotSupportedException("The archive cannot set " + property.DeclaringType.FullName + "." + property.Name + ".");
-            }
-            backingField.SetValue(target, value);
+            ((PropertyInfo)member).SetValue(target, value);
         }
 
         internal static void WriteType(BinaryWriter writer, Type type)
         {
-            if (type.IsArray)
-            {
-                writer.Write((byte)1);
-                WriteType(writer, type.GetElementType());
-            }
-            else if (type.IsGenericType)
+            if (type.IsGenericType)
             {
                 writer.Write((byte)2);
                 WriteTypeName(writer, type.GetGenericTypeDefinition());
@@ -126,8 +105,6 @@ namespace _3S.ElreVia.StandIn
         {
             switch (reader.ReadByte())
             {
-                case 1:
-                    return ReadType(reader).MakeArrayType();
                 case 2:
                     Type definition = ReadTypeName(reader);
                     var arguments = new Type[reader.ReadInt32()];
@@ -203,7 +180,7 @@ namespace _3S.ElreVia.StandIn
                 Archive.WriteType(_writer, type);
                 _writer.Write(Convert.ToInt64(value));
             }
-            else if (type.IsPrimitive || value is decimal)
+            else if (type.IsPrimitive)
             {
                 WriteTag(Archive.Tag.Primitive);
                 Archive.WriteType(_writer, type);
@@ -218,16 +195,6 @@ namespace _3S.ElreVia.StandIn
             {
                 WriteTag(Archive.Tag.Guid);
                 _writer.Write(guid.ToByteArray());
-            }
-            else if (value is DateTime dateTime)
-            {
-                WriteTag(Archive.Tag.DateTime);
-                _writer.Write(dateTime.ToBinary());
-            }
-            else if (value is TimeSpan timeSpan)
-            {
-                WriteTag(Archive.Tag.TimeSpan);
-                _writer.Write(timeSpan.Ticks);
             }
             else if (value is GenericObject2)
             {
@@ -252,16 +219,6 @@ namespace _3S.ElreVia.StandIn
                 {
                     _writer.Write(stName);
                     WriteValue(archivable.GetSerializableValue(stName));
-                }
-            }
-            else if (value is Array array)
-            {
-                WriteTag(Archive.Tag.Array);
-                Archive.WriteType(_writer, type);
-                _writer.Write(array.Length);
-                foreach (object element in array)
-                {
-                    WriteValue(element);
                 }
             }
             else if (value is IDictionary dictionary)
@@ -311,8 +268,6 @@ namespace _3S.ElreVia.StandIn
                 case ulong n: _writer.Write(n); break;
                 case float f: _writer.Write(f); break;
                 case double f: _writer.Write(f); break;
-                case decimal f: _writer.Write(f); break;
-                case char c: _writer.Write(c); break;
                 default: throw new NotSupportedException("The archive cannot store a " + value.GetType().FullName + ".");
             }
         }
@@ -369,14 +324,8 @@ namespace _3S.ElreVia.StandIn
                     return _reader.ReadString();
                 case Archive.Tag.Guid:
                     return new Guid(_reader.ReadBytes(16));
-                case Archive.Tag.DateTime:
-                    return DateTime.FromBinary(_reader.ReadInt64());
-                case Archive.Tag.TimeSpan:
-                    return new TimeSpan(_reader.ReadInt64());
                 case Archive.Tag.Enum:
                     return Enum.ToObject(Archive.ReadType(_reader), _reader.ReadInt64());
-                case Archive.Tag.Array:
-                    return ReadArray(Archive.ReadType(_reader));
                 case Archive.Tag.List:
                     return ReadList(Archive.ReadType(_reader));
                 case Archive.Tag.Dictionary:
@@ -405,26 +354,13 @@ namespace _3S.ElreVia.StandIn
                 case TypeCode.UInt64: return _reader.ReadUInt64();
                 case TypeCode.Single: return _reader.ReadSingle();
                 case TypeCode.Double: return _reader.ReadDouble();
-                case TypeCode.Decimal: return _reader.ReadDecimal();
-                case TypeCode.Char: return _reader.ReadChar();
                 default: throw new InvalidDataException("The archive holds the unknown primitive " + type.FullName + ".");
             }
         }
 
-        private object ReadArray(Type type)
-        {
-            var array = Array.CreateInstance(type.GetElementType(), _reader.ReadInt32());
-            _read.Add(array);
-            for (int nIndex = 0; nIndex < array.Length; nIndex++)
-            {
-                array.SetValue(ReadValue(), nIndex);
-            }
-            return array;
-        }
-
         private object ReadList(Type type)
         {
-            var list = (IList)Create(type);
+            var list = (IList)Activator.CreateInstance(type, true);
             _read.Add(list);
             int nCount = _reader.ReadInt32();
             for (int nIndex = 0; nIndex < nCount; nIndex++)
@@ -436,7 +372,7 @@ namespace _3S.ElreVia.StandIn
 
         private object ReadDictionary(Type type)
         {
-            var dictionary = (IDictionary)Create(type);
+            var dictionary = (IDictionary)Activator.CreateInstance(type, true);
             _read.Add(dictionary);
             int nCount = _reader.ReadInt32();
             for (int nIndex = 0; nIndex < nCount; nIndex++)
@@ -449,7 +385,7 @@ namespace _3S.ElreVia.StandIn
 
         private object ReadObject(Type type)
         {
-            var obj = (GenericObject2)Create(type);
+            var obj = (GenericObject2)Activator.CreateInstance(type, true);
             _read.Add(obj);
             var members = Archive.SerializedMembers(type).ToDictionary(member => member.Key, member => member.Value);
             int nCount = _reader.ReadInt32();
@@ -469,7 +405,7 @@ namespace _3S.ElreVia.StandIn
         private object ReadArchivable(Type type)
         {
             // Boxed, so that a struct keeps the values set on it.
-            var archivable = (IArchivable3)Create(type);
+            var archivable = (IArchivable3)Activator.CreateInstance(type, true);
             if (!type.IsValueType)
             {
                 _read.Add(archivable);
@@ -482,16 +418,6 @@ namespace _3S.ElreVia.StandIn
             }
             archivable.AfterDeserialize();
             return archivable;
-        }
-
-        // Through the type's parameterless constructor, public or not; without one, an empty instance.
-        private static object Create(Type type)
-        {
-            if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-            {
-                return Activator.CreateInstance(type, true);
-            }
-            return FormatterServices.GetUninitializedObject(type);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using _3S.ElreVia.Core.ComponentModel;
 using _3S.ElreVia.Core.Components;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Messages;
@@ -23,8 +22,6 @@ namespace _3S.ElreVia.StandIn
         private readonly Dictionary<Guid, CompiledApplicationSet> _compiledSets = new Dictionary<Guid, CompiledApplicationSet>();
 
         private static TextWriter Out => Host.Current.Out;
-
-        private static IObjectManager8 Objects => Host.SharedService<IObjectManager8>(typeof(IObjectManager8));
 
         // Null for an application the project does not have.
         public ILMCompiledApplicationSet GetCompiledApplicationSet(Guid applicationGuid)
@@ -46,7 +43,7 @@ namespace _3S.ElreVia.StandIn
             {
                 return null;
             }
-            if (!_compiledSets.TryGetValue(applicationGuid, out CompiledApplicationSet compiled) || compiled.PrecompileSet != precompileSet || compiled.Generation != precompileSet.Generation)
+            if (!_compiledSets.TryGetValue(applicationGuid, out CompiledApplicationSet compiled) || compiled.Generation != precompileSet.Generation)
             {
                 _builtLanguageModels.TryGetValue(applicationGuid, out List<LanguageModel> languageModels);
                 compiled = new CompiledApplicationSet(precompileSet, languageModels ?? new List<LanguageModel>());
@@ -63,7 +60,7 @@ namespace _3S.ElreVia.StandIn
         {
             Host.Current.PrecompileModel.Load(Host.Current.Project);
             MessageStorage.ClearMessages(BuildCategory);
-            Out.WriteLine("------ Build started: application " + PathOf(applicationGuid) + " ------");
+            Out.WriteLine("------ Build started: application " + Host.Current.ObjectPath(applicationGuid) + " ------");
 
             var beforeCompile = new BeforeCompileEventArgs(applicationGuid);
             Raise(BeforeCompile, beforeCompile, "BeforeCompile");
@@ -78,7 +75,7 @@ namespace _3S.ElreVia.StandIn
 
             var builder = new LanguageModelBuilder();
             var languageModels = new List<ILanguageModel>();
-            foreach (IMetaObject metaObject in ObjectsBelow(applicationGuid))
+            foreach (IMetaObject metaObject in Host.Current.Objects.GetDescendants(applicationGuid))
             {
                 ILanguageModel languageModel = LanguageModelOf(metaObject, builder);
                 if (languageModel != null)
@@ -97,11 +94,11 @@ namespace _3S.ElreVia.StandIn
 
             foreach (ILanguageModel languageModel in languageModels)
             {
-                Print("Language model of " + PathOf(languageModel.LanguageModelObject), languageModel);
+                Print("Language model of " + Host.Current.ObjectPath(languageModel.LanguageModelObject), languageModel);
             }
             foreach (ILanguageModel languageModel in addLateLanguageModel.StructuredLanguageModelList)
             {
-                Print("Late language model of " + PathOf(languageModel.LanguageModelObject), languageModel);
+                Print("Late language model of " + Host.Current.ObjectPath(languageModel.LanguageModelObject), languageModel);
             }
             return Summary(null);
         }
@@ -131,10 +128,9 @@ namespace _3S.ElreVia.StandIn
         // What each of the plug-in's required-library consumers needs for the objects of its type in the application.
         private static void PrintRequiredLibraries(Guid applicationGuid)
         {
-            foreach (Type consumerType in ComponentModel.Singleton.FindPlugInTypes(typeof(IRequiredLibraryConsumer)))
+            foreach (IRequiredLibraryConsumer consumer in Host.PlugInInstances<IRequiredLibraryConsumer>())
             {
-                var consumer = (IRequiredLibraryConsumer)ComponentModel.Singleton.GetSharedInstance(consumerType);
-                if (!ObjectsBelow(applicationGuid).Any(metaObject => consumer.ManagedObjectType.IsInstanceOfType(metaObject.Object)))
+                if (!Host.Current.Objects.GetDescendants(applicationGuid).Any(metaObject => consumer.ManagedObjectType.IsInstanceOfType(metaObject.Object)))
                 {
                     continue;
                 }
@@ -203,32 +199,6 @@ namespace _3S.ElreVia.StandIn
             Out.WriteLine("Build " + (bSucceeded ? "succeeded" : "failed") + ": " + nErrors + " errors, " + nWarnings + " warnings"
                 + (stStopped == null ? string.Empty : " (" + stStopped + ")"));
             return bSucceeded;
-        }
-
-        // The objects below the application, depth first.
-        private static IEnumerable<IMetaObject> ObjectsBelow(Guid parentGuid)
-        {
-            IMetaObject parent = Objects.GetObjectToRead(Host.ProjectHandle, parentGuid);
-            foreach (Guid childGuid in parent?.SubObjectGuids ?? new Guid[0])
-            {
-                IMetaObject child = Objects.GetObjectToRead(Host.ProjectHandle, childGuid);
-                yield return child;
-                foreach (IMetaObject below in ObjectsBelow(childGuid))
-                {
-                    yield return below;
-                }
-            }
-        }
-
-        // The object's path of names below the project ("Device/Application").
-        private static string PathOf(Guid objectGuid)
-        {
-            var names = new List<string>();
-            for (IMetaObjectStub stub = Objects.GetMetaObjectStub(Host.ProjectHandle, objectGuid); stub != null; stub = Objects.GetMetaObjectStub(Host.ProjectHandle, stub.ParentObjectGuid))
-            {
-                names.Insert(0, stub.Name);
-            }
-            return names.Count == 0 ? objectGuid.ToString("B") : string.Join("/", names);
         }
 
         // A build error of the host itself (a provider or handler that failed).

@@ -15,7 +15,6 @@ namespace _3S.ElreVia.StandIn
 
         public CompiledApplicationSet(PrecompileSet precompileSet, IEnumerable<LanguageModel> languageModels)
         {
-            PrecompileSet = precompileSet;
             Generation = precompileSet.Generation;
             _set = new PrecompileSet(precompileSet.ApplicationGuid, null, precompileSet.PointerSize);
             foreach (PrecompileSignature signature in precompileSet.Signatures)
@@ -43,15 +42,13 @@ namespace _3S.ElreVia.StandIn
             }
         }
 
-        public PrecompileSet PrecompileSet { get; }
-
         // The precompile set's generation this view was made of.
         public int Generation { get; }
 
-        // The project file sets no compiler defines.
+        // The application's compiler defines (its "defines" in the project file).
         public bool IsDefined(string stDefine)
         {
-            return false;
+            return (Host.Current.Objects.GetObjectToRead(Host.ProjectHandle, _set.ApplicationGuid)?.Object as ApplicationObject)?.Data.Defines.Contains(stDefine) == true;
         }
 
         public ISignature GetSignature(string stName)

@@ -57,8 +57,7 @@ namespace _3S.ElreVia.StandIn
         // commands (e.g. "project generatecodeactiveapp", the build) and the plug-in's.
         internal ICommand FindBatchCommand(params string[] words)
         {
-            return Host.BatchCommands.Concat(ComponentModel.Singleton.FindPlugInTypes(typeof(ICommand))
-                .Select(type => (ICommand)ComponentModel.Singleton.GetSharedInstance(type)))
+            return Host.BatchCommands.Concat(Host.PlugInInstances<ICommand>())
                 .FirstOrDefault(command => command.BatchCommand != null && command.BatchCommand.SequenceEqual(words, StringComparer.OrdinalIgnoreCase));
         }
 
@@ -79,7 +78,7 @@ namespace _3S.ElreVia.StandIn
         {
             public Project()
             {
-                var objectManager = (IObjectManager8)ComponentModel.Singleton.GetSharedInstance(typeof(IObjectManager8));
+                var objectManager = Host.Current.Objects;
                 objectManager.ObjectAdded += (sender, e) => Dirty = true;
                 objectManager.ObjectModified += (sender, e) => Dirty = true;
                 objectManager.ObjectRenamed += (sender, e) => Dirty = true;

@@ -58,16 +58,11 @@ namespace _3S.ElreVia.StandIn
 
         private static IModelessEditorViewFactory FindFactory(IMetaObjectStub mos, Guid factoryGuid)
         {
-            IEnumerable<Type> factoryTypes = ComponentModel.Singleton.FindPlugInTypes(typeof(IModelessEditorViewFactory));
-            if (factoryGuid != Guid.Empty)
-            {
-                Type wanted = ComponentModel.Singleton.FindPlugInType(factoryGuid);
-                factoryTypes = factoryTypes.Where(type => type == wanted);
-            }
-            IObject obj = ((IObjectManager8)ComponentModel.Singleton.GetSharedInstance(typeof(IObjectManager8))).GetObjectToRead(mos.ProjectHandle, mos.ObjectGuid).Object;
-            Type[] embeddedTypes = (obj.EmbeddedObjects ?? new IEmbeddedObject[0]).Select(embedded => embedded.GetType()).ToArray();
-            return factoryTypes.Select(type => (IModelessEditorViewFactory)ComponentModel.Singleton.GetSharedInstance(type))
-                .FirstOrDefault(factory => factory.AcceptsObjectType(mos.ObjectType, embeddedTypes));
+            Type wanted = ComponentModel.Singleton.FindPlugInType(factoryGuid);
+            IObject obj = Host.Current.Objects.GetObjectToRead(mos.ProjectHandle, mos.ObjectGuid).Object;
+            Type[] embeddedTypes = obj.EmbeddedObjects.Select(embedded => embedded.GetType()).ToArray();
+            return Host.PlugInInstances<IModelessEditorViewFactory>()
+                .FirstOrDefault(factory => (factoryGuid == Guid.Empty || factory.GetType() == wanted) && factory.AcceptsObjectType(mos.ObjectType, embeddedTypes));
         }
 
         // The window: the view's control, with the host's menu (File > Close, Edit > Undo/Redo to the view, Online > Login/Logout).

@@ -49,14 +49,13 @@ namespace _3S.ElreVia.StandIn
         // Guid.Empty when the factory is not offered there or the name is refused (both printed).
         public Guid AddObject(string stParentPath, Guid factoryTypeGuid, string stName)
         {
-            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
             IObjectFactory factory = Factory(factoryTypeGuid);
             Guid parentGuid = GuidAtPath(stParentPath);
             if (parentGuid == Guid.Empty)
             {
                 throw new ArgumentException("No object " + stParentPath);
             }
-            IMetaObject parent = objectManager.GetObjectToRead(ProjectHandle, parentGuid);
+            IMetaObject parent = Objects.GetObjectToRead(ProjectHandle, parentGuid);
             if (!factory.AcceptsParentObject(parent.Object))
             {
                 Out.WriteLine("Add Object: \"" + factory.Name + "\" is not offered below " + stParentPath);
@@ -84,7 +83,7 @@ namespace _3S.ElreVia.StandIn
             }
 
             Guid objectGuid = GuidOf(stParentPath + "/" + stObjectName);
-            objectManager.AddObject(ProjectHandle, parentGuid, objectGuid, factory.Create(), stObjectName, -1);
+            Objects.AddObject(ProjectHandle, parentGuid, objectGuid, factory.Create(), stObjectName, -1);
             Out.WriteLine("Added " + factory.Name + " \"" + stObjectName + "\" below " + stParentPath);
             factory.ObjectCreated(ProjectHandle, objectGuid);
             return objectGuid;
@@ -95,10 +94,9 @@ namespace _3S.ElreVia.StandIn
         {
             string[] names = stPath.Split('/');
             Guid guid = RootGuids().FirstOrDefault(root => NameOf(root).Equals(names[0], StringComparison.OrdinalIgnoreCase));
-            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
             for (int i = 1; i < names.Length && guid != Guid.Empty; i++)
             {
-                guid = ChildNamed(objectManager.GetObjectToRead(ProjectHandle, guid), names[i]);
+                guid = ChildNamed(Objects.GetObjectToRead(ProjectHandle, guid), names[i]);
             }
             return guid;
         }
@@ -106,10 +104,9 @@ namespace _3S.ElreVia.StandIn
         // The path of the first child of the parent that the factory of that type GUID makes, or null.
         public string FindChildPath(string stParentPath, Guid factoryTypeGuid)
         {
-            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
             Type objectType = Factory(factoryTypeGuid).ObjectType;
-            IMetaObject parent = objectManager.GetObjectToRead(ProjectHandle, GuidAtPath(stParentPath));
-            IMetaObject child = parent.SubObjectGuids.Select(guid => objectManager.GetObjectToRead(ProjectHandle, guid))
+            IMetaObject parent = Objects.GetObjectToRead(ProjectHandle, GuidAtPath(stParentPath));
+            IMetaObject child = parent.SubObjectGuids.Select(guid => Objects.GetObjectToRead(ProjectHandle, guid))
                 .FirstOrDefault(metaObject => objectType.IsInstanceOfType(metaObject.Object));
             return child == null ? null : stParentPath + "/" + child.Name;
         }
@@ -126,12 +123,9 @@ namespace _3S.ElreVia.StandIn
 
         private void PrintObject(Guid objectGuid, int nDepth)
         {
-            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
-            IMetaObject metaObject = objectManager.GetObjectToRead(ProjectHandle, objectGuid);
+            IMetaObject metaObject = Objects.GetObjectToRead(ProjectHandle, objectGuid);
             IObject obj = metaObject.Object;
-            IObjectFactory factory = ComponentModel.Singleton.FindPlugInTypes(typeof(IObjectFactory))
-                .Select(type => (IObjectFactory)ComponentModel.Singleton.GetSharedInstance(type))
-                .FirstOrDefault(f => f.ObjectType == obj.GetType());
+            IObjectFactory factory = PlugInInstances<IObjectFactory>().FirstOrDefault(f => f.ObjectType == obj.GetType());
             string stLine = new string(' ', 2 * nDepth) + metaObject.Name + " (" + (factory?.Name ?? obj.GetType().Name) + ")";
             if (obj is IProvidesOpcUaNamespaceURI namespaceProvider)
             {
@@ -143,10 +137,6 @@ namespace _3S.ElreVia.StandIn
                 {
                     ulong? nTagCount = metricsProvider.GetMaybeUnavailableTagCount(metaObject);
                     stLine += "  tags: " + (nTagCount?.ToString() ?? "excluded from build");
-                }
-                catch (NotSupportedException)
-                {
-                    // The stand-in cannot count yet (the language model is missing): no tag count.
                 }
                 catch (Exception exception)
                 {
@@ -174,13 +164,12 @@ namespace _3S.ElreVia.StandIn
         // The objects at the top of the project: its devices.
         private System.Collections.Generic.IEnumerable<Guid> RootGuids()
         {
-            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
-            return Project.Devices.Select(device => GuidOf(device.Name)).Where(guid => objectManager.ExistsObject(ProjectHandle, guid));
+            return Project.Devices.Select(device => GuidOf(device.Name)).Where(guid => Objects.ExistsObject(ProjectHandle, guid));
         }
 
         private static string NameOf(Guid objectGuid)
         {
-            return SharedService<IObjectManager8>(typeof(IObjectManager8)).GetMetaObjectStub(ProjectHandle, objectGuid).Name;
+            return Current.Objects.GetMetaObjectStub(ProjectHandle, objectGuid).Name;
         }
 
         // The child with that name (IEC names ignore case), or Guid.Empty.

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using _3S.ElreVia.ApplicationObject;
 using _3S.ElreVia.BrowserCommands;
 using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.ComponentModel;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.Views;
 
@@ -45,8 +44,7 @@ namespace _3S.ElreVia.StandIn
         // it enabled; it gathers its arguments itself (a dialog may ask) and runs with them.
         public void RunContextMenuCommand(string stName)
         {
-            IStandardCommand command = ComponentModel.Singleton.FindPlugInTypes(typeof(IStandardCommand))
-                .Select(type => (IStandardCommand)ComponentModel.Singleton.GetSharedInstance(type))
+            IStandardCommand command = PlugInInstances<IStandardCommand>()
                 .FirstOrDefault(candidate => candidate.GetType().Name.Equals(stName, StringComparison.OrdinalIgnoreCase)
                     || candidate.Name.Equals(stName, StringComparison.OrdinalIgnoreCase));
             if (command == null)
@@ -177,16 +175,14 @@ namespace _3S.ElreVia.StandIn
                 Out.WriteLine("script: one of add-symbol SET PATH | change-symbol-type SET SYMBOL TYPE | user-management SET true|false | nodeid-as-string SET true|false");
                 return;
             }
-            Guid setGuid = arguments[0].Contains("/") ? GuidAtPath(arguments[0]) : FindObjectNamed(arguments[0]);
+            Guid setGuid = FindObject(arguments[0]);
             if (setGuid == Guid.Empty)
             {
                 Out.WriteLine("script: there is no object " + arguments[0]);
                 return;
             }
-            var service = (ITestAutomationSupportService2)ComponentModel.Singleton.GetSharedInstance(
-                ComponentModel.Singleton.FindPlugInTypes(typeof(ITestAutomationSupportService2)).First());
-            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
-            IMetaObject metaObject = objectManager.GetObjectToModify(ProjectHandle, setGuid);
+            ITestAutomationSupportService2 service = PlugInInstances<ITestAutomationSupportService2>().First();
+            IMetaObject metaObject = Objects.GetObjectToModify(ProjectHandle, setGuid);
             try
             {
                 switch (stAction)
@@ -204,7 +200,7 @@ namespace _3S.ElreVia.StandIn
                         service.NodeIdAsString(metaObject, bool.Parse(arguments[1]));
                         break;
                 }
-                objectManager.SetObject(metaObject, true, null);
+                Objects.SetObject(metaObject, true, null);
                 Out.WriteLine("script " + string.Join(" ", words) + ": done");
             }
             catch (Exception exception)

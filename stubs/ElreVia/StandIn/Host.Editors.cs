@@ -35,7 +35,7 @@ namespace _3S.ElreVia.StandIn
                 Out.WriteLine("Removed the declaration " + stName);
                 return;
             }
-            Guid objectGuid = names.Length == 1 ? (stName.Contains("/") ? GuidAtPath(stName) : FindObjectNamed(stName)) : Guid.Empty;
+            Guid objectGuid = names.Length == 1 ? FindObject(stName) : Guid.Empty;
             if (objectGuid == Guid.Empty)
             {
                 Out.WriteLine("remove: there is no object or variable " + stName);
@@ -59,13 +59,13 @@ namespace _3S.ElreVia.StandIn
         // Opens the object's editor view in a window of the frame; the object is given by its path or by its name.
         public IEditorView OpenEditor(string stObjectPathOrName)
         {
-            Guid objectGuid = stObjectPathOrName.Contains("/") ? GuidAtPath(stObjectPathOrName) : FindObjectNamed(stObjectPathOrName);
+            Guid objectGuid = FindObject(stObjectPathOrName);
             if (objectGuid == Guid.Empty)
             {
                 Out.WriteLine("open: there is no object " + stObjectPathOrName);
                 return null;
             }
-            IMetaObjectStub stub = SharedService<IObjectManager8>(typeof(IObjectManager8)).GetMetaObjectStub(ProjectHandle, objectGuid);
+            IMetaObjectStub stub = Objects.GetMetaObjectStub(ProjectHandle, objectGuid);
             IEditorView view = Engine.Frame.OpenEditorView(stub, Guid.Empty, null);
             if (view == null)
             {
@@ -99,24 +99,12 @@ namespace _3S.ElreVia.StandIn
             Out.WriteLine("Closed \"" + window.Text + "\"");
         }
 
-        // The first object with that name (IEC names ignore case) anywhere in the project, or Guid.Empty.
-        private Guid FindObjectNamed(string stName)
+        // The object at the path ("Device/Application/PLC_PRG"), else the first object in tree order with that name (IEC
+        // names ignore case); Guid.Empty when there is none.
+        private Guid FindObject(string stPathOrName)
         {
-            IObjectManager8 objectManager = SharedService<IObjectManager8>(typeof(IObjectManager8));
-            var pending = new Queue<Guid>(RootGuids());
-            while (pending.Count > 0)
-            {
-                IMetaObject metaObject = objectManager.GetObjectToRead(ProjectHandle, pending.Dequeue());
-                if (metaObject.Name.Equals(stName, StringComparison.OrdinalIgnoreCase))
-                {
-                    return metaObject.ObjectGuid;
-                }
-                foreach (Guid childGuid in metaObject.SubObjectGuids)
-                {
-                    pending.Enqueue(childGuid);
-                }
-            }
-            return Guid.Empty;
+            return stPathOrName.Contains("/") ? GuidAtPath(stPathOrName)
+                : Objects.GetDescendants(Guid.Empty).FirstOrDefault(metaObject => metaObject.Name.Equals(stPathOrName, StringComparison.OrdinalIgnoreCase))?.ObjectGuid ?? Guid.Empty;
         }
 
         // The host's Edit > Undo / Redo: they go to the active editor view.

@@ -56,17 +56,9 @@ namespace _3S.ElreVia.StandIn
                     AddProjectObject(taskConfigurationGuid, stTaskConfigurationPath + "/" + stTask, task);
                 }
             }
-            foreach (PouData pou in application.Pous)
+            foreach (PouData pou in application.Declarations)
             {
                 AddProjectObject(applicationGuid, stPath + "/" + pou.Name, new PouObject(pou));
-            }
-            foreach (PouData gvl in application.Gvls)
-            {
-                AddProjectObject(applicationGuid, stPath + "/" + gvl.Name, new PouObject(gvl));
-            }
-            foreach (PouData dut in application.Duts)
-            {
-                AddProjectObject(applicationGuid, stPath + "/" + dut.Name, new PouObject(dut));
             }
             if (application.AlarmConfiguration != null)
             {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using _3S.ElreVia.Core.ComponentModel;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Refactoring;
@@ -47,7 +46,7 @@ namespace _3S.ElreVia.StandIn
                 return false;
             }
             IEnumerable<string> takenNames = variable == null
-                ? application.Pous.Concat(application.Gvls).Concat(application.Duts).Where(p => p != pou).Select(p => p.Name)
+                ? application.Declarations.Where(p => p != pou).Select(p => p.Name)
                 : pou.Variables.Where(v => v != variable).Select(v => v.Name);
             if (!Regex.IsMatch(stNew, "^[A-Za-z_][A-Za-z0-9_]*$") || takenNames.Any(stName => IecNameEquals(stName, stNew)))
             {
@@ -64,7 +63,7 @@ namespace _3S.ElreVia.StandIn
             if (variable == null)
             {
                 Guid pouGuid = ObjectGuidOf(pou, stApplicationPath + "/" + pou.Name);
-                foreach (PouData declaration in application.Pous.Concat(application.Gvls).Concat(application.Duts))
+                foreach (PouData declaration in application.Declarations)
                 {
                     declaration.Extends = ReplaceIdentifier(declaration.Extends, pou.Name, stNew);
                     declaration.ReturnType = ReplaceIdentifier(declaration.ReturnType, pou.Name, stNew);
@@ -95,8 +94,7 @@ namespace _3S.ElreVia.StandIn
         // reference, the renamed declaration, and the plug-in finds the uses itself.
         private List<IMetaObject> PerformRefactoring(RenameOperation operation, string stOld)
         {
-            List<ISupportExternalRefactoring> supports = ComponentModel.Singleton.FindPlugInTypes(typeof(ISupportExternalRefactoring))
-                .Select(type => (ISupportExternalRefactoring)ComponentModel.Singleton.GetSharedInstance(type)).ToList();
+            List<ISupportExternalRefactoring> supports = PlugInInstances<ISupportExternalRefactoring>().ToList();
             var changedObjects = new List<IMetaObject>();
             foreach (MetaObject stored in Objects.GetDescendants(Guid.Empty).ToList())
             {
@@ -135,7 +133,7 @@ namespace _3S.ElreVia.StandIn
             {
                 foreach (ApplicationData candidate in device.Applications)
                 {
-                    pou = candidate.Pous.Concat(candidate.Gvls).Concat(candidate.Duts).FirstOrDefault(p => IecNameEquals(p.Name, stName));
+                    pou = candidate.Declarations.FirstOrDefault(p => IecNameEquals(p.Name, stName));
                     if (pou != null)
                     {
                         stApplicationPath = device.Name + "/" + candidate.Name;
@@ -161,15 +159,16 @@ namespace _3S.ElreVia.StandIn
             return stText == null ? null : Regex.Replace(stText, "(?<![A-Za-z0-9_])" + Regex.Escape(stOld) + "(?![A-Za-z0-9_])", stNew, RegexOptions.IgnoreCase);
         }
 
-        // The names from the project's top down to the object, joined with '/'.
-        private string ObjectPath(Guid objectGuid)
+        // The names from the project's top down to the object, joined with '/' ("Device/Application"); the GUID when
+        // there is no such object.
+        internal string ObjectPath(Guid objectGuid)
         {
             var names = new List<string>();
             for (IMetaObjectStub stub = Objects.GetMetaObjectStub(ProjectHandle, objectGuid); stub != null; stub = Objects.GetMetaObjectStub(ProjectHandle, stub.ParentObjectGuid))
             {
                 names.Insert(0, stub.Name);
             }
-            return string.Join("/", names);
+            return names.Count == 0 ? objectGuid.ToString("B") : string.Join("/", names);
         }
     }
 }

@@ -1,4 +1,6 @@
 // Stand-in for the host: registers the engine, messages, undo, options, online and the other small services.
+using System.Collections.Generic;
+using System.Linq;
 using _3S.ElreVia.Core;
 using _3S.ElreVia.Core.ComponentModel;
 using _3S.ElreVia.Core.Messages;
@@ -23,6 +25,12 @@ namespace _3S.ElreVia.StandIn
         internal static T SharedService<T>(System.Type serviceType)
         {
             return (T)ComponentModel.Singleton.GetSharedInstance(serviceType);
+        }
+
+        // The shared instances of the plug-in's classes of that type.
+        internal static IEnumerable<T> PlugInInstances<T>()
+        {
+            return ComponentModel.Singleton.FindPlugInTypes(typeof(T)).Select(type => (T)ComponentModel.Singleton.GetSharedInstance(type));
         }
 
         partial void RegisterServices()

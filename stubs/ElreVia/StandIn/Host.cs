@@ -26,8 +26,6 @@ namespace _3S.ElreVia.StandIn
 
         public TextWriter Out { get; set; } = Console.Out;
 
-        public Assembly PlugIn { get; private set; }
-
         // Starts the services over the project and loads the plug-in assembly from the given file.
         public static Host Start(string stProjectFile, IEnumerable<string> switches, string stPlugInFile)
         {
@@ -37,8 +35,8 @@ namespace _3S.ElreVia.StandIn
             host.RegisterObjectServices();
             host.RegisterPrecompileServices();
             host.RegisterServices();
-            host.PlugIn = Assembly.LoadFrom(stPlugInFile);
-            ComponentModel.Singleton.LoadPlugIn(host.PlugIn);
+            Assembly plugIn = Assembly.LoadFrom(stPlugInFile);
+            ComponentModel.Singleton.LoadPlugIn(plugIn);
             host.LoadProject();
             ComponentModel.Singleton.CreateSystemInstances();
             return host;

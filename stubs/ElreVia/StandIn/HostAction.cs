@@ -64,11 +64,7 @@ namespace _3S.ElreVia.StandIn
                 {
                     return false;
                 }
-                var arguments = new string[nCount];
-                for (int j = 0; j < nCount; j++)
-                {
-                    arguments[j] = words[i + 1 + j];
-                }
+                string[] arguments = words.Skip(i + 1).Take(nCount).ToArray();
                 parsed.Add(new KeyValuePair<HostAction, string[]>(action, arguments));
                 i += nCount;
             }

@@ -47,7 +47,7 @@ namespace _3S.ElreVia.StandIn
         // " (object name / position text)" for a message about an object; the position text as the object describes it.
         private static string Where(IMessage message)
         {
-            var objectManager = (IObjectManager8)ComponentModel.Singleton.GetSharedInstance(typeof(IObjectManager8));
+            var objectManager = Host.Current.Objects;
             if (message.ObjectGuid == Guid.Empty || !objectManager.ExistsObject(message.ProjectHandle, message.ObjectGuid))
             {
                 return string.Empty;

@@ -45,7 +45,7 @@ namespace _3S.ElreVia.StandIn
                     PrecompileSet set = previousSets.FirstOrDefault(previous => previous.ApplicationGuid == applicationGuid) ?? new PrecompileSet(applicationGuid, null, pointerSize);
                     set.Clear();
                     _applicationNames[set.ApplicationGuid] = application.Name;
-                    foreach (PouData pou in application.Pous.Concat(application.Gvls).Concat(application.Duts))
+                    foreach (PouData pou in application.Declarations)
                     {
                         set.Add(CreateSignature(set, id++, pou, Host.ObjectGuidOf(pou, stApplicationPath + "/" + pou.Name)));
                     }

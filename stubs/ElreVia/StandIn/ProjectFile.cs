@@ -2,6 +2,7 @@
 // host's). Read with Newtonsoft.Json; names in the file are the property names in camel case.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using _3S.ElreVia.AlarmConfigurationObjects;
 using Newtonsoft.Json;
 
@@ -55,7 +56,14 @@ namespace _3S.ElreVia.StandIn
 
         public List<PouData> Duts { get; set; } = new List<PouData>();
 
+        // The POUs, GVLs and DUTs, in that order.
+        [JsonIgnore]
+        public IEnumerable<PouData> Declarations => Pous.Concat(Gvls).Concat(Duts);
+
         public AlarmConfigurationData AlarmConfiguration { get; set; }
+
+        // The application's compiler defines, e.g. symbol_config_no_check_alignment.
+        public List<string> Defines { get; set; } = new List<string>();
     }
 
     // A POU (Kind PROGRAM, FUNCTION_BLOCK, FUNCTION), a GVL, or a DUT (Kind STRUCT, ENUM).
