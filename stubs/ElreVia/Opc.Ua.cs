@@ -88,6 +88,12 @@ namespace Opc.Ua
             throw new FormatException($"Invalid node id '{wholeText}'.");
         }
 
+        // The same identifier in another namespace.
+        internal NodeId WithNamespaceIndex(ushort namespaceIndex)
+        {
+            return Identifier is uint numeric ? new NodeId(numeric, namespaceIndex) : new NodeId((string)Identifier, namespaceIndex);
+        }
+
         internal string IdentifierText
         {
             get
@@ -178,8 +184,7 @@ namespace Opc.Ua
             {
                 return null;
             }
-            var identifier = nodeId.InnerNodeId.Identifier;
-            return identifier is uint numeric ? new NodeId(numeric, (ushort)index) : new NodeId((string)identifier, (ushort)index);
+            return nodeId.InnerNodeId.WithNamespaceIndex((ushort)index);
         }
 
         public static implicit operator ExpandedNodeId(NodeId nodeId)
@@ -209,6 +214,17 @@ namespace Opc.Ua
         public string Name { get; }
 
         public ushort NamespaceIndex { get; }
+
+        // "1:Name" or "Name".
+        public static QualifiedName Parse(string text)
+        {
+            var colon = text.IndexOf(':');
+            if (colon > 0 && ushort.TryParse(text.Substring(0, colon), NumberStyles.None, CultureInfo.InvariantCulture, out var namespaceIndex))
+            {
+                return new QualifiedName(text.Substring(colon + 1), namespaceIndex);
+            }
+            return new QualifiedName(text);
+        }
 
         public static implicit operator QualifiedName(string name)
         {

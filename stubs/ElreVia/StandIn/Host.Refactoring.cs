@@ -102,8 +102,8 @@ namespace _3S.ElreVia.StandIn
                 foreach (ISupportExternalRefactoring support in supports.Where(s => s.Supports(operation.GetType(), stored.ObjectType, embeddedObjectTypes)))
                 {
                     IMetaObject toModify = changedObjects.FirstOrDefault(m => m.ObjectGuid == stored.ObjectGuid) ?? Objects.GetObjectToModify(ProjectHandle, stored.ObjectGuid);
-                    var accessInfo = new AccessInfo(new CrossReferencePosition(0), AccessFlag.Read, stored.ParentObjectGuid, stored.ObjectGuid);
-                    var node = new CrossReferenceNode(stOld, accessInfo, operation is RenameVariableOperation ? operation.Signature[operation.OldName] : null, operation.Signature);
+                    var accessInfo = new AccessInfo(new SourcePosition(0, 0, 0), AccessFlag.Read, stored.ObjectGuid);
+                    var node = new CrossReferenceNode(stOld, accessInfo);
                     var crossReferences = new CrossRefCollection(new[] { new KeyValuePair<ICrossReferenceNode, IRefactoringOperation>(node, operation) });
                     if (support.Perform(new RefactoringExecutionPerformerEventArgs(ProjectHandle), toModify, crossReferences) && !changedObjects.Contains(toModify))
                     {

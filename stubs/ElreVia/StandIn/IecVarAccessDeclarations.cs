@@ -24,11 +24,7 @@ namespace _3S.ElreVia.StandIn
         {
             Name = stName;
             Builder = lmb;
-            ILMPOU pou = lmb.CreatePou(stName, GuidHelper.CreateNameBasedGuid(PouNamespace, messageGuid, stName));
-            pou.MessageGuid = messageGuid;
-            lm.AddPou(pou);
-            pou.Interface = lmb.CreateSequenceStatement(null);
-            pou.Body = lmb.CreateSequenceStatement(null);
+            ILMPOU pou = CreatePou(lm, lmb, stName, messageGuid, messageGuid);
             pou.Interface.AddStatement(lmb.CreatePragmaAttributeStatement(null, "qualified_only", string.Empty));
             pou.Interface.AddStatement(lmb.CreatePragmaAttributeStatement(null, CompileAttributes.ATTRIBUTE_LINK_ALWAYS, string.Empty));
             pou.Interface.AddStatement(lmb.CreatePOUDeclarationStatement(null, Operator.GVL, stName));
@@ -39,6 +35,17 @@ namespace _3S.ElreVia.StandIn
         public string Name { get; }
 
         public ILanguageModelBuilder3 Builder { get; }
+
+        // A POU added to the language model with an empty interface and body; its GUID is made from its name and ownerGuid.
+        public static ILMPOU CreatePou(ILanguageModel lm, ILanguageModelBuilder3 lmb, string stName, Guid ownerGuid, Guid messageGuid)
+        {
+            ILMPOU pou = lmb.CreatePou(stName, GuidHelper.CreateNameBasedGuid(PouNamespace, ownerGuid, stName));
+            pou.MessageGuid = messageGuid;
+            lm.AddPou(pou);
+            pou.Interface = lmb.CreateSequenceStatement(null);
+            pou.Body = lmb.CreateSequenceStatement(null);
+            return pou;
+        }
 
         public void AddVariable(string stName, string stType)
         {

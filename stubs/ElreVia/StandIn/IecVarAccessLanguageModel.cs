@@ -6,7 +6,6 @@ using System.Linq;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.LanguageModel.BasicLanguageModelElements;
 using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
 using ELREVIA.OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess;
 using ELREVIA.OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess.Nodes;
 using ELREVIA.OpcUaSymbolPublishing.Domain.LanguageModelProvision.IecVarAccess.TypeDescription;
@@ -17,12 +16,12 @@ namespace _3S.ElreVia.StandIn
     {
         public IBranchTreeNode CreateBranchTreeNode(string name, IBranchTreeNode parent)
         {
-            return new BranchTreeNode(name, parent);
+            return new BranchTreeNode(name);
         }
 
         public IVariableNode CreateVariableNode(string name, string iecPath, IBranchTreeNode parent, SymbolAccess access)
         {
-            return new VariableNode(name, iecPath, parent, access);
+            return new VariableNode(name, iecPath, access);
         }
 
         public ILmIecVarAccess CreateIecVarAccessLm(string applicationName, string symbolSetName, Guid objectGuid, string lmBaseName, ILanguageModel lm, ILanguageModelBuilder3 lmb)
@@ -195,9 +194,9 @@ namespace _3S.ElreVia.StandIn
 
         private void DeclareVariable(VariableNode variable, BranchTreeNode branch)
         {
-            variable.ImplicitLmVariableName = "_node" + ++_nodeCount;
-            string stVariable = _gvl.Qualified(variable.ImplicitLmVariableName);
-            _gvl.AddVariableWithInitialValue(variable.ImplicitLmVariableName, "IecVarAccessLibrary.VariableNode", _lmb.Structure(
+            string stName = "_node" + ++_nodeCount;
+            string stVariable = _gvl.Qualified(stName);
+            _gvl.AddVariableWithInitialValue(stName, "IecVarAccessLibrary.VariableNode", _lmb.Structure(
                 ("sName", _lmb.Text(variable.Name)),
                 ("eAccess", Access(variable.Access)),
                 ("sTypeName", _lmb.Text(TypeNameOf(variable.TypeDesc))),
@@ -229,11 +228,7 @@ namespace _3S.ElreVia.StandIn
         // FUNCTION name : BOOL with the attribute; returns its body.
         private ISequenceStatement CreateFunction(ILanguageModel lm, string stName, Guid messageGuid, CompileAttributes attribute)
         {
-            ILMPOU pou = _lmb.CreatePou(stName, GuidHelper.CreateNameBasedGuid(GeneratedGlobalVariableList.PouNamespace, _objectGuid, stName));
-            pou.MessageGuid = messageGuid;
-            lm.AddPou(pou);
-            pou.Interface = _lmb.CreateSequenceStatement(null);
-            pou.Body = _lmb.CreateSequenceStatement(null);
+            ILMPOU pou = GeneratedGlobalVariableList.CreatePou(lm, _lmb, stName, _objectGuid, messageGuid);
             pou.Interface.AddStatement(_lmb.CreatePragmaAttributeStatement(null, attribute, string.Empty));
             pou.Interface.AddStatement(_lmb.CreatePOUDeclarationStatement(null, Operator.tokFUNCTION, stName, _lmb.CreateSimpleType(TypeClass.BOOL), null, null, null, SignatureFlag.c_None));
             return pou.Body;
@@ -252,7 +247,7 @@ namespace _3S.ElreVia.StandIn
         // The address of the description of an enumeration, structure or POU type (of an array's elements); null otherwise.
         private IExpression TypeDescReference(IIecVarAccessTypeDesc typeDesc)
         {
-            IIecVarAccessTypeDesc elementTypeDesc = typeDesc is TypeDescArray array ? array.BaseTypeDesc : typeDesc;
+            IIecVarAccessTypeDesc elementTypeDesc = IecVarAccessTagTraverser.ElementTypeDesc(typeDesc);
             string stName = (elementTypeDesc as TypeDescUserDef)?.ImplicitVariableName ?? (elementTypeDesc as TypeDescEnum)?.ImplicitVariableName;
             return stName == null ? null : _lmb.AddressOf(_gvl.Qualified(stName));
         }

@@ -8,15 +8,12 @@ namespace _3S.ElreVia.StandIn
 {
     internal class BranchTreeNode : IBranchTreeNode
     {
-        public BranchTreeNode(string stName, IBranchTreeNode parent)
+        public BranchTreeNode(string stName)
         {
             Name = stName;
-            Parent = parent;
         }
 
         public string Name { get; }
-
-        public IBranchTreeNode Parent { get; }
 
         public INodeOpcUaMetadata Metadata { get; set; }
 
@@ -54,11 +51,10 @@ namespace _3S.ElreVia.StandIn
 
     internal class VariableNode : IVariableNode
     {
-        public VariableNode(string stName, string stIecPath, IBranchTreeNode parent, SymbolAccess access)
+        public VariableNode(string stName, string stIecPath, SymbolAccess access)
         {
             Name = stName;
             IecPath = stIecPath;
-            Parent = parent;
             Access = access;
         }
 
@@ -67,14 +63,10 @@ namespace _3S.ElreVia.StandIn
         // The IEC path of the published variable ("PLC_PRG.iCounter").
         public string IecPath { get; }
 
-        public IBranchTreeNode Parent { get; }
-
         public SymbolAccess Access { get; }
 
         public INodeOpcUaMetadata Metadata { get; set; }
 
         public IIecVarAccessTypeDesc TypeDesc { get; set; }
-
-        public string ImplicitLmVariableName { get; set; }
     }
 }

@@ -11,21 +11,15 @@ namespace _3S.ElreVia.StandIn
     {
         private readonly List<object> _elements = new List<object>();
 
-        public LanguageModel(Guid applicationGuid, Guid deviceGuid, Guid objectGuid, string stName)
+        public LanguageModel(Guid applicationGuid, Guid objectGuid)
         {
             ApplicationGuid = applicationGuid;
-            DeviceGuid = deviceGuid;
             LanguageModelObject = objectGuid;
-            Name = stName;
         }
 
         public Guid ApplicationGuid { get; }
 
-        public Guid DeviceGuid { get; }
-
         public Guid LanguageModelObject { get; }
-
-        public string Name { get; }
 
         public IEnumerable<LanguageModelDataType> DataTypes => _elements.OfType<LanguageModelDataType>();
 
@@ -55,13 +49,9 @@ namespace _3S.ElreVia.StandIn
                 {
                     pou.Write(lines);
                 }
-                else if (element is LanguageModelDataType dataType)
-                {
-                    Statement.WriteAll(dataType.Interface, lines, string.Empty);
-                }
                 else
                 {
-                    lines.Add(element.ToString());
+                    Statement.WriteAll(((ILMDataType)element).Interface, lines, string.Empty);
                 }
             }
             return string.Join(Environment.NewLine, lines);
@@ -113,13 +103,10 @@ namespace _3S.ElreVia.StandIn
 
     internal class LanguageModelDataType : ILMDataType
     {
-        public LanguageModelDataType(string stName, Guid dataTypeGuid)
+        public LanguageModelDataType(Guid dataTypeGuid)
         {
-            Name = stName;
             DataTypeGuid = dataTypeGuid;
         }
-
-        public string Name { get; }
 
         public Guid DataTypeGuid { get; }
 
@@ -132,17 +119,10 @@ namespace _3S.ElreVia.StandIn
 
         public abstract void Write(List<string> lines, string stIndent);
 
-        // A statement of another implementation is written as its text.
+        // Nothing for a null statement.
         public static void WriteAll(IStatement statement, List<string> lines, string stIndent)
         {
-            if (statement is Statement own)
-            {
-                own.Write(lines, stIndent);
-            }
-            else if (statement != null)
-            {
-                lines.Add(stIndent + statement);
-            }
+            (statement as Statement)?.Write(lines, stIndent);
         }
     }
 

@@ -14,7 +14,7 @@ namespace _3S.ElreVia.StandIn
     {
         public ILanguageModel CreateLanguageModel(Guid applicationGuid, Guid deviceGuid, Guid objectGuid, string stName)
         {
-            return new LanguageModel(applicationGuid, deviceGuid, objectGuid, stName);
+            return new LanguageModel(applicationGuid, objectGuid);
         }
 
         // Null for text that is no IEC type.
@@ -102,7 +102,7 @@ namespace _3S.ElreVia.StandIn
 
         public ILMDataType CreateDataType(string stName, Guid dataTypeGuid)
         {
-            return new LanguageModelDataType(stName, dataTypeGuid);
+            return new LanguageModelDataType(dataTypeGuid);
         }
 
         public ISequenceStatement CreateSequenceStatement(ISourcePosition sp)
@@ -163,21 +163,19 @@ namespace _3S.ElreVia.StandIn
 
         public ISourcePosition CreateSourcePosition(int nProjectHandle, Guid objectGuid, long nPosition, int nPositionOffset, int nLength)
         {
-            return new SourcePosition(objectGuid, nPosition, (short)nPositionOffset, (short)nLength);
+            return new SourcePosition(nPosition, (short)nPositionOffset, (short)nLength);
         }
     }
 
+    // A position in an object (the host's own cross references start at the object's beginning).
     internal class SourcePosition : ISourcePosition
     {
-        public SourcePosition(Guid objectGuid, long nPosition, short nPositionOffset, short nLength)
+        public SourcePosition(long nPosition, short nPositionOffset, short nLength)
         {
-            ObjectGuid = objectGuid;
             Position = nPosition;
             PositionOffset = nPositionOffset;
             Length = nLength;
         }
-
-        public Guid ObjectGuid { get; }
 
         public long Position { get; }
 
@@ -199,11 +197,6 @@ namespace _3S.ElreVia.StandIn
 
         public IExpression Right { get; }
 
-        public override ILiteralValue Literal(IPrecompileScope scope)
-        {
-            return null;
-        }
-
         public override string ToString()
         {
             return Left + " := " + Right;
@@ -224,11 +217,6 @@ namespace _3S.ElreVia.StandIn
         }
 
         public IList<IExpression> Elements { get; }
-
-        public override ILiteralValue Literal(IPrecompileScope scope)
-        {
-            return null;
-        }
 
         public override string ToString()
         {

@@ -9,7 +9,10 @@ namespace _3S.ElreVia.StandIn
     internal abstract class LanguageModelExpression : _IExpression
     {
         // The value of a constant integer expression; null when the expression is not one.
-        public abstract ILiteralValue Literal(IPrecompileScope scope);
+        public virtual ILiteralValue Literal(IPrecompileScope scope)
+        {
+            return null;
+        }
 
         // An integer literal (5, -3, 16#FF, 2#1010_0101, INT#7) becomes a literal, a name an identifier,
         // everything else is kept as text.
@@ -137,11 +140,6 @@ namespace _3S.ElreVia.StandIn
 
         public string Name { get; }
 
-        public override ILiteralValue Literal(IPrecompileScope scope)
-        {
-            return null;
-        }
-
         public override string ToString()
         {
             return Name;
@@ -156,11 +154,6 @@ namespace _3S.ElreVia.StandIn
         public TextExpression(string stText)
         {
             _text = stText;
-        }
-
-        public override ILiteralValue Literal(IPrecompileScope scope)
-        {
-            return null;
         }
 
         public override string ToString()

@@ -48,9 +48,10 @@ namespace _3S.ElreVia.StandIn
             return _model.GetApplicationSet(applicationGuid);
         }
 
+        // Found as the language model manager finds a library's context.
         public ILMPreCompileSet GetLibraryPrecompileSet(string stLibraryPath)
         {
-            return string.IsNullOrEmpty(stLibraryPath) ? null : _model.LibrarySets.FirstOrDefault(set => string.Equals(set.LibraryPath, stLibraryPath, StringComparison.OrdinalIgnoreCase));
+            return Host.Current.LanguageModelManager.GetLibraryPrecompileContext(stLibraryPath) as ILMPreCompileSet;
         }
 
         public ILMPreCompileSet GetPrecompileSetOfSignature(ISignature signature)

@@ -248,26 +248,10 @@ namespace _3S.ElreVia.StandIn
             }
         }
 
-        // The UA name of a value's type: Boolean, UInt16, String, ...; the stand-in's structures by their class name.
+        // The UA name of a value's type: Boolean, UInt16, String, ... (Float for Single); the stand-in's structures by their class name.
         private static string TypeName(Type type)
         {
-            switch (Type.GetTypeCode(type))
-            {
-                case TypeCode.Boolean: return "Boolean";
-                case TypeCode.SByte: return "SByte";
-                case TypeCode.Byte: return "Byte";
-                case TypeCode.Int16: return "Int16";
-                case TypeCode.UInt16: return "UInt16";
-                case TypeCode.Int32: return "Int32";
-                case TypeCode.UInt32: return "UInt32";
-                case TypeCode.Int64: return "Int64";
-                case TypeCode.UInt64: return "UInt64";
-                case TypeCode.Single: return "Float";
-                case TypeCode.Double: return "Double";
-                case TypeCode.String: return "String";
-                case TypeCode.DateTime: return "DateTime";
-                default: return type.Name;
-            }
+            return type == typeof(float) ? "Float" : type.Name;
         }
 
         // Namespace indexes of the context's table and of the document (index 0 is the OPC UA namespace in both; the
@@ -312,13 +296,13 @@ namespace _3S.ElreVia.StandIn
 
             public string ToFile(NodeId nodeId)
             {
-                return WithIndex(nodeId, ToFile(nodeId.NamespaceIndex)).ToString();
+                return nodeId.WithNamespaceIndex(ToFile(nodeId.NamespaceIndex)).ToString();
             }
 
             public NodeId FromFile(string stNodeId)
             {
                 NodeId nodeId = NodeId.Parse(stNodeId);
-                return WithIndex(nodeId, FromFile(nodeId.NamespaceIndex));
+                return nodeId.WithNamespaceIndex(FromFile(nodeId.NamespaceIndex));
             }
 
             public string ToFile(QualifiedName name)
@@ -326,20 +310,10 @@ namespace _3S.ElreVia.StandIn
                 return new QualifiedName(name.Name, ToFile(name.NamespaceIndex)).ToString();
             }
 
-            // "1:Name" or "Name".
             public QualifiedName QualifiedNameFromFile(string stName)
             {
-                int colon = stName.IndexOf(':');
-                if (colon > 0 && ushort.TryParse(stName.Substring(0, colon), NumberStyles.None, CultureInfo.InvariantCulture, out ushort index))
-                {
-                    return new QualifiedName(stName.Substring(colon + 1), FromFile(index));
-                }
-                return new QualifiedName(stName);
-            }
-
-            private static NodeId WithIndex(NodeId nodeId, ushort namespaceIndex)
-            {
-                return nodeId.Identifier is uint numeric ? new NodeId(numeric, namespaceIndex) : new NodeId((string)nodeId.Identifier, namespaceIndex);
+                QualifiedName name = QualifiedName.Parse(stName);
+                return new QualifiedName(name.Name, FromFile(name.NamespaceIndex));
             }
         }
     }

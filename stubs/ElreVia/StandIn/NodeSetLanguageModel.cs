@@ -148,11 +148,8 @@ namespace _3S.ElreVia.StandIn
         // "1:Name" or "Name".
         public IExpression ForQualifiedName(string qualifiedNameFormatted)
         {
-            int colon = qualifiedNameFormatted.IndexOf(':');
-            bool bIndexed = colon > 0 && qualifiedNameFormatted.Substring(0, colon).All(char.IsDigit);
-            return _lmb.Structure(
-                ("NamespaceIndex", _lmb.Number(bIndexed ? long.Parse(qualifiedNameFormatted.Substring(0, colon)) : 0)),
-                ("Name", ForOpcUaString(bIndexed ? qualifiedNameFormatted.Substring(colon + 1) : qualifiedNameFormatted)));
+            QualifiedName name = QualifiedName.Parse(qualifiedNameFormatted);
+            return _lmb.Structure(("NamespaceIndex", _lmb.Number(name.NamespaceIndex)), ("Name", ForOpcUaString(name.Name)));
         }
 
         // The text without a locale.

@@ -12,12 +12,12 @@ namespace _3S.ElreVia.StandIn
     {
         public IAccessInfo2 CreateAccessInfo(ISourcePosition position, AccessFlag accessFlag, Guid contextGuid, Guid objectGuid)
         {
-            return new AccessInfo(position, accessFlag, contextGuid, objectGuid);
+            return new AccessInfo(position, accessFlag, objectGuid);
         }
 
         public ICrossReferenceNode CreateNode(string stName, IAccessInfo2 accessInfo, IVariable variable, ISignature signature, CrossRefSearchType searchType, CrossRefOccurence occurence, CrossReferenceMatchType matchType)
         {
-            return new CrossReferenceNode(stName, (AccessInfo)accessInfo, variable, signature);
+            return new CrossReferenceNode(stName, (AccessInfo)accessInfo);
         }
 
         // The accesses of the name ("ST_Point.rX", case ignored) that the plug-ins' additional providers report.
@@ -33,14 +33,13 @@ namespace _3S.ElreVia.StandIn
         }
     }
 
-    // Where an access is: the position in the object, the object and its context.
+    // Where an access is: the position in the object and the object.
     internal class AccessInfo : IAccessInfo2
     {
-        public AccessInfo(ISourcePosition position, AccessFlag accessFlag, Guid contextGuid, Guid objectGuid)
+        public AccessInfo(ISourcePosition position, AccessFlag accessFlag, Guid objectGuid)
         {
             Position = position;
             AccessFlag = accessFlag;
-            ContextGuid = contextGuid;
             ObjectGuid = objectGuid;
         }
 
@@ -48,42 +47,19 @@ namespace _3S.ElreVia.StandIn
 
         public AccessFlag AccessFlag { get; }
 
-        public Guid ContextGuid { get; }
-
         public Guid ObjectGuid { get; }
     }
 
     internal class CrossReferenceNode : ICrossReferenceNode
     {
-        public CrossReferenceNode(string stName, AccessInfo accessInfo, IVariable variable, ISignature signature)
+        public CrossReferenceNode(string stName, AccessInfo accessInfo)
         {
             Name = stName;
             AccessInfo = accessInfo;
-            Variable = variable;
-            Signature = signature;
         }
 
         public string Name { get; }
 
         public AccessInfo AccessInfo { get; }
-
-        public IVariable Variable { get; }
-
-        public ISignature Signature { get; }
-    }
-
-    // A position in an object (the host's own references start at the object's beginning).
-    internal class CrossReferencePosition : ISourcePosition
-    {
-        public CrossReferencePosition(long nPosition)
-        {
-            Position = nPosition;
-        }
-
-        public long Position { get; }
-
-        public short PositionOffset => 0;
-
-        public short Length => 0;
     }
 }
