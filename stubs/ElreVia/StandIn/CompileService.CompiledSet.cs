@@ -16,7 +16,7 @@ namespace _3S.ElreVia.StandIn
         public CompiledApplicationSet(PrecompileSet precompileSet, IEnumerable<LanguageModel> languageModels)
         {
             Generation = precompileSet.Generation;
-            _set = new PrecompileSet(precompileSet.ApplicationGuid, null, precompileSet.PointerSize);
+            _set = new PrecompileSet(precompileSet.ApplicationGuid, precompileSet.PointerSize);
             foreach (PrecompileSignature signature in precompileSet.Signatures)
             {
                 _set.Add(signature);
@@ -30,16 +30,14 @@ namespace _3S.ElreVia.StandIn
                     var signature = new PrecompileSignature(_set, ++nId, structure.Name, dataType.DataTypeGuid, Operator.STRUCT, SignatureFlag.EXCEPTION);
                     foreach (VariableDeclarationStatement member in structure.Members.Where(member => member.Type != null))
                     {
-                        signature.Add(new PrecompileVariable(signature, member.Name, member.Type as LanguageModelType ?? TypeParser.Parse(member.Type.ToString()), VarFlag.VAR));
+                        signature.Add(new PrecompileVariable(member.Name, member.Type as LanguageModelType ?? TypeParser.Parse(member.Type.ToString()), VarFlag.VAR));
                     }
                     _set.Add(signature);
                     added.Add(signature);
                 }
             }
-            foreach (PrecompileVariable variable in added.SelectMany(signature => signature.AllVariables).Cast<PrecompileVariable>())
-            {
-                Resolve(variable.CompiledType);
-            }
+            // The user-defined types the language models name (implicit structures, the project's DUTs).
+            PrecompileModel.ResolveUserdefTypes(added, _set);
         }
 
         // The precompile set's generation this view was made of.
@@ -83,19 +81,6 @@ namespace _3S.ElreVia.StandIn
                 _compiled[signature] = compiled;
             }
             return compiled;
-        }
-
-        // The user-defined types the language models name (implicit structures, the project's DUTs).
-        private void Resolve(ICompiledType type)
-        {
-            if (type is UserdefType userdefType)
-            {
-                userdefType.Signature = _set.FindSignature(userdefType.ToString());
-            }
-            else if (type is ArrayType arrayType)
-            {
-                Resolve(arrayType._Base);
-            }
         }
     }
 

@@ -133,13 +133,13 @@ namespace _3S.ElreVia.StandIn
             {
                 return null;
             }
-            type = type.DeRefType ?? type;
+            type = type.DeRefType;
             if (type is IArrayType arrayType)
             {
                 var dimensions = arrayType.Dimensions.Select(dimension => new KeyValuePair<long, long>(Border(dimension.LowerBorder), Border(dimension.UpperBorder))).ToList();
                 return new TypeDescArray(type.ToString(), CreateTypeDescriptionsFromRoot(arrayType.Base as ICompiledType, memberProvider), dimensions);
             }
-            ISignature signature = type is IUserdefType userdefType ? SignatureOf(userdefType) : null;
+            ISignature signature = type is IUserdefType2 userdefType ? CompiledSet.GetSignature(userdefType.NameExpression.ToString()) : null;
             if (signature == null)
             {
                 return new TypeDescBasic(type.ToString());
@@ -177,7 +177,9 @@ namespace _3S.ElreVia.StandIn
             {
                 return typeDesc;
             }
-            foreach (IVariable variable in WithBases(signature).SelectMany(declaring => declaring.All))
+            // The compiled signatures of the signature and its bases, the base first.
+            PrecompileSignature precompiled = ((CompiledSignature)signature).Precompiled;
+            foreach (IVariable variable in precompiled.Set.WithBases(precompiled).SelectMany(declaring => CompiledSet.GetSignatureById(declaring.Id).All))
             {
                 // The stand-in has no local scopes: the providers get none.
                 if (memberProvider.IsExported(variable, null, out IExportedTypeMemberProvider variableProvider))
@@ -192,28 +194,6 @@ namespace _3S.ElreVia.StandIn
                 }
             }
             return typeDesc;
-        }
-
-        // The signature and those it EXTENDS, the base first.
-        private IEnumerable<ISignature> WithBases(ISignature signature)
-        {
-            var chain = new List<ISignature>();
-            for (ISignature current = signature; current != null && !chain.Contains(current); current = BaseOf(current))
-            {
-                chain.Insert(0, current);
-            }
-            return chain;
-        }
-
-        private ISignature BaseOf(ISignature signature)
-        {
-            IExpression baseExpression = (signature as ISignature2)?.BaseExpression;
-            return baseExpression == null ? null : CompiledSet.GetSignature(baseExpression.ToString());
-        }
-
-        private ISignature SignatureOf(IUserdefType type)
-        {
-            return type is IUserdefType2 named ? CompiledSet.GetSignature(named.NameExpression.ToString()) : CompiledSet.GetSignatureById(type.SignatureId);
         }
 
         private ILMCompiledApplicationSet CompiledSet => _compiledSet ?? (_compiledSet = Host.SharedService<ILMServiceProvider>(typeof(ILMServiceProvider)).CompileService.GetCompiledApplicationSet(_applicationGuid));

@@ -2,9 +2,7 @@
 // publication date. It comes with the OPC UA core model installed (the part of it the plug-in's PubSub export refers to),
 // unless the host is started with the switch --no-opcua-core-model (an installation that lacks it).
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using ELREVIA.OpcUaInformationModelRepository;
 using Opc.Ua;
 using Opc.Ua.Export;
@@ -13,25 +11,16 @@ namespace _3S.ElreVia.StandIn
 {
     internal class OpcUaInformationModelRepository : IOpcUaInformationModelRepository
     {
-        private readonly List<InstalledInformationModel> _models = new List<InstalledInformationModel>();
-
         public const string NoCoreModelSwitch = "no-opcua-core-model";
 
-        public OpcUaInformationModelRepository()
-        {
-            if (!Host.Current.Switches.Contains(NoCoreModelSwitch))
-            {
-                Install(OpcUaCoreModel.Create());
-            }
-        }
+        // The one model installed: the core model, or none.
+        private readonly InstalledInformationModel _coreModel = Host.Current.Switches.Contains(NoCoreModelSwitch) ? null
+            : new InstalledInformationModel(Namespaces.OpcUa, OpcUaCoreModel.PublicationDate, OpcUaCoreModel.Create());
 
-        // A model with the same URI, published on the date asked for or later (a newer model replaces the older one).
+        // The model with the same URI, published on the date asked for or later.
         public IOpcUaInformationModel FindInformationModel(IOpcUaInformationModelIdentification identification, out IRepositorySource source)
         {
-            InstalledInformationModel model = _models
-                .Where(candidate => candidate.ModelUri == identification.ModelUri && candidate.PublicationDate >= identification.PublicationDate)
-                .OrderByDescending(candidate => candidate.PublicationDate)
-                .FirstOrDefault();
+            InstalledInformationModel model = _coreModel != null && _coreModel.ModelUri == identification.ModelUri && _coreModel.PublicationDate >= identification.PublicationDate ? _coreModel : null;
             source = model;
             return model;
         }
@@ -39,13 +28,6 @@ namespace _3S.ElreVia.StandIn
         public Stream GetInformationModelContent(IRepositorySource source, IOpcUaInformationModelIdentification identification)
         {
             return new MemoryStream(((InstalledInformationModel)source).Content, false);
-        }
-
-        // The NodeSet2 document's first model entry identifies it.
-        private void Install(byte[] content)
-        {
-            ModelTableEntry model = UANodeSet.Read(new MemoryStream(content)).Models[0];
-            _models.Add(new InstalledInformationModel(model.ModelUri, model.PublicationDate, content));
         }
 
         private class InstalledInformationModel : IOpcUaInformationModel, IOpcUaInformationModelIdentification, IRepositorySource
@@ -63,7 +45,7 @@ namespace _3S.ElreVia.StandIn
 
             public string ModelUri { get; }
 
-            public string Publisher => Uri.TryCreate(ModelUri, UriKind.Absolute, out Uri uri) ? uri.Host : string.Empty;
+            public string Publisher => string.Empty;
 
             public DateTime PublicationDate { get; }
 

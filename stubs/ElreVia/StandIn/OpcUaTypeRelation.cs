@@ -48,16 +48,10 @@ namespace _3S.ElreVia.StandIn
 
     internal class MethodImplementationService : IMethodImplementationService
     {
-        // A user-defined type of a library is named through the library's namespace in the application.
+        // The project file references no libraries: no type needs a library's namespace.
         public string GetQualifiedTypeText(IType type, IPreCompileContext3 libraryContext, IPreCompileContext3 applicationContext)
         {
-            if (!(type is IUserdefType2) || !(libraryContext is _IPreCompileContext library) || !(applicationContext is _IPreCompileContext application))
-            {
-                return type.ToString();
-            }
-            string stNamespace = application._GetLibraryTable(application.ApplicationGuid)
-                .GetLocalLibraryNamespaceRecursive(library, application, new Dictionary<_IPreCompileContext, _IPreCompileContext>());
-            return string.IsNullOrEmpty(stNamespace) ? type.ToString() : stNamespace + "." + type;
+            return type.ToString();
         }
     }
 }

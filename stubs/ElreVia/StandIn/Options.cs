@@ -7,16 +7,12 @@ namespace _3S.ElreVia.StandIn
 {
     internal class OptionStorage : IOptionStorage
     {
-        private readonly Dictionary<OptionRoot, OptionKey> _roots = new Dictionary<OptionRoot, OptionKey>();
+        // The root keys are the sub keys of this one, by the roots' names.
+        private readonly OptionKey _roots = new OptionKey();
 
         public IOptionKey GetRootKey(OptionRoot root)
         {
-            if (!_roots.TryGetValue(root, out OptionKey key))
-            {
-                key = new OptionKey();
-                _roots[root] = key;
-            }
-            return key;
+            return _roots.CreateSubKey(root.ToString());
         }
 
         private class OptionKey : IOptionKey

@@ -9,7 +9,6 @@ namespace _3S.ElreVia.StandIn
     internal class PrecompileModel
     {
         private readonly List<PrecompileSet> _applicationSets = new List<PrecompileSet>();
-        private readonly Dictionary<Guid, string> _applicationNames = new Dictionary<Guid, string>();
 
         public PrecompileModel(ProjectFile project)
         {
@@ -17,21 +16,16 @@ namespace _3S.ElreVia.StandIn
         }
 
         // The global scope: the pool of types created outside any application; the project file has none.
-        public PrecompileSet GlobalSet { get; } = new PrecompileSet(Guid.Empty, null, 4);
-
-        public IEnumerable<PrecompileSet> ApplicationSets => _applicationSets;
+        public PrecompileSet GlobalSet { get; } = new PrecompileSet(Guid.Empty, 4);
 
         // The project file references no libraries.
         public IEnumerable<PrecompileSet> LibrarySets => Enumerable.Empty<PrecompileSet>();
-
-        public IEnumerable<PrecompileSet> AllSets => new[] { GlobalSet }.Concat(_applicationSets).Concat(LibrarySets);
 
         // (Re)builds the sets from the project; the same project gives the same signature ids.
         public void Load(ProjectFile project)
         {
             List<PrecompileSet> previousSets = _applicationSets.ToList();
             _applicationSets.Clear();
-            _applicationNames.Clear();
             int id = 1;
             foreach (DeviceData device in project.Devices)
             {
@@ -42,14 +36,13 @@ namespace _3S.ElreVia.StandIn
                     // A rebuild refills the application's set: the plug-in keeps the set it got (one precompile context
                     // per application, as in the host).
                     Guid applicationGuid = Host.GuidOf(stApplicationPath);
-                    PrecompileSet set = previousSets.FirstOrDefault(previous => previous.ApplicationGuid == applicationGuid) ?? new PrecompileSet(applicationGuid, null, pointerSize);
+                    PrecompileSet set = previousSets.FirstOrDefault(previous => previous.ApplicationGuid == applicationGuid) ?? new PrecompileSet(applicationGuid, pointerSize);
                     set.Clear();
-                    _applicationNames[set.ApplicationGuid] = application.Name;
                     foreach (PouData pou in application.Declarations)
                     {
                         set.Add(CreateSignature(set, id++, pou, Host.ObjectGuidOf(pou, stApplicationPath + "/" + pou.Name)));
                     }
-                    ResolveUserdefTypes(set);
+                    ResolveUserdefTypes(set.Signatures, set);
                     _applicationSets.Add(set);
                 }
             }
@@ -60,14 +53,16 @@ namespace _3S.ElreVia.StandIn
             return applicationGuid == Guid.Empty ? GlobalSet : _applicationSets.FirstOrDefault(set => set.ApplicationGuid == applicationGuid);
         }
 
+        // The application object's name (its GUID is the set's).
         public string GetApplicationName(Guid applicationGuid)
         {
-            return _applicationNames.TryGetValue(applicationGuid, out string stName) ? stName : null;
+            return Host.Current.Objects.GetMetaObjectStub(Host.ProjectHandle, applicationGuid)?.Name;
         }
 
+        // The global set and the library sets are empty.
         public PrecompileSignature GetSignature(int id)
         {
-            return AllSets.SelectMany(set => set.Signatures).FirstOrDefault(signature => signature.Id == id);
+            return _applicationSets.SelectMany(set => set.Signatures).FirstOrDefault(signature => signature.Id == id);
         }
 
         private static PrecompileSignature CreateSignature(PrecompileSet set, int id, PouData pou, Guid objectGuid)
@@ -120,12 +115,12 @@ namespace _3S.ElreVia.StandIn
                 var valueType = new EnumType(pou.Name, TypeParser.Parse(string.IsNullOrEmpty(pou.BaseType) ? "INT" : pou.BaseType));
                 foreach (EnumValueData value in pou.Values)
                 {
-                    signature.Add(new PrecompileVariable(signature, value.Name, valueType, VarFlag.VAR_GLOBAL) { Initial = new LiteralExpression(value.Value) });
+                    signature.Add(new PrecompileVariable(value.Name, valueType, VarFlag.VAR_GLOBAL) { Initial = new LiteralExpression(value.Value) });
                 }
             }
             foreach (VariableData data in pou.Variables)
             {
-                var variable = new PrecompileVariable(signature, data.Name, TypeParser.Parse(data.Type), ParseScope(data.Scope, defaultScope))
+                var variable = new PrecompileVariable(data.Name, TypeParser.Parse(data.Type), ParseScope(data.Scope, defaultScope))
                 {
                     Comment = data.Comment,
                     Attributes = new Dictionary<string, string>(data.Attributes ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase),
@@ -163,15 +158,12 @@ namespace _3S.ElreVia.StandIn
             return flags;
         }
 
-        private static void ResolveUserdefTypes(PrecompileSet set)
+        // Lets the user-defined types the signatures' variables name know their signature in the set.
+        internal static void ResolveUserdefTypes(IEnumerable<PrecompileSignature> signatures, PrecompileSet set)
         {
-            foreach (PrecompileSignature signature in set.Signatures)
+            foreach (PrecompileVariable variable in signatures.SelectMany(signature => signature.AllVariables).Cast<PrecompileVariable>())
             {
-                Resolve(signature.ReturnType, set);
-                foreach (PrecompileVariable variable in signature.AllVariables.Cast<PrecompileVariable>())
-                {
-                    Resolve(variable.CompiledType, set);
-                }
+                Resolve(variable.CompiledType, set);
             }
         }
 

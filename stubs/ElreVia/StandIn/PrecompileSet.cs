@@ -10,17 +10,16 @@ namespace _3S.ElreVia.StandIn
     {
         private readonly List<PrecompileSignature> _signatures = new List<PrecompileSignature>();
 
-        public PrecompileSet(Guid applicationGuid, string stLibraryPath, int pointerSize)
+        public PrecompileSet(Guid applicationGuid, int pointerSize)
         {
             ApplicationGuid = applicationGuid;
-            LibraryPath = stLibraryPath;
             PointerSize = pointerSize;
         }
 
         public Guid ApplicationGuid { get; }
 
-        // Null for an application's set.
-        public string LibraryPath { get; }
+        // The project file references no libraries: every set is an application's (or the global one).
+        public string LibraryPath => null;
 
         // Bytes of a pointer on the application's target.
         public int PointerSize { get; }
@@ -67,7 +66,7 @@ namespace _3S.ElreVia.StandIn
 
         public IPrecompileScope CreatePrecompileScope(Guid objectGuid)
         {
-            return new PrecompileScope(this, (PrecompileSignature)GetSignature(objectGuid));
+            return new PrecompileScope(this);
         }
 
         public IEnumerable<IIdentifierInfo> GetIdentifierInfo(Guid applicationGuid, string stExpression)
@@ -81,29 +80,29 @@ namespace _3S.ElreVia.StandIn
             return new LibraryTable();
         }
 
-        // The signature a type names (through its user-defined name), or null.
-        public PrecompileSignature SignatureOfType(IType type)
+        // The signature a type names (through its user-defined name), or null; a type that does not know its
+        // signature (types the plug-in builds itself) is looked up in the set, if there is one.
+        public static PrecompileSignature SignatureOfType(IType type, PrecompileSet set)
         {
-            if (type is UserdefType userdefType)
+            return (type as UserdefType)?.Signature ?? set?.FindSignature((type as IUserdefType2)?.NameExpression?.ToString());
+        }
+
+        // The signature and those it EXTENDS (found in this set), the base first; a cycle ends the chain.
+        public List<PrecompileSignature> WithBases(PrecompileSignature signature)
+        {
+            var chain = new List<PrecompileSignature>();
+            for (PrecompileSignature current = signature; current != null && !chain.Contains(current); current = FindSignature(current._BaseSignature?.ToString()))
             {
-                return userdefType.Signature ?? FindSignature(userdefType.ToString());
+                chain.Insert(0, current);
             }
-            return type is IUserdefType2 other ? FindSignature(other.NameExpression?.ToString()) : null;
+            return chain;
         }
 
         // The variable of the signature or of one of its bases (EXTENDS), with the signature declaring it.
         public PrecompileVariable FindVariable(PrecompileSignature signature, string stName, out PrecompileSignature declaring)
         {
-            var visited = new HashSet<PrecompileSignature>();
-            for (declaring = signature; declaring != null && visited.Add(declaring); declaring = FindSignature(declaring._BaseSignature?.ToString()))
-            {
-                if (declaring[stName] is PrecompileVariable variable)
-                {
-                    return variable;
-                }
-            }
-            declaring = null;
-            return null;
+            declaring = WithBases(signature).LastOrDefault(candidate => candidate[stName] != null);
+            return (PrecompileVariable)declaring?[stName];
         }
 
         // A path of names separated by dots, each name with optional array indices ("a[1, 2]"): a POU,
@@ -125,7 +124,7 @@ namespace _3S.ElreVia.StandIn
             }
             if (first == parts.Length)
             {
-                return new IdentifierInfo(signature, null, null, new PrecompileScope(this, signature), null);
+                return new IdentifierInfo(signature, null, null, new PrecompileScope(this), null);
             }
             PrecompileSignature owner = signature;
             PrecompileSignature declaring = null;
@@ -151,9 +150,9 @@ namespace _3S.ElreVia.StandIn
                     }
                     type = arrayType.Base;
                 }
-                owner = SignatureOfType(type);
+                owner = SignatureOfType(type, this);
             }
-            return new IdentifierInfo(declaring, variable, type, new PrecompileScope(this, declaring), declaring);
+            return new IdentifierInfo(declaring, variable, type, new PrecompileScope(this), declaring);
         }
 
         private static string NameOf(string stPart)
@@ -164,27 +163,23 @@ namespace _3S.ElreVia.StandIn
 
         public override string ToString()
         {
-            return LibraryPath ?? ApplicationGuid.ToString();
+            return ApplicationGuid.ToString();
         }
     }
 
     internal class PrecompileScope : IPrecompileScope2
     {
-        public PrecompileScope(PrecompileSet set, PrecompileSignature localSignature)
+        public PrecompileScope(PrecompileSet set)
         {
             Set = set;
-            LocalSignature = localSignature;
         }
 
         public PrecompileSet Set { get; }
 
-        // The POU, GVL or DUT the scope is local to; null for the set's global scope.
-        public PrecompileSignature LocalSignature { get; }
-
+        // The stand-in has no local names: a local scope finds what the global scope of the signature's set finds.
         public IPrecompileScope NewLocalScope(ISignature signature)
         {
-            var local = signature as PrecompileSignature;
-            return new PrecompileScope(local?.Set ?? Set, local);
+            return new PrecompileScope((signature as PrecompileSignature)?.Set ?? Set);
         }
 
         public ISignature FindSignatureGlobal(IExpression name)

@@ -110,15 +110,12 @@ namespace _3S.ElreVia.StandIn
 
     internal class PrecompileVariable : _IVariable
     {
-        public PrecompileVariable(PrecompileSignature owner, string stName, LanguageModelType type, VarFlag flags)
+        public PrecompileVariable(string stName, LanguageModelType type, VarFlag flags)
         {
-            Owner = owner;
             OrgName = stName;
             CompiledType = type;
             Flags = flags;
         }
-
-        public PrecompileSignature Owner { get; }
 
         public string Name => OrgName.ToUpperInvariant();
 

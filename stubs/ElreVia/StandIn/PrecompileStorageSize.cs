@@ -72,7 +72,7 @@ namespace _3S.ElreVia.StandIn
                 case PointerType _:
                     return Scalar(set?.PointerSize ?? 4);
                 case IUserdefType2 userdefType:
-                    PrecompileSignature signature = (userdefType as UserdefType)?.Signature ?? set?.FindSignature(userdefType.NameExpression?.ToString());
+                    PrecompileSignature signature = PrecompileSet.SignatureOfType(userdefType, set);
                     return signature == null ? new SizeAndAlignment(0, 1) : LayoutOf(signature, open);
             }
             if (type is ICompiledType && !(type is LanguageModelType))
@@ -101,12 +101,7 @@ namespace _3S.ElreVia.StandIn
                 {
                     return new SizeAndAlignment(0, 1);
                 }
-                var members = new List<PrecompileVariable>();
-                var visited = new HashSet<PrecompileSignature>();
-                for (PrecompileSignature current = signature; current != null && visited.Add(current); current = signature.Set.FindSignature(current._BaseSignature?.ToString()))
-                {
-                    members.InsertRange(0, current.AllVariables.Cast<PrecompileVariable>());
-                }
+                IEnumerable<PrecompileVariable> members = signature.Set.WithBases(signature).SelectMany(declaring => declaring.AllVariables).Cast<PrecompileVariable>();
                 int offset = 0;
                 int alignment = 1;
                 int pack = signature.Attributes.TryGetValue("pack_mode", out string stPack) && int.TryParse(stPack, out int nPack) && nPack > 0 ? nPack : int.MaxValue;

@@ -115,6 +115,9 @@ namespace _3S.ElreVia.StandIn
     {
         public string Name { get; set; } = "AlarmConfiguration";
 
+        // Alarm IDs are unique across the configuration's alarm groups (not only within each group).
+        public bool GlobalUniqueAlarmIds { get; set; }
+
         public List<AlarmGroupData> AlarmGroups { get; set; } = new List<AlarmGroupData>();
 
         // Alarm group templates: the alarms each instance of a function block raises.

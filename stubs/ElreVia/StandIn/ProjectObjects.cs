@@ -7,6 +7,7 @@ using _3S.ElreVia.ApplicationObject;
 using _3S.ElreVia.Core.Device;
 using _3S.ElreVia.Core.LanguageModel;
 using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.TargetSettings;
 using _3S.ElreVia.DeviceObject;
 using _3S.ElreVia.TaskConfig;
 using ELREVIA.CommunicationManager;
@@ -61,16 +62,13 @@ namespace _3S.ElreVia.StandIn
         }
     }
 
-    // Identifies the device for the target settings: the device's name and its target from the project file.
-    internal class DeviceIdentification : IDeviceIdentification
+    // Identifies the device, and is its target settings: its target from the project file (an empty one when the file has none).
+    internal class DeviceIdentification : IDeviceIdentification, ITargetSettings
     {
-        public DeviceIdentification(string stDeviceName, TargetData target)
+        public DeviceIdentification(TargetData target)
         {
-            DeviceName = stDeviceName;
-            Target = target;
+            Target = target ?? new TargetData();
         }
-
-        public string DeviceName { get; }
 
         public TargetData Target { get; }
     }
@@ -79,23 +77,14 @@ namespace _3S.ElreVia.StandIn
     {
         public DeviceObject(DeviceData data)
         {
-            Data = data;
-            DeviceIdentification = new DeviceIdentification(data.Name, data.Target);
+            DeviceIdentification = new DeviceIdentification(data.Target);
         }
-
-        public DeviceData Data { get; }
 
         public IDeviceIdentification DeviceIdentification { get; }
     }
 
     internal class ApplicationObject : HostObject, IApplicationObject
     {
-        public ApplicationObject(ApplicationData data)
-        {
-            Data = data;
-        }
-
-        public ApplicationData Data { get; }
     }
 
     internal class CommunicationManagerObject : HostObject, ICommunicationManagerObject
@@ -137,30 +126,37 @@ namespace _3S.ElreVia.StandIn
     {
         public AlarmConfigurationObject(AlarmConfigurationData data)
         {
+            GlobalUniqueAlarmIds = data.GlobalUniqueAlarmIds;
             AlarmClasses = data.AlarmClasses;
         }
 
-        // The file has no setting for it: alarm IDs are unique per alarm group.
-        public bool GlobalUniqueAlarmIds => false;
+        public bool GlobalUniqueAlarmIds { get; }
 
         public List<AlarmClassData> AlarmClasses { get; }
     }
 
-    internal class AlarmGroupObject : HostObject, IAlarmGroupObject5
+    internal abstract class AlarmGroupBase : HostObject, IAlarmGroupObject4
     {
-        private readonly List<Alarm> _alarms;
-        private readonly List<AlarmInstance> _instances;
-
-        public AlarmGroupObject(AlarmGroupData data, uint nInternalId)
+        protected AlarmGroupBase(AlarmGroupData data, uint nInternalId)
         {
             InternalID = nInternalId;
-            _alarms = data.Alarms.Select((alarm, nIndex) => new Alarm(alarm, (uint)nIndex + 1)).ToList();
-            _instances = data.Instances.Select((instance, nIndex) => new AlarmInstance(instance, (uint)nIndex + 1)).ToList();
+            AlarmsFast = data.Alarms.Select((alarm, nIndex) => new Alarm(alarm, (uint)nIndex + 1)).ToList();
         }
 
         public uint InternalID { get; }
 
-        public IEnumerable<IAlarm> AlarmsFast => _alarms;
+        public IEnumerable<IAlarm> AlarmsFast { get; }
+    }
+
+    internal class AlarmGroupObject : AlarmGroupBase, IAlarmGroupObject5
+    {
+        private readonly List<AlarmInstance> _instances;
+
+        public AlarmGroupObject(AlarmGroupData data, uint nInternalId)
+            : base(data, nInternalId)
+        {
+            _instances = data.Instances.Select((instance, nIndex) => new AlarmInstance(instance, (uint)nIndex + 1)).ToList();
+        }
 
         public IEnumerable<IAlarmInstance> AlarmInstances => _instances;
 
@@ -171,22 +167,15 @@ namespace _3S.ElreVia.StandIn
         }
     }
 
-    internal class AlarmGroupTemplateObject : HostObject, IAlarmGroupTemplateObject, IAlarmGroupObject4
+    internal class AlarmGroupTemplateObject : AlarmGroupBase, IAlarmGroupTemplateObject
     {
-        private readonly List<Alarm> _alarms;
-
         public AlarmGroupTemplateObject(AlarmGroupData data, uint nInternalId)
+            : base(data, nInternalId)
         {
-            InternalID = nInternalId;
             TypeForAlarmDefinition = data.FunctionBlock;
-            _alarms = data.Alarms.Select((alarm, nIndex) => new Alarm(alarm, (uint)nIndex + 1)).ToList();
         }
 
-        public uint InternalID { get; }
-
         public string TypeForAlarmDefinition { get; }
-
-        public IEnumerable<IAlarm> AlarmsFast => _alarms;
     }
 
     // A function block instance whose template's alarms an alarm group holds.

@@ -23,22 +23,12 @@ namespace _3S.ElreVia.StandIn
 
         public ITargetSettings GetTargetSettingsById(IDeviceIdentification deviceIdentification)
         {
-            return deviceIdentification is DeviceIdentification device ? new TargetSettings(device.Target) : null;
+            return deviceIdentification as DeviceIdentification;
         }
 
         public IRegisteredTargetSetting GetSetting(string stPath)
         {
             return new RegisteredTargetSetting(stPath);
-        }
-
-        private class TargetSettings : ITargetSettings
-        {
-            public TargetSettings(TargetData target)
-            {
-                Target = target ?? new TargetData();
-            }
-
-            public TargetData Target { get; }
         }
 
         // A setting by its path: the code generator and the runtime version from their own fields, every other
@@ -54,7 +44,7 @@ namespace _3S.ElreVia.StandIn
 
             public string GetStringValue(ITargetSettings targetSettings)
             {
-                TargetData target = (targetSettings as TargetSettings)?.Target;
+                TargetData target = (targetSettings as DeviceIdentification)?.Target;
                 if (target == null)
                 {
                     return null;
