@@ -449,10 +449,6 @@ namespace _3S.ElreVia.Controls.Controls
         public void DrawCell(TreeTableViewNode node, int nModelColumnIndex, Graphics g)
         {
             Rectangle content = node.GetBounds(nModelColumnIndex, CellBoundsPortion.Content);
-            using (Brush back = new SolidBrush(node.View.GetCellBackColor(node)))
-            {
-                g.FillRectangle(back, content);
-            }
             int nSize = Math.Min(13, content.Height - 2);
             var box = new Rectangle(content.X + 3, content.Y + (content.Height - nSize) / 2, nSize, nSize);
             bool bChecked = node.CellValues[nModelColumnIndex] is bool b && b;
@@ -745,14 +741,14 @@ namespace _3S.ElreVia.Controls.Controls
                 }
                 if (_model != null)
                 {
-                    _model.Changed -= OnModelChanged;
+                    _model.Changed -= OnStructureChanged;
                     _model.UnderlyingModel.StructureChanged -= OnStructureChanged;
                     _model.UnderlyingModel.ColumnsChanged -= OnColumnsChanged;
                 }
                 _model = value;
                 if (_model != null)
                 {
-                    _model.Changed += OnModelChanged;
+                    _model.Changed += OnStructureChanged;
                     _model.UnderlyingModel.StructureChanged += OnStructureChanged;
                     _model.UnderlyingModel.ColumnsChanged += OnColumnsChanged;
                 }
@@ -1571,11 +1567,6 @@ namespace _3S.ElreVia.Controls.Controls
             EndCellEdit(true);
         }
 
-        private void OnModelChanged(object sender, TreeTableModelEventArgs e)
-        {
-            OnStructureChanged(sender, e);
-        }
-
         private void OnStructureChanged(object sender, EventArgs e)
         {
             int nSelectedBefore = CountSelected(_rootNodes);
@@ -1840,15 +1831,6 @@ namespace _3S.ElreVia.Controls.Controls
             e.DrawFocusRectangle();
             base.OnDrawItem(e);
         }
-    }
-
-    internal sealed class ReferenceComparer : IEqualityComparer<ITreeTableNode>
-    {
-        internal static readonly ReferenceComparer Instance = new ReferenceComparer();
-
-        public bool Equals(ITreeTableNode x, ITreeTableNode y) => ReferenceEquals(x, y);
-
-        public int GetHashCode(ITreeTableNode obj) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
     }
 
     public static class CollectionExtensions

@@ -1,5 +1,4 @@
 // Stand-in for the host API namespace `_3S.ElreVia.ControlsContrib.Collections`, declared from the plug-in's calls.
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using _3S.ElreVia.ControlsContrib.Menus;
 
@@ -7,12 +6,5 @@ namespace _3S.ElreVia.ControlsContrib.Collections
 {
     public class MenuCommandCollection : Collection<MenuCommand>
     {
-        public void AddRange(IEnumerable<MenuCommand> commands)
-        {
-            foreach (MenuCommand command in commands)
-            {
-                Add(command);
-            }
-        }
     }
 }

@@ -55,14 +55,23 @@ namespace _3S.ElreVia.ControlsContrib.Menus
                     menu.Items.Add(item);
                 }
                 menu.Show(screenPos);
-                while (menu.Visible)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(10);
-                }
+                menu.WaitUntilClosed();
             }
             chosen?.PerformClick();
             return chosen;
+        }
+    }
+
+    internal static class ContextMenuStripExtensions
+    {
+        // Waits until the shown menu closes, letting the UI handle its clicks meanwhile.
+        internal static void WaitUntilClosed(this ContextMenuStrip menu)
+        {
+            while (menu.Visible)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
         }
     }
 }

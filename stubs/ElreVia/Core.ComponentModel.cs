@@ -41,8 +41,6 @@ namespace _3S.ElreVia.Core.ComponentModel
             _plugInTypes.AddRange(assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && t.GetCustomAttributes(typeof(TypeGuidAttribute), false).Length > 0));
         }
 
-        public IEnumerable<Type> PlugInTypes => _plugInTypes;
-
         // The plug-in classes that implement or derive from the given type.
         public IEnumerable<Type> FindPlugInTypes(Type baseType)
         {

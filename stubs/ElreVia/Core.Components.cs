@@ -52,10 +52,7 @@ namespace _3S.ElreVia.Core.Components
     {
         public SystemInterfaceAttribute(string stName)
         {
-            Name = stName;
         }
-
-        public string Name { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface)]

@@ -18,10 +18,7 @@ namespace _3S.ElreVia.Core.Objects
 
         public DefaultDuplicationAttribute(DuplicationMethod method)
         {
-            Method = method;
         }
-
-        public DuplicationMethod Method { get; }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
@@ -40,10 +37,7 @@ namespace _3S.ElreVia.Core.Objects
     {
         public StorageDefaultValueAttribute(object value)
         {
-            Value = value;
         }
-
-        public object Value { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Field | AttributeTargets.Property)]
@@ -51,10 +45,7 @@ namespace _3S.ElreVia.Core.Objects
     {
         public StorageVersionAttribute(string stVersion)
         {
-            Version = stVersion;
         }
-
-        public string Version { get; }
     }
 
     public enum DuplicationMethod

@@ -8,9 +8,6 @@ namespace _3S.ElreVia.Core.OnlineHelp
     {
         public AssociatedOnlineHelpTopicAttribute(string stTopic)
         {
-            Topic = stTopic;
         }
-
-        public string Topic { get; }
     }
 }

@@ -52,7 +52,7 @@ namespace _3S.ElreVia.Core
         void Save(GenericObject2 obj);
     }
 
-    public interface IEngine9
+    public interface IEngine9 : Controls.Controls.IEngine
     {
         IProjectManager Projects { get; }
 
@@ -65,8 +65,6 @@ namespace _3S.ElreVia.Core
         ICommandManager CommandManager { get; }
 
         void UpdateLanguageModel(int nProjectHandle, Guid objectGuid);
-
-        void InvokeInPrimaryThread(Delegate method, object[] args, bool bAsync);
     }
 
     public interface IProjectManager

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
+using _3S.ElreVia.ControlsContrib.Menus;
 
 namespace TD.SandBar
 {
@@ -19,13 +19,6 @@ namespace TD.SandBar
 
     public class ToolbarItemBaseCollection : Collection<ToolbarItemBase>
     {
-        public void AddRange(ToolbarItemBase[] items)
-        {
-            foreach (ToolbarItemBase item in items)
-            {
-                Add(item);
-            }
-        }
     }
 
     public class MenuButtonItem : ToolbarItemBase
@@ -66,11 +59,7 @@ namespace TD.SandBar
             {
                 AddItems(menu.Items, Items, item => clicked = item);
                 menu.Show(control, position);
-                while (menu.Visible)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(10);
-                }
+                menu.WaitUntilClosed();
             }
             return clicked;
         }

@@ -12,71 +12,21 @@ namespace _3S.ElreVia.Utilities
     {
         public static AuthFileStream Create(string path)
         {
-            return new AuthFileStream(new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None));
+            return new AuthFileStream(path, FileMode.Create, FileAccess.ReadWrite);
         }
 
         // Unlike File.OpenWrite, an existing file is truncated, so shorter content leaves no tail.
         public static AuthFileStream OpenWrite(string path)
         {
-            return new AuthFileStream(new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None));
+            return new AuthFileStream(path, FileMode.Create, FileAccess.Write);
         }
     }
 
-    public class AuthFileStream : Stream
+    public class AuthFileStream : FileStream
     {
-        private readonly Stream _inner;
-
-        public AuthFileStream(Stream inner)
+        public AuthFileStream(string path, FileMode mode, FileAccess access)
+            : base(path, mode, access, FileShare.None)
         {
-            _inner = inner ?? throw new ArgumentNullException(nameof(inner));
-        }
-
-        public override bool CanRead => _inner.CanRead;
-
-        public override bool CanSeek => _inner.CanSeek;
-
-        public override bool CanWrite => _inner.CanWrite;
-
-        public override long Length => _inner.Length;
-
-        public override long Position
-        {
-            get => _inner.Position;
-            set => _inner.Position = value;
-        }
-
-        public override void Flush()
-        {
-            _inner.Flush();
-        }
-
-        public override int Read(byte[] buffer, int offset, int count)
-        {
-            return _inner.Read(buffer, offset, count);
-        }
-
-        public override long Seek(long offset, SeekOrigin origin)
-        {
-            return _inner.Seek(offset, origin);
-        }
-
-        public override void SetLength(long value)
-        {
-            _inner.SetLength(value);
-        }
-
-        public override void Write(byte[] buffer, int offset, int count)
-        {
-            _inner.Write(buffer, offset, count);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                _inner.Dispose();
-            }
-            base.Dispose(disposing);
         }
     }
 

@@ -1,6 +1,8 @@
 using System.Drawing;
 using System.Linq;
 
+using _3S.ElreVia.Core.LanguageModel;
+using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData;
 using ELREVIA.IecSymbolPublishing.Domain.IecApplicationData.Sync.DataType;
 using ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing;
 using ELREVIA.IecSymbolPublishing.UI.Presenter;
@@ -13,15 +15,14 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
     /// </summary>
     internal class InvalidVariableMappingNode : VariableMappingNode
     {
-        private static readonly Image IMAGE_PROBLEM = Bitmap.FromHicon(Icons.Problem.Handle);
-
         public InvalidVariableMappingNode(MemberDataTypeEntry memberEntry,
                                           IecDataTypeSet dataTypeSet,
                                           IVariableMappingViewListener viewListener,
                                           IDataTypeUndoRedoPerformer dataTypeUndoRedoPerformer,
                                           IMemberSynchronization synchronization,
                                           IAPEnvironmentFacade apEnvironmentFacade)
-            : base(memberEntry, dataTypeSet, viewListener, dataTypeUndoRedoPerformer, synchronization, false, false, apEnvironmentFacade)
+            : base(memberEntry, dataTypeSet, viewListener, dataTypeUndoRedoPerformer, synchronization, false,
+                   Operator.FUNCTION_BLOCK == IecLanguageModelService.Instance.SignatureForId(memberEntry.DeclaringPrecompileId)?.POUType, apEnvironmentFacade)
         {
         }
 

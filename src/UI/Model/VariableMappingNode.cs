@@ -21,7 +21,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
     [System.Diagnostics.DebuggerDisplay("Name = {MemberDataTypeEntry.Name}, NameExported = {MemberDataTypeEntry.NameExported}")]
     public class VariableMappingNode : AbstractTreeTableNodeSupportsSynchronize, ITreeTableNode2, ITreeTableNodeSupportsFilter, ITreeTableNodeProvidesIcon, ITreeTableNodeSupportsAdditionalSymbol
     {
-        private static readonly Image IMAGE_PROBLEM = Bitmap.FromHicon(Icons.Problem.Handle);
+        protected static readonly Image IMAGE_PROBLEM = Bitmap.FromHicon(Icons.Problem.Handle);
         private static readonly Image IMAGE_WARNING = Bitmap.FromHicon(Icons.Warning.Handle);
         private readonly IecDataTypeSet _dataTypeSet;
         private readonly IVariableMappingViewListener _viewListener;

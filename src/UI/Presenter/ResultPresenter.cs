@@ -35,7 +35,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
     public void DetermineAllPublishedVariables()
     {
       IMetaObject metaObject = _iecSymbolPublishingEditor.GetObjectToRead();
-      IecSymbolPublishingObject.GetParents(metaObject, out IMetaObjectStub mosDevice, out IMetaObjectStub mosApp);
+      IecSymbolPublishingObject.GetParents(metaObject, out _, out IMetaObjectStub mosApp);
       IecDataTypeSet iecDataTypeSet = _iecSymbolPublishingEditor.IecDataTypeSetToRead;
       IecSymbolSetVariableCollectorService.PublishInformation? publishInformation = IecSymbolSetVariableCollectorService.DetermineAllPublishedVariables(
         _iecSymbolPublishingEditor.IecSymbolSetToRead, iecDataTypeSet, IecSymbolPublishingObject.IsPlcOpenCompatSet(metaObject), mosApp, metaObject);

@@ -271,21 +271,6 @@ namespace _3S.ElreVia.StandIn
                 default: throw new NotSupportedException("The archive cannot store a " + value.GetType().FullName + ".");
             }
         }
-
-        private class ReferenceComparer : IEqualityComparer<object>
-        {
-            public static readonly ReferenceComparer Instance = new ReferenceComparer();
-
-            public new bool Equals(object first, object second)
-            {
-                return ReferenceEquals(first, second);
-            }
-
-            public int GetHashCode(object obj)
-            {
-                return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
-            }
-        }
     }
 
     internal class ArchiveReader : IArchiveReader

@@ -151,18 +151,17 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Domain.LanguageModel
 				if (varItem == null)
 				{
 					_iecLmProxy.ThrowLmErrorException(StringsPubSub.ErrorLm_SymbolDecl);
-					return;
 				}
 
-				IVariable variable = IecLanguageModelService.Instance.VariableForId(varItem.VariableId);
+				ISignature signature = varItem.GetRelevantSignature();
+				IVariable variable = IecLanguageModelService.Instance.FindVariable(signature, varItem.VariableId.Name);
 				if (variable == null)
 				{
 					_iecLmProxy.ThrowLmErrorException(StringsPubSub.Error_VariableNotFound);
-					return;
 				}
 
 				// The declaring signature's scope resolves the type names of the variable.
-				_iecLmProxy.LocalScopeFor(varItem.GetRelevantSignature(), variable);
+				_iecLmProxy.LocalScopeFor(signature, variable);
 				CreateVarDescription(varItem.Name, varItem.FullPath, variable.Type, _varDescriptions);
 				_iecLmProxy.ParentScope();
 			}
