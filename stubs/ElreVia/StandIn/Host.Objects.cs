@@ -39,7 +39,7 @@ namespace _3S.ElreVia.StandIn
 
         private void LoadApplication(Guid deviceGuid, string stPath, ApplicationData application)
         {
-            Guid applicationGuid = AddProjectObject(deviceGuid, stPath, new ApplicationObject());
+            Guid applicationGuid = AddProjectObject(deviceGuid, stPath, new ApplicationObject(application));
             if (!string.IsNullOrEmpty(application.CommunicationManager))
             {
                 AddProjectObject(applicationGuid, stPath + "/" + application.CommunicationManager, new CommunicationManagerObject());

@@ -247,7 +247,7 @@ namespace _3S.ElreVia.StandIn
         // The address of the description of an enumeration, structure or POU type (of an array's elements); null otherwise.
         private IExpression TypeDescReference(IIecVarAccessTypeDesc typeDesc)
         {
-            IIecVarAccessTypeDesc elementTypeDesc = IecVarAccessTagTraverser.ElementTypeDesc(typeDesc);
+            IIecVarAccessTypeDesc elementTypeDesc = typeDesc is TypeDescArray array ? array.BaseTypeDesc : typeDesc;
             string stName = (elementTypeDesc as TypeDescUserDef)?.ImplicitVariableName ?? (elementTypeDesc as TypeDescEnum)?.ImplicitVariableName;
             return stName == null ? null : _lmb.AddressOf(_gvl.Qualified(stName));
         }

@@ -44,7 +44,7 @@ namespace _3S.ElreVia.StandIn
 
         private static T Tag<T>(string stName, IIecVarAccessTypeDesc typeDesc, Func<EKindOfTag, string, string, int, T[], T> createTag)
         {
-            IIecVarAccessTypeDesc elementTypeDesc = ElementTypeDesc(typeDesc);
+            IIecVarAccessTypeDesc elementTypeDesc = typeDesc is TypeDescArray array ? array.BaseTypeDesc : typeDesc;
             T[] children = elementTypeDesc is TypeDescUserDef userDef
                 ? userDef.MemberList.Select(member => Tag(member.Name, member.TypeDesc, createTag)).ToArray()
                 : new T[0];
@@ -52,12 +52,6 @@ namespace _3S.ElreVia.StandIn
                 : elementTypeDesc is TypeDescUserDef ? EKindOfTag.DataTypeSymbol
                 : EKindOfTag.ScalarOrStructMemberAccess;
             return createTag(kind, stName, elementTypeDesc?.Name ?? string.Empty, (typeDesc as TypeDescArray)?.ElementCount ?? 1, children);
-        }
-
-        // The element type of an array (through nested arrays); any other type itself.
-        public static IIecVarAccessTypeDesc ElementTypeDesc(IIecVarAccessTypeDesc typeDesc)
-        {
-            return typeDesc is TypeDescArray array ? array.BaseTypeDesc : typeDesc;
         }
     }
 }

@@ -25,18 +25,14 @@ namespace _3S.ElreVia.StandIn
 
         public void Login(Guid applicationGuid)
         {
-            SetLoggedIn(applicationGuid, true, AfterApplicationLogin);
+            ((OnlineApplication)GetApplication(applicationGuid)).IsLoggedIn = true;
+            AfterApplicationLogin?.Invoke(this, new OnlineEventArgs(applicationGuid));
         }
 
         public void Logout(Guid applicationGuid)
         {
-            SetLoggedIn(applicationGuid, false, AfterApplicationLogout);
-        }
-
-        private void SetLoggedIn(Guid applicationGuid, bool bLoggedIn, EventHandler<OnlineEventArgs> handler)
-        {
-            ((OnlineApplication)GetApplication(applicationGuid)).IsLoggedIn = bLoggedIn;
-            handler?.Invoke(this, new OnlineEventArgs(applicationGuid));
+            ((OnlineApplication)GetApplication(applicationGuid)).IsLoggedIn = false;
+            AfterApplicationLogout?.Invoke(this, new OnlineEventArgs(applicationGuid));
         }
 
         private class OnlineApplication : IOnlineApplication

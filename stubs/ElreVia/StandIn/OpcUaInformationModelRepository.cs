@@ -45,7 +45,7 @@ namespace _3S.ElreVia.StandIn
 
             public string ModelUri { get; }
 
-            public string Publisher => string.Empty;
+            public string Publisher => Uri.TryCreate(ModelUri, UriKind.Absolute, out Uri uri) ? uri.Host : string.Empty;
 
             public DateTime PublicationDate { get; }
 

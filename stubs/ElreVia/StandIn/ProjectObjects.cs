@@ -85,6 +85,12 @@ namespace _3S.ElreVia.StandIn
 
     internal class ApplicationObject : HostObject, IApplicationObject
     {
+        public ApplicationObject(ApplicationData data)
+        {
+            Data = data;
+        }
+
+        public ApplicationData Data { get; }
     }
 
     internal class CommunicationManagerObject : HostObject, ICommunicationManagerObject
