@@ -102,7 +102,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData
                 }
                 // A non-user-defined element yields a null signature, but the method still reports
                 // that it flattened an array.
-                variableTypeSignature = (type as IUserdefType2) != null ? (_ISignature)scope.FindSignatureGlobal((type as IUserdefType2).NameExpression) : null;
+                variableTypeSignature = (type as IUserdefType2) != null ? (_ISignature)scope?.FindSignatureGlobal((type as IUserdefType2).NameExpression) : null;
                 return true;
             }
             return false;
@@ -277,6 +277,10 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData
                 }
 
                 sign = (_ISignature)scope.FindSignatureGlobal(userdefType.NameExpression);
+                if (sign == null)
+                {
+                    return null;
+                }
                 // Each step moves into the resolved signature's local scope, so the next alias
                 // resolves relative to it.
                 scope = (IPrecompileScope2)((IPrecompileScope)scope).NewLocalScope(sign);
