@@ -60,9 +60,9 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData
             {
                 ILMPreCompileSet precompileSet = APEnvironment.LMServiceProvider.PreCompileService.GetPrecompileSetOfSignature(sign);
 
-                // The precompile set is read without a null check here, while the next line guards
-                // it with ?. and so only LibraryId tolerates a missing set.
-                ApplicationGuid = precompileSet.ApplicationGuid;
+                // The precompile set may be missing, so it is read with ?. and both fields tolerate
+                // a missing set.
+                ApplicationGuid = precompileSet?.ApplicationGuid ?? Guid.Empty;
                 LibraryId = precompileSet?.LibraryPath;
                 LibraryId = APEnvironment.LanguageModelManagerConsolidated.VersionFreeLibraryPath(LibraryId);
             }
@@ -137,9 +137,9 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData
         public override int GetHashCode()
         {
             int hashCode = -498670766;
-            // POUName is hashed case sensitive while Equals ignores case, so ids differing only in
-            // case are equal but may hash apart.
-            hashCode = hashCode * -1521134295 + POUName.GetHashCode();
+            // POUName is hashed without case, matching Equals, so ids differing only in case hash
+            // alike.
+            hashCode = hashCode * -1521134295 + StringComparer.InvariantCultureIgnoreCase.GetHashCode(POUName);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(LibraryId);
             hashCode = hashCode * -1521134295 + ApplicationGuid.GetHashCode();
             return hashCode;
