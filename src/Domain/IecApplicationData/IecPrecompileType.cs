@@ -181,7 +181,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData
 
         public override Int32 GetHashCode()
         {
-            return (17 * 23) + (Data != null ? Data.GetHashCode() : 1);
+            return (17 * 23) + (Data is String ? StringComparer.InvariantCultureIgnoreCase.GetHashCode((String)Data) : Data != null ? Data.GetHashCode() : 1);
         }
 
         public override string ToString()
