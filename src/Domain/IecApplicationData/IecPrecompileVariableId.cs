@@ -55,9 +55,9 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecApplicationData
         public override int GetHashCode()
         {
 	        int hashCode = -1678343750;
-	        // The name hashes case sensitive although Equals ignores case, so names differing only
-	        // in case may land in different hash buckets.
-	        hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Name);
+	        // The name hashes without case, matching Equals, so names differing only in case
+	        // land in the same hash bucket.
+	        hashCode = hashCode * -1521134295 + (Name == null ? 0 : System.StringComparer.InvariantCultureIgnoreCase.GetHashCode(Name));
 	        hashCode = hashCode * -1521134295 + EqualityComparer<IecPrecompileSignatureId>.Default.GetHashCode(DeclarationLocation);
 	        return hashCode;
         }
