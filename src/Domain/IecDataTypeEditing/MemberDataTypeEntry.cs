@@ -82,7 +82,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecDataTypeEditing
                     EEditorPosition.DataTypeSet, EEditorSubPosition.IecType);
 
                 message = new IecSymbolPublishingMessage(
-                    EMessageId.ErrPOUNotFound, string.Format(Strings.InvalidPOU_Error, DeclaringPrecompileId.POUName),
+                    EMessageId.ErrPOUNotFound, string.Format(Strings.InvalidPOU_Error, DeclaringPrecompileId?.POUName),
                     messagePosition, Severity.Error);
             }
 
