@@ -97,7 +97,7 @@ namespace ELREVIA.IecSymbolPublishing.Infrastructure.Refactoring
             }
             // The component may end up with a null precompile item, and such a component is then
             // skipped when the full path is rebuilt.
-            var fpcPsi = toplevelComponent.PrecompileInfoItem.Children.FirstOrDefault(piv => piv.Name.Equals(stComponent, StringComparison.InvariantCultureIgnoreCase));
+            var fpcPsi = toplevelComponent.PrecompileInfoItem?.Children.FirstOrDefault(piv => piv.Name.Equals(stComponent, StringComparison.InvariantCultureIgnoreCase));
             var fpc = new FullPathComponent(stComponent, fpcPsi, lmSigType);
             lstFullPathComponents.Add(fpc);
             componentStack.Pop();
