@@ -53,9 +53,9 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.Domain.LanguageMode
         {
             List<IExpression> values = _list.Select(v =>
             {
-                // Values are wrapped in single quotes unescaped, so a string containing a quote
-                // produces a different literal.
-                return _lmb.ParseExpression($"'{v}'", false);
+                // Values are wrapped in single quotes, with '$' and quote characters escaped
+                // so the literal keeps the original text.
+                return _lmb.ParseExpression($"'{v.Replace("$", "$$").Replace("'", "$'")}'", false);
             }).ToList();
 
             _lmGvl.AddArrayTypeVariableWithInitialValues(_varName, "STRING", values);
