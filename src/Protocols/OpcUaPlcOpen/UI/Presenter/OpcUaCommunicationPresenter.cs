@@ -403,7 +403,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.UI.Presenter {
 			bool bValidChange = false;
 		    try {
 				moTemp = this.GetIecSymbolPublishingObject(gdObject, bToModify: true);
-				var icpObj = moTemp.Object as IecSymbolPublishingObject;
+				var icpObj = moTemp?.Object as IecSymbolPublishingObject;
 				if (icpObj != null) {
 					icpObj.UseUsermanagmentForAccessRights = bUseUserMgmtForAccessRights;
 					bValidChange = true;
@@ -419,7 +419,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.UI.Presenter {
 			bool bValidChange = false;
 		    try {
 				moTemp = this.GetIecSymbolPublishingObject(gdObject, bToModify: true);
-				var icpObj = moTemp.Object as IecSymbolPublishingObject;
+				var icpObj = moTemp?.Object as IecSymbolPublishingObject;
 				if (icpObj != null) {
 					icpObj.NodeIdAsString = nodeIdAsString;
 					bValidChange = true;
@@ -472,8 +472,11 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPlcOpen.UI.Presenter {
 				return;
 			if (this.IsChildOfOurObject(gdRemovedObject, gdParent))
 				this.DetermineSymbolSetsAndSelectStoredEntry();
-		    else if (!this.ExistsSymbolConfigurationInOurApplication(gdParent))
-                this._modelListener.SetEnabled(EEditorPosition.PlcOpenSymbolSet, true);
+		    else {
+		        IMetaObjectStub mosApp = APEnvironment.ObjectMgrUtilities.FindOwningObject(this.ProjectHandle, this.ObjectGuid, typeof (IApplicationObject));
+		        if (mosApp == null || !this.ExistsSymbolConfigurationInOurApplication(mosApp.ObjectGuid))
+                    this._modelListener.SetEnabled(EEditorPosition.PlcOpenSymbolSet, true);
+		    }
         }
         
 	    #endregion
