@@ -302,6 +302,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Domain.LanguageModel
 				else
 				{
 					val = iu.m_long;
+					iu.m_long = val + 1;
 				}
 				enumVarDescr.AddValue(var.OrgName, val);
 				_iecLmProxy.ParentScope();
