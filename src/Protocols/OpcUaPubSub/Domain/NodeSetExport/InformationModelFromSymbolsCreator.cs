@@ -141,7 +141,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Domain.NodeSetExport
                 var arrDescr = (ArrayVarDescription)varDescr;
                 // The first element access stands for the element type of all array entries.
                 VarDescription elemDesc = arrDescr.ElementAccesses.FirstOrDefault();
-                varType = DataTypeFor(elemDesc);
+                varType = elemDesc != null ? DataTypeFor(elemDesc) : NodeId.Null;
                 valueRank = arrDescr.ArrayDimensions.Count;
                 arrayDimensions = arrDescr.ArrayDimensions;
             }
