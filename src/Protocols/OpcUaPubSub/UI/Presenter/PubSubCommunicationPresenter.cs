@@ -38,7 +38,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.UI.Presenter
         private void ViewOnConfigurationChanged(object sender, EventArgs e)
         {
             // When this function is called the object that is to be modified needs to be obtained with GetObjectToModify
-            var obj = GetObjectToModify().Object as PubSubCommunicationObject;
+            var obj = GetObjectToModify()?.Object as PubSubCommunicationObject;
             if(obj != null)
                 View.WriteSettingsTo(obj.Settings);
         }
