@@ -88,7 +88,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.UI.View
             // Setting the selection can raise SelectedIndexChanged, whose handler clears the combo
             // box error. For that reason the missing-task error is set only afterwards.
             _comboBoxTasks.SelectedItem = _settings.CommunicationTaskName;
-            if (string.IsNullOrEmpty(_settings.CommunicationTaskName))
+            if (string.IsNullOrEmpty(_settings.CommunicationTaskName) || _comboBoxTasks.SelectedItem == null)
             {
                 // While this error stands, no change is propagated until a task is chosen.
                 SetError(_comboBoxTasks, StringsPubSub.InputValidation_SelectTask);
