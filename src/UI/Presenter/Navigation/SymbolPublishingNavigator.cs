@@ -71,11 +71,16 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter.Navigation
 
             if (bAddToHistory)
             {
+                while (this._iCurrNavigationPosition < this._navigationHistory.Count - 1)
+                {
+                    this._navigationHistory.RemoveAt(this._navigationHistory.Count - 1);
+                }
+
                 this._navigationHistory.Add(navigationItem);
             }
 
-            // The position always moves to the end. Forward entries are kept, not truncated, so
-            // after going back and navigating somewhere new the new item is appended after them.
+            // The position always moves to the end. Forward entries are discarded when a new item
+            // is added, so after going back the new item follows the current position.
             this._iCurrNavigationPosition = this._navigationHistory.Count - 1;
             this.EnableNavigationControls();
         }
