@@ -303,6 +303,8 @@ namespace ELREVIA.IecSymbolPublishing.UI.Renderer
                     control.DrawToBitmap(bmp, new Rectangle(0, s_iVerticalOffset, rectCell.Width, rectCell.Height));
 
                     g.DrawImageUnscaled(bmp, rectCell.Left - 3, rectCell.Top, rectCell.Width, rectCell.Height);
+                    bmp.Dispose();
+                    control.Dispose();
                     // Returning here keeps the label cell from being painted over by the base
                     // drawing below.
                     return;
