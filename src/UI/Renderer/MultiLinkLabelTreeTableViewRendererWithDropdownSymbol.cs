@@ -25,6 +25,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Renderer
                 nodeBounds.Top + (nodeBounds.Height + 2 - SystemInformation.SmallIconSize.Height) / 2,
                 SystemInformation.SmallIconSize.Width,
                 SystemInformation.SmallIconSize.Height);
+            dropdownImage.Dispose();
         }
 
         protected override void DrawAdditionalContent(TreeTableViewNode node, int nModelColumnIndex, Graphics g, int iAvailableWidth)
