@@ -26,6 +26,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
         /// not open a second menu.
         /// </summary>
         private bool _bInContextMenu = false;
+        private bool _bEventHandlerAttached = false;
         private System.ComponentModel.IContainer components;
         private GroupBox groupBox;
         private SplitContainerDpiAware SymbolsSplitContainer;
@@ -90,6 +91,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             _ttvSymbolSet.MouseUp += OnTreeTableView_MouseUp;
 
             LinkLabelNavigationService.Instance.RegisterTreeTableView(_ttvSymbolSet);
+            _bEventHandlerAttached = true;
         }
 
         private void DetachEventHandler()
@@ -106,6 +108,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             _ttvSymbolSet.MouseUp -= OnTreeTableView_MouseUp;
 
             LinkLabelNavigationService.Instance.UnregisterTreeTableView(_ttvSymbolSet);
+            _bEventHandlerAttached = false;
         }
 
         private EEditorPosition GetAffectedTreeTableView(object sender)
@@ -269,6 +272,15 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             ViewListener.Synchronize();
         }
  
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (!_bEventHandlerAttached)
+            {
+                AttachEventHandler();
+            }
+        }
+
         protected override void OnHandleDestroyed(EventArgs e)
         {
             // Detaching here also unregisters the symbol table from the LinkLabelNavigationService
