@@ -171,6 +171,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
 
         private void OnOk_Click(object sender, EventArgs e)
         {
+            FinishCurrentEditingProcess();
             _viewListener.ApplyChanges();
         }
 
