@@ -88,11 +88,12 @@ namespace ELREVIA.IecSymbolPublishing.UI.Renderer
             bounds.Y++;
             bounds.Width -= 2;
             bounds.Height -= 2;
-            // Converts the icon to a bitmap each paint; the bitmap is not disposed here.
+            // Converts the icon to a bitmap each paint; the bitmap is disposed once drawn.
             Bitmap bm = Bitmap.FromHicon(arcbv.Value.Icon.Handle);
             // draw the icon at the left of the cell with a small gap of 1 px from the left of the cell
             g.DrawImageUnscaled(bm, (bounds.Left + 2), bounds.Top + ((bounds.Height + 2) - SystemInformation.SmallIconSize.Height) / 2,
                 SystemInformation.SmallIconSize.Width, SystemInformation.SmallIconSize.Height);
+            bm.Dispose();
         }
 
         /// <summary>
@@ -162,6 +163,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Renderer
                 // matches for square small icons.
                 g.DrawImageUnscaled(bm, bounds.Right - (SystemInformation.SmallIconSize.Height + 1) - 1, bounds.Top + ((bounds.Height + 2) - SystemInformation.SmallIconSize.Height) / 2, 
                     SystemInformation.SmallIconSize.Width, SystemInformation.SmallIconSize.Height);
+                bm.Dispose();
             }
         }
     }
