@@ -51,7 +51,7 @@ namespace ELREVIA.IecSymbolPublishing.Domain.IecSymbolConfiguration
             if (IecLanguageModelService.Instance.SignatureForId(SignatureId) == null)
             {
                 Int64 cPosNumber = PositionCalculator.Instance.CalculatePosition(EConfigurationAspect.SymbolSet, Id, EEditorPosition.SymbolSet, EEditorSubPosition.IecType);
-                foundErrorsOrWarnings.Add(new IecSymbolPublishingMessage(EMessageId.ErrPOUNotFound, String.Format(Strings.InvalidPOU_Error, SignatureId.POUName), cPosNumber, Severity.Error));
+                foundErrorsOrWarnings.Add(new IecSymbolPublishingMessage(EMessageId.ErrPOUNotFound, String.Format(Strings.InvalidPOU_Error, SignatureId?.POUName), cPosNumber, Severity.Error));
 
                 isValid = false;
             }
