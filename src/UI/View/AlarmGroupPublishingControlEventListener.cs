@@ -29,7 +29,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             AttachEventHandler();
         }
 
-        private void AttachEventHandler()
+        internal void AttachEventHandler()
         {
             _ttvAlarmGroupBrowser.NodeDrag += OnTreeTableView_NodeDrag;
             _ttvAlarmGroupBrowser.DragEnter += OnTreeTableView_DragEnterSource;

@@ -95,6 +95,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
         }
 
         AlarmGroupPublishingControlEventListener _eventListener;
+        private bool _bEventHandlerDetached = false;
 
         protected override void OnHandleDestroyed(EventArgs e)
         {
@@ -104,8 +105,21 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             // Pairs with the registration in the constructor; the set table stays registered until
             // its handle is destroyed.
             LinkLabelNavigationService.Instance.UnregisterTreeTableView(_ttvAlarmGroupSet);
+            _bEventHandlerDetached = true;
 
             base.OnHandleDestroyed(e);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            // A handle that is made again gets back what OnHandleDestroyed released.
+            if (_bEventHandlerDetached)
+            {
+                _eventListener?.AttachEventHandler();
+                LinkLabelNavigationService.Instance.RegisterTreeTableView(_ttvAlarmGroupSet);
+                _bEventHandlerDetached = false;
+            }
         }
 
         internal void SetEditor(IecSymbolPublishingEditor editor)

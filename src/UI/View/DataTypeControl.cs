@@ -18,6 +18,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
     public partial class DataTypeControl : UserControl, IDataTypeModelListener, IModelListener, IModelListenerSupportsFilter
     {
         private DataTypeControlEventListener _eventListener;
+        private bool _bEventHandlerDetached = false;
 
         public DataTypeControl()
         {
@@ -61,7 +62,20 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             _eventListener?.DetachEventHandler();
 
             LinkLabelNavigationService.Instance.UnregisterTreeTableView(_ttvDataTypeSet);
+            _bEventHandlerDetached = true;
             base.OnHandleDestroyed(e);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            // A handle that is made again gets back what OnHandleDestroyed released.
+            if (_bEventHandlerDetached)
+            {
+                _eventListener?.AttachEventHandler();
+                LinkLabelNavigationService.Instance.RegisterTreeTableView(_ttvDataTypeSet);
+                _bEventHandlerDetached = false;
+            }
         }
 
         internal void SetEditor(IecSymbolPublishingEditor editor)

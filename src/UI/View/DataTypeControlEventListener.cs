@@ -41,7 +41,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
         /// <summary>
         /// Attach all events of the DataTypeControl user interface controls, that need to be handled.
         /// </summary>
-        private void AttachEventHandler()
+        internal void AttachEventHandler()
         {
             // The browser also gets DragOver with the target handler, so the listener decides the
             // effect while the pointer is still over the source.
