@@ -22,13 +22,18 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.UI.Presenter
         {
             View = view;
             // Subscribed for the presenter's lifetime. ViewClosing removes it when the view's
-            // handle is destroyed.
+            // handle is destroyed, and ViewReopened adds it again when the handle is made again.
             View.ConfigurationChanged += ViewOnConfigurationChanged;
         }
 
         internal void ViewClosing()
         {
             View.ConfigurationChanged -= ViewOnConfigurationChanged;
+        }
+
+        internal void ViewReopened()
+        {
+            View.ConfigurationChanged += ViewOnConfigurationChanged;
         }
 
         /// <summary>

@@ -23,6 +23,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.UI.View
         /// fill are then not written back to the object as user edits.
         /// </summary>
         private bool _bInUpdateOfConfig;
+        private bool _bViewClosed = false;
 
         private IContainer components;
         private GroupBox _networkSettings;
@@ -101,8 +102,22 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.UI.View
         protected override void OnHandleDestroyed(EventArgs e)
         {
             ((PubSubCommunicationPresenter)Editor).ViewClosing();
+            _bViewClosed = true;
 
             base.OnHandleDestroyed(e);
+        }
+
+        /// <summary>
+        /// Attaches the presenter again when the window handle is made again.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (_bViewClosed)
+            {
+                ((PubSubCommunicationPresenter)Editor).ViewReopened();
+                _bViewClosed = false;
+            }
         }
 
         protected override void Dispose(bool disposing)
