@@ -104,8 +104,13 @@ namespace IecSymbolPublishing.Tests
                 ComboBox accessRights = members.Controls.OfType<ComboBox>().Single();
                 accessRights.SelectedItem = accessRights.Items.Cast<object>().Single(item => item.ToString() == "Read");
                 members.Nodes[1].EndEdit(VariableMappingTreeTableModel.COLUMNIDX_ACCESSRIGHTS, true);
+                // An edit still open when OK is pressed is applied too.
+                members.Nodes[2].Focus(VariableMappingTreeTableModel.COLUMNIDX_ACCESSRIGHTS, false);
+                members.Nodes[2].BeginEdit(VariableMappingTreeTableModel.COLUMNIDX_ACCESSRIGHTS);
+                accessRights = members.Controls.OfType<ComboBox>().Single();
+                accessRights.SelectedItem = accessRights.Items.Cast<object>().Single(item => item.ToString() == "Write");
             });
-            Assert.Equal(new[] { "rX:False:ReadWrite", "rY:True:Read", "rZ:True:ReadWrite" }, Members());
+            Assert.Equal(new[] { "rX:False:ReadWrite", "rY:True:Read", "rZ:True:Write" }, Members());
 
             _host.Undo();
             Assert.Equal(new[] { "rX:True:ReadWrite", "rY:True:ReadWrite", "rZ:True:ReadWrite" }, Members());

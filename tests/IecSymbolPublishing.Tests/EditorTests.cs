@@ -131,6 +131,12 @@ namespace IecSymbolPublishing.Tests
 
             Find<ToolStrip>("_toolStrip").Items["_NavigateBackButton"].PerformClick();
             Assert.Equal("_tabPageSymbolEditor", Find<TabControl>("_tabControlEditor").SelectedTab.Name);
+
+            // A new jump after going back replaces the entries ahead, so Back returns to where the user came from.
+            ClickLink(Row(0), IecSymbolSetTreeTableModel.COLUMNIDX_FULLPATH);
+            Find<ToolStrip>("_toolStrip").Items["_NavigateBackButton"].PerformClick();
+            Assert.Equal("_tabPageSymbolEditor", Find<TabControl>("_tabControlEditor").SelectedTab.Name);
+            Assert.Equal("iCounter", ((TreeNodeWithName)_precompile.GetModelNode(_precompile.SelectedNodes.Single())).Name);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using _3S.ElreVia.Core.Objects;
 using _3S.ElreVia.Core.Views;
 using _3S.ElreVia.StandIn;
 using ELREVIA.IecSymbolPublishing;
@@ -47,16 +48,22 @@ namespace IecSymbolPublishing.Tests
             Assert.Equal(("239.0.0.1", 4840u, 1u, "FastTask"), (settings.IPAddressMulticastReceiver, settings.Port, settings.PublisherId, settings.CommunicationTaskName));
         }
 
-        [Fact]
-        public void TheEditorKeepsNoChangeUntilATaskIsChosen()
+        // Without a task, or with a stored task that is no longer among the application's tasks.
+        [Theory]
+        [InlineData(null)]
+        [InlineData("RemovedTask")]
+        public void TheEditorKeepsNoChangeUntilATaskIsChosen(string stStoredTask)
         {
             Host host = StartWithPubSub();
+            IMetaObject pubSub = APEnvironment.ObjectMgr.GetObjectToModify(Host.ProjectHandle, host.GuidAtPath(PubSubPath));
+            ((PubSubCommunicationObject)pubSub.Object).Settings.CommunicationTaskName = stStoredTask;
+            APEnvironment.ObjectMgr.SetObject(pubSub, true, null);
             IEditorView view = host.OpenEditor("PubSub1");
 
             Find<TextBox>(view, "_txtPort").Text = "4840";
             view.Control.FindForm().Close();
 
-            Assert.Equal(5000u, Settings(host).Port);
+            Assert.Equal((5000u, stStoredTask), (Settings(host).Port, Settings(host).CommunicationTaskName));
         }
 
         [Fact]
@@ -72,6 +79,8 @@ namespace IecSymbolPublishing.Tests
             Assert.Equal(new[] { "Connection1", "ConnectionId", "ConnectionProperties", "WriterGroup1", "WriterGroupId", "Writer1", "SymbolSet_VarContainer",
                 "stPosition", "eColor", "ST_Point", "E_Color", "SymbolSet", "PublishedData" }, nodes.Select(node => node.Attribute("BrowseName").Value.Substring(2)));
             Assert.Equal(new[] { "rX", "rY", "rZ" }, nodes[9].Descendants(nodes[9].Name.Namespace + "Field").Select(field => field.Attribute("Name").Value));
+            // E_Color gives Red its value 0; Green and Blue, which have none, follow it.
+            Assert.Equal(new[] { "Red:0", "Green:1", "Blue:2" }, nodes[10].Descendants(nodes[10].Name.Namespace + "Field").Select(field => field.Attribute("Name").Value + ":" + field.Attribute("Value").Value));
             Assert.Equal(nodes[9].Attribute("NodeId").Value, nodes[7].Attribute("DataType").Value);
             Assert.Equal("2", nodes[12].Attribute("ArrayDimensions").Value);
         }

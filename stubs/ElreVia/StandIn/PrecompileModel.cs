@@ -115,7 +115,7 @@ namespace _3S.ElreVia.StandIn
                 var valueType = new EnumType(pou.Name, TypeParser.Parse(string.IsNullOrEmpty(pou.BaseType) ? "INT" : pou.BaseType));
                 foreach (EnumValueData value in pou.Values)
                 {
-                    signature.Add(new PrecompileVariable(value.Name, valueType, VarFlag.VAR_GLOBAL) { Initial = new LiteralExpression(value.Value) });
+                    signature.Add(new PrecompileVariable(value.Name, valueType, VarFlag.VAR_GLOBAL) { Initial = value.Value.HasValue ? new LiteralExpression(value.Value.Value) : null });
                 }
             }
             foreach (VariableData data in pou.Variables)

@@ -108,7 +108,8 @@ namespace _3S.ElreVia.StandIn
     {
         public string Name { get; set; }
 
-        public long Value { get; set; }
+        // Null for a value that follows the one before, as in (Red := 0, Green, Blue).
+        public long? Value { get; set; }
     }
 
     public class AlarmConfigurationData
