@@ -22,25 +22,25 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
             int result = 0;
             if (x is IecSymbolSetNode node1 && y is IecSymbolSetNode node2)
             {
-                // Column 4 and any unknown index give 0, so such rows are ordered by name only.
+                // The access rights column and any unknown index give 0, so such rows are ordered by name only.
                 switch (_nColumn)
                 {
-                    case 0:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_NAME:
                         result = node1.SymbolSetItem.Name.CompareTo(node2.SymbolSetItem.Name);
                         break;
-                    case 1:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_FULLPATH:
                         result = node1.SymbolSetItem.FullPath.CompareTo(node2.SymbolSetItem.FullPath);
                         break;
-                    case 2:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_IECTYPE:
                         result = node1.SymbolSetItem.IecType.UserReadableName.CompareTo(node2.SymbolSetItem.IecType.UserReadableName);
                         break;
-                    case 3:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_SYMBOLTYPE:
                         result = node1.SymbolSetItem.SymbolType.CompareTo(node2.SymbolSetItem.SymbolType);
                         break;
-                    case 5:
+                    case IecSymbolSetTreeTableModel.COLUMNIDX_COMMENT:
                         result = node1.SymbolSetItem.Comment.CompareTo(node2.SymbolSetItem.Comment);
                         break;
-                        // case 4 not needed, no sorting in updated typenames
+                        // COLUMNIDX_ACCESSRIGHTS not needed, no sorting in updated typenames
                 }
 
                 // The direction is applied before the tie breaker, so equal entries are always

@@ -29,10 +29,10 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
       {
         switch (navigationItem.ColumnIndex)
         {
-          // Column 1 first tries the user-defined type behaviour of column 2, and falls back to
-          // selecting the variable by its id.
-          case 1:
-            bNavigateTo = NavigateTo(navigationItem.CreateCopy(2));
+          // The full path column first tries the user-defined type behaviour of the IEC type
+          // column, and falls back to selecting the variable by its id.
+          case IecSymbolSetTreeTableModel.COLUMNIDX_FULLPATH:
+            bNavigateTo = NavigateTo(navigationItem.CreateCopy(IecSymbolSetTreeTableModel.COLUMNIDX_IECTYPE));
             if (!bNavigateTo)
             {
               VariableSymbolSetItem item = navigationItem.NavigationTargetSymbolSetItem as VariableSymbolSetItem;
@@ -45,7 +45,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Presenter
               }
             }
             break;
-          case 2:
+          case IecSymbolSetTreeTableModel.COLUMNIDX_IECTYPE:
             UserDefTypeSymbolSetItem userDefTypeSymbolSetItem = navigationItem.NavigationTargetSymbolSetItem as UserDefTypeSymbolSetItem;
             if (userDefTypeSymbolSetItem != null)
             {
