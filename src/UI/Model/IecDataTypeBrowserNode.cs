@@ -23,10 +23,10 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
                 return string.Empty;
             }
 
-			// Only signature items in column 0 get the name with its signature; everything else,
+			// Only signature items in the name column get the name with its signature; everything else,
 			// including a missing signature, uses the base text.
 			if (PrecompileItem is PrecompileInfoSignature precompileItemAsSignature && 
-                nColumnIndex == 0)
+                nColumnIndex == IecPrecompileSetTreeTableModel.COLUMNIDX_NAME)
             { 
 				var signature = IecLanguageModelService.Instance.SignatureForId(precompileItemAsSignature.PrecompileId);
 				if (signature != null)

@@ -142,15 +142,15 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
         #region ITreeTableNodeSupportsFilter Members
 
         /// <summary>
-        /// Column 0 gets filter flag 1, column 2 gets flag 2, and other columns are not filtered.
+        /// Column 0 gets the symbol type flag, column 2 the IEC type flag, and other columns are not filtered.
         /// </summary>
         public virtual uint GetTextualFilter(int iColumnIndex)
         {
             switch ( iColumnIndex )
             {
-                case 0:  return ( 1 );
-                case 2:  return ( 2 );
-                default: return ( 0 );
+                case 0:  return (uint)EDataTypeSetFilter.SymbolType;
+                case 2:  return (uint)EDataTypeSetFilter.IecType;
+                default: return (uint)EDataTypeSetFilter.None;
             }
         }
 
