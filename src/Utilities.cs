@@ -17,7 +17,7 @@ namespace ELREVIA.IecSymbolPublishing
     {
         #region Object Type Helper
         /// <summary>
-        /// Bugfix CDS-25114: The ["TYPE" | "STRUCT" | "ALIAS" | "UNION"] part of the selected alarm group.variable name was wrong.
+        /// Bugfix: The ["TYPE" | "STRUCT" | "ALIAS" | "UNION"] part of the selected alarm group.variable name was wrong.
         /// For the pou_TypeConstant Operator enumeration only pou_Alias is set. Until this functionality is fixed the behavior of the
         /// CDSVariableName control will be simulated in a propper way.
         /// </summary>
