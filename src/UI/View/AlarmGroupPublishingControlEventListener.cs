@@ -40,7 +40,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             _ttvAlarmGroupSet.DragEnter += OnTreeTableView_DragOverOrEnterTarget;
             // Only the set accepts drops; the browser has no DragDrop handler.
             _ttvAlarmGroupSet.DragDrop += OnTreeTableView_DragDrop;
-            _ttvAlarmGroupSet.SelectionChanged += OnTtvDataTypeSet_SelectionChanged;
+            _ttvAlarmGroupSet.SelectionChanged += OnTtvAlarmGroupSet_SelectionChanged;
             _ttvAlarmGroupSet.KeyUp += OnTreeTableView_KeyUp;
         }
 
@@ -52,7 +52,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
 
             _ttvAlarmGroupSet.DragEnter -= OnTreeTableView_DragOverOrEnterTarget;
             _ttvAlarmGroupSet.DragDrop -= OnTreeTableView_DragDrop;
-            _ttvAlarmGroupSet.SelectionChanged -= OnTtvDataTypeSet_SelectionChanged;
+            _ttvAlarmGroupSet.SelectionChanged -= OnTtvAlarmGroupSet_SelectionChanged;
             _ttvAlarmGroupSet.KeyUp -= OnTreeTableView_KeyUp;
         }
 
@@ -110,7 +110,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.View
             _viewListener.EndDragDrop(eAffectedTreeTableView, e.Data, e.Effect);
         }
 
-        private void OnTtvDataTypeSet_SelectionChanged(object sender, EventArgs e)
+        private void OnTtvAlarmGroupSet_SelectionChanged(object sender, EventArgs e)
         {
             // The selection goes into a set so the per-row membership test is fast.
             HashSet<TreeTableViewNode> aTableViewNodes = new HashSet<TreeTableViewNode>();
