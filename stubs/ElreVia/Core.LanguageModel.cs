@@ -127,7 +127,6 @@ namespace _3S.ElreVia.Core.LanguageModel
         Subrange = SUBRANGE,
         Enum = ENUM,
         Array = ARRAY,
-        TC_ARRAY = ARRAY,
         Userdef = USERDEF,
         cUserDef = USERDEF,
     }

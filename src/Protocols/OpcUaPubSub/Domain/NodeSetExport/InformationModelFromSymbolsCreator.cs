@@ -137,7 +137,7 @@ namespace ELREVIA.IecSymbolPublishing.Protocols.OpcUaPubSub.Domain.NodeSetExport
             out IList<uint> arrayDimensions)
         {
             NodeId varType;
-            if (varDescr.IecTypeClass == _3S.ElreVia.Core.LanguageModel.TypeClass.TC_ARRAY) {
+            if (varDescr.IecTypeClass == _3S.ElreVia.Core.LanguageModel.TypeClass.Array) {
                 var arrDescr = (ArrayVarDescription)varDescr;
                 // The first element access stands for the element type of all array entries.
                 VarDescription elemDesc = arrDescr.ElementAccesses.FirstOrDefault();
