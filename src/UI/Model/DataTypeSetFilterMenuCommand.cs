@@ -48,7 +48,7 @@ namespace ELREVIA.IecSymbolPublishing.UI.Model
 		}
 
 		/// <summary>
-		/// Only DataType and SymbolType show a check mark reflecting their bit.
+		/// Only IecType and SymbolType show a check mark reflecting their bit.
 		/// </summary>
 		protected override bool HasCheckedState()
 		{
